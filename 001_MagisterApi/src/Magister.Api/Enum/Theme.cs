@@ -1,0 +1,8 @@
+namespace Magister.Api.Enum
+{
+    public enum Theme
+    {
+        Light,
+        Dark
+    }
+}

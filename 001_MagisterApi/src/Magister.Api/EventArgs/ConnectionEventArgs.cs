@@ -1,0 +1,7 @@
+namespace Magister.Api.EventArgs
+{
+    public class ConnectionEventArgs : System.EventArgs
+    {
+        public bool IsConnected { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Magister.Api.Exceptions
+{
+    public class OnvoldoendePrivilegeException : Exception
+    {
+        public OnvoldoendePrivilegeException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Magister.Api.Interface
+{
+    using global::System;
+
+    public interface IInfoService
+    {
+        string AppVersion { get; }
+    }
+}

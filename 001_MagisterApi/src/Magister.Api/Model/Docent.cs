@@ -1,0 +1,11 @@
+namespace Magister.Api.Model
+{
+	public class Docent
+	{
+		public int Id { get; set; }
+
+		public string Naam { get; set; }
+
+		public string Code { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Magister.Api.Model.Ouderavonden
+{
+	public enum GlobaleTijdwens
+	{
+		Geen,
+		Vroeg,
+		Laat
+	}
+}

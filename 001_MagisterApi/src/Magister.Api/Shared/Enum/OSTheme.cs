@@ -1,0 +1,9 @@
+namespace Magister.Api.Enum
+{
+    public enum  OSTheme
+    {
+        NotSupported = 0,
+        Light = 1,
+        Dark = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace Magister.Api.Enum
+{
+    public enum Role
+    {
+        None = 0,
+        Leerling = 1,
+        Ouder = 2
+    }
+}

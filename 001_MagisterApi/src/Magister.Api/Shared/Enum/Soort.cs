@@ -1,0 +1,8 @@
+namespace Magister.Api.Enum
+{
+    public enum Soort
+    {
+        Bericht = 1,
+        Mededeling = 2
+    }
+}

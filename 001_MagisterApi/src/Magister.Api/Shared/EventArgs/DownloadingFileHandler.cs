@@ -1,0 +1,4 @@
+namespace Magister.Api.EventArgs
+{
+    public delegate void DownloadingFileHandler(object source, DownloadEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace Magister.Core.Enum
+{
+    public enum ZiekMeldenDag
+    {
+	    Vandaag,
+	    Morgen
+    }
+}

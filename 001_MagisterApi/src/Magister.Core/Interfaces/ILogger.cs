@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace Magister.Core.Interfaces
+{
+	public interface ILogger
+	{
+		void TrackError(Exception ex, IDictionary<string, string> properties = null);
+		void TrackEvent(string name, IDictionary<string, string> properties = null);
+		void TrackPage(string title, string path, IDictionary<string, string> properties = null);
+	}
+}

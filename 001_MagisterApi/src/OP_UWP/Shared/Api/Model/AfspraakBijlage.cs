@@ -1,0 +1,21 @@
+using Pelmefen.Api.Model.Base;
+using Newtonsoft.Json;
+
+namespace Pelmefen.Api.Model
+{
+	public class AfspraakBijlage : BaseBijlageExtension
+	{
+		int _afspraakId;
+
+		public int AfspraakId
+		{
+			get { return _afspraakId; }
+			set
+			{
+				if (_afspraakId == value) return;
+				_afspraakId = value;
+				NotifyPropertyChanged(nameof(AfspraakId));
+			}
+		}
+	}
+}

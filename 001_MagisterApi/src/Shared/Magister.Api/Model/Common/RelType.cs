@@ -1,0 +1,8 @@
+namespace Magister.Api.Model.Common {
+    public enum RelType {
+        Unkown,
+        Prev,
+        Self,
+        Next
+    }
+}

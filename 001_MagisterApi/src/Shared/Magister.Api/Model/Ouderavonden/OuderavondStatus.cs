@@ -1,0 +1,10 @@
+namespace Magister.Api.Model.Ouderavonden
+{
+	public enum OuderavondStatus
+	{
+		Uitgenodigd,
+		Afgemeld,
+		Ingeschreven,
+		Geroosterd
+	}
+}

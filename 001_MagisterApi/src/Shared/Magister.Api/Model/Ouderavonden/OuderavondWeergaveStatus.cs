@@ -1,0 +1,8 @@
+namespace Magister.Api.Model.Ouderavonden {
+    public enum OuderavondWeergaveStatus
+    {
+        No,
+        Yes,
+        Highlighted
+    }
+}

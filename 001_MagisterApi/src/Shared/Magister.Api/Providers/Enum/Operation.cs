@@ -1,0 +1,10 @@
+namespace Magister.Api.Providers.Enum
+{
+    public enum Operation
+    {
+        CREATE,
+        READ,
+        UPDATE,
+        DELETE
+    }
+}

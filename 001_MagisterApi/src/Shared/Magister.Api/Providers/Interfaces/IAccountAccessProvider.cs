@@ -1,0 +1,7 @@
+using System.Threading.Tasks;
+
+namespace Magister.Api.Providers.Interfaces {
+    public interface IAccountAccessProvider {
+        Task<bool> IsToDoEnabled();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Magister.Api.Service.Dto {
+    public enum AccessTypeDto {
+        None,
+        Read,
+        Create,
+        Update,
+        Delete
+    }
+}

@@ -1,0 +1,8 @@
+namespace Magister.Api.Service.Enum
+{
+	public enum Result
+	{
+		Success,
+		Failed
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Magister.Api.Storage.RefreshCache
+{
+    public interface IRefreshCacheItem
+    {
+        DateTime LastFetched { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Magister.Api.Storage.RefreshCache
+{
+    public class RefreshCache
+    {
+        public RefreshCache()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Magister.Api.Service.Base
+{
+    public class ConnectivityEventArgs : EventArgs
+    {
+        public bool IsConnected { get; set; }
+    }
+}

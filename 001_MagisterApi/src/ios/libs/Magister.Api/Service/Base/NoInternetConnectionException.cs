@@ -1,0 +1,8 @@
+using System;
+
+namespace Magister.Api.Service.Base
+{
+    public class NoInternetConnectionException : Exception
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Magister.Api.Enum;
+using System;
+
+namespace Magister.Core.Extension
+{
+    public static class FlagExtensions
+    {
+        public static bool HasAnyFlag(this ChangeFlags value, Enum flags)
+        {
+            return (Convert.ToInt32(value) & Convert.ToInt32(flags)) != 0;
+        }
+    }
+}

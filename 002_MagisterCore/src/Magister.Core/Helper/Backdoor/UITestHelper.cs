@@ -1,0 +1,9 @@
+namespace Magister.Core.Helper.Backdoor
+{
+    public class UITestHelper
+    {
+        public UITestHelper()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Magister.Core.Enums
+{
+	public enum LocalNotificationResult
+	{
+		Handled,
+		Unhandled,
+	}
+}

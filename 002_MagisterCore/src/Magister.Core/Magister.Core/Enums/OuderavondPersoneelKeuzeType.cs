@@ -1,0 +1,9 @@
+namespace Magister.Core.Enums
+{
+	public enum OuderavondPersoneelKeuzeType
+	{
+		Gespreksverzoeken = 1,
+		Docenten = 2,
+		Overige = 3
+	}
+}

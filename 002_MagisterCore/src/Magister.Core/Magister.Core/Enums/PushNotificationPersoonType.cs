@@ -1,0 +1,9 @@
+namespace Magister.Core.Enums
+{
+	public enum PushNotificationPersoonType
+	{
+		Onbekend,
+		Leerling,
+		Ouder
+	}
+}

@@ -1,0 +1,14 @@
+namespace Magister.Core.Enums
+{
+	public enum PushNotificationPropertyName
+	{
+		Title,
+		Message,
+		Type,
+		NavigationInfo,
+		PersoonId,
+		Uuid,
+		PersoonType,
+		TenantId,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Magister.Core.Enums
+{
+	public enum PushNotificationType
+	{
+		Onbekend,
+		Algemeen,
+		Cijfer,
+		Bericht,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Magister.Core.Enums
+{
+	public enum SelectionMode
+	{
+		Default,
+		Bericht,
+		Berichten,
+		Mappen
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Magister.Core.Interfaces
+{
+	public interface IDateTimeService
+	{
+		DateTime Today { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Magister.Core.Interfaces
+{
+    public interface IKeyBoardHelper
+    {
+        void HideKeyboard();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Magister.Core.Interfaces
+{
+    public interface IResourceHelper
+    {
+        int MagisterIcon { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+
+namespace Magister.Core.ViewModels.Base
+{
+    public class ViewModelException : Exception
+    {
+        public ViewModelException(string message, Exception ex) : base(message, ex) { }
+    }
+}

@@ -1,0 +1,7 @@
+using Xamarin.Forms;
+
+namespace Magister.UI.Controls
+{
+	public class NoClickViewCell : ViewCell {
+	}
+}

@@ -1,0 +1,23 @@
+using DravaRel.ViewModels.Services;
+using NavigationService = DravaRel.ViewModels.Services.INavigationService;
+
+namespace Magister.UI.OPCompatibility
+{
+    public class UIServices : IUIServices
+    {
+        private readonly NavigationService navigationService;
+        private readonly IDialogService dialogService;
+
+        public UIServices(NavigationService navigationService, IDialogService dialogService)
+        {
+            this.navigationService = navigationService;
+            this.dialogService = dialogService;
+        }
+
+        public NavigationService NavigationService => navigationService;
+
+        public IDialogService DialogService => dialogService;
+
+        public ITranslationService TranslationService => throw new System.NotImplementedException();
+    }
+}

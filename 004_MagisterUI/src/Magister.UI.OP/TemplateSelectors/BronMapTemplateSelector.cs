@@ -1,0 +1,17 @@
+using Magister.Api.Model;
+using Magister.UI.Views.Helper;
+using Xamarin.Forms;
+
+namespace Magister.UI.TemplateSelectors
+{
+    public class BronMapTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate TemplateA { get; set; }
+        public DataTemplate TemplateB { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            return ((Bron) item).IsMap == false ? TemplateB : TemplateA;
+        }
+    }
+}

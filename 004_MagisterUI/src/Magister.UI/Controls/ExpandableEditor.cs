@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Magister.UI.Controls
+{
+    public class ExpandableEditor : Editor
+    {
+        public ExpandableEditor()
+        {
+            TextChanged += (sender, e) =>
+            {
+                InvalidateMeasure();    
+            };
+        }
+    }
+}

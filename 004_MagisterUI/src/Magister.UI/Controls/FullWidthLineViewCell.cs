@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Magister.UI.Controls
+{
+    public class FullWidthLineViewCell : ViewCell
+    {
+        public FullWidthLineViewCell()
+        {
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using Pelmefen.Api.Enum;
+using Pelmefen.UI.Extension;
+using Xamarin.Forms;
+
+namespace Pelmefen.UI.Themes
+{
+    public class PelmefenLoDark : ResourceDictionary
+    {
+        public PelmefenLoDark()
+        {
+            Add("DictionaryType", "Theme");
+
+            Add("CurrentTheme", Theme.Dark);
+
+            Add("NavigationBackgroundColor", Colors.Grey900);
+            Add("NavigationBarBackgroundColor", Colors.PrimaryDarkest);
+            Add("ModalPageHeaderBackgroundColor", Colors.PrimaryDarkest);
+            Add("ModalContentPageBackgroundColor", Colors.PrimaryDarker);
+            Add("NavigationBarTextColor", Colors.White);
+            Add("ContentPageBackgroundColor", Colors.Grey900);
+            Add("ContentViewBackgroundColor", Colors.Grey900);
+            Add("GroupingHeaderContentViewBackgroundColor", Colors.Grey50);
+            Add("InternetViewBackgroundColor", Colors.Grey800);
+            Add("GridDefaultBackgroundColor", Colors.Grey900);
+            Add("MasterListViewGridBackgroundColor", Colors.Transparent);
+            Add("MasterListViewGridNoClickBackgroundColor", Colors.Grey900);
+            Add("FlyoutPageGridBackgroundColor", Colors.Grey900);
+            Add("ProfilePictureWidgetTextColor", Colors.PrimaryDefault);
+            Add("DefaultSeparatorColor", Colors.Grey50);
+            Add("PrimaryCheckboxColor", Colors.PrimaryDefault);
+            Add("SuccessCheckboxColor", Colors.SuccessDefault);
+            Add("UnCheckedCheckboxColor", Colors.Grey700);
+            Add("DefaultLabelTextColor", Colors.White);
+            Add("PrimaryLabelTextColor", Colors.PrimaryLighter);
+            Add("DisabledLabelTextColor", Colors.Grey400);
+            Add("DefaultConnectivityLabelTextColor", Colors.Grey400);
+            Add("NoConnectionLabelTextColor", Colors.DangerDefault);
+            Add("HuiswerkTypeLabelTextColor", Colors.White);
+            Add("HuiswerkTypeLabelBackgroundColor", Colors.BadgeBackgroundColorDefaultDark);
+            Add("HuiswerkTypeLabelBorderColor", Colors.BadgeBorderColorDefaultDark);
+            Add("AfgerondTypeLabelTextColor", Colors.White);
+            Add("AfgerondTypeLabelBackgroundColor", Colors.BadgeBackgroundColorSuccessDark);
+            Add("AfgerondTypeLabelBorderColor", Colors.BadgeBorderColorSuccessDark);
+            Add("ToetsTypeLabelTextColor", Colors.White);
+            Add("ToetsTypeLabelBackgroundColor", Colors.BadgeBackgroundColorPrimaryDark);
+            Add("ToetsTypeLabelBorderColor", Colors.BadgeBorderColorPrimaryDark);
+            Add("RoundedBorderLabelTextColor", Colors.White);
+            Add("RoundedBorderLabelBackgroundColor", Colors.White);
+            Add("LesuurLabelBackgroundColor", Colors.PrimaryDarkest);
+            Add("LesuurLabelTextColor", Colors.White);
+            Add("RedenLabelTextColor", Colors.White);
+            Add("StackLayoutBackgroundColor", Colors.Transparent);
+            Add("NavigationStackLayoutBackgroundColor", Colors.HighlightDarkColor);
+            Add("ListViewBackgroundColor", Colors.Transparent);
+            Add("ListViewNoScrollBackgroundColor", Colors.Grey900);
+            Add("FullWidthLineListViewBackgroundColor", Colors.Grey50);
+            Add("DefaultEntryBackgroundColor", Colors.Grey700);
+            Add("DefaultEntryTextColor", Colors.White);
+            Add("DefaultEntryPlaceholderColor", Colors.Grey400);
+            Add("EditorTextColor", Colors.Grey800);
+            Add("ButtonEnabledBackgroundColor", Colors.PrimaryDarker);
+            Add("ButtonDisabledBackgroundColor", Colors.Grey700);
+            Add("ButtonDisabledTextColor", Colors.Grey600);
+            Add("AfmeldenButtonTextColor", Colors.DangerLighter);
+            Add("ButtonBorderColor", Colors.Grey700);
+            Add("ButtonTextColor", Colors.White);
+            Add("DefaultButtonTextColor", Colors.Grey50);
+            Add("OutlineButtonTextColor", Colors.PrimaryDarker);
+            Add("OutlineButtonBackgroundColor", Colors.PrimaryDarkest);
+            Add("OutlineButtonBorderColor", Colors.PrimaryDarker);
+            Add("SearchBarBackgroundColor", Colors.Grey900);
+            Add("SearchBarCancelButtonBackgroundColor", Colors.Grey300);
+            Add("DefaultBadgeBackgroundColor", Colors.DangerDefault);
+            Add("DefaultBadgeTextColor", Colors.White);
+            Add("InvertedBackgroundColor", Colors.Grey100);
+            Add("TintedBackgroundColor", Colors.Grey800);
+            Add("ConnectivityControlBackgroundColor", Colors.Grey800);
+            Add("GroupHeaderBackgroundColor", Colors.PrimaryDarkest);
+            Add("WarningTagBackgroundColor", Colors.WarningDarker);
+            Add("GradeBlueBackgroundColor", Colors.PrimaryDarkest);
+            Add("NoGradeBackgroundColor", Colors.Grey800);
+            Add("ItemDeletedBackgroundColor", Colors.DangerDarker);
+            Add("ItemChangedBackgroundColor", Colors.PrimaryDarker);
+            Add("ItemHighlightedBackgroundColor", Colors.HighlightDarkColor);
+            Add("ActivityControlBackgroundColor", Colors.Grey900);
+            Add("OuderavondTitelFotoBackgroundColor", Colors.Grey700);
+            Add("OuderavondTitelFotoTextColor", Colors.Grey50);
+            Add("InvertedTextColor", Colors.Grey800);
+            Add("TitleLabelTextColor", Colors.PrimaryLighter);
+            Add("GradeTextColor", Colors.Grey50);
+            Add("GradeNotValidTextColor", Colors.Grey500);
+            Add("WarningInfoBackgroundColor", Colors.WarningLighter);
+            Add("WarningInfoTextColor", Colors.Grey100);
+            Add("ContextMenuTextColor", Colors.White);
+            Add("ContextMenuDeleteBackgroundColor", Colors.DangerDarker);
+            Add("MainMenuBackgroundColor", Colors.PrimaryDarkest);
+            Add("MainMenuSelectionColor", Colors.HighlightDarkColor);
+            Add("MainMenuTextColor", Colors.White);
+            Add("PrimaryDefault", Colors.PrimaryDefault);
+            Add("MainMenuGradientEnd", Colors.PrimaryDarkest);
+            Add("WebViewBackgroundColor", Colors.Grey900);
+            Add("BadgeBackgroundColorDefault", Colors.BadgeBackgroundColorDefaultDark);
+            Add("BadgeBackgroundColorPrimary", Colors.BadgeBackgroundColorPrimaryDark);
+            Add("BadgeBackgroundColorSuccess", Colors.BadgeBackgroundColorSuccessDark);
+            Add("BadgeBackgroundColorWarning", Colors.BadgeBackgroundColorWarningDark);
+            Add("BadgeBackgroundColorDanger", Colors.BadgeBackgroundColorDangerDark);
+            Add("BadgeBorderColorDefault", Colors.BadgeBorderColorDefaultDark);
+            Add("BadgeBorderColorPrimary", Colors.BadgeBorderColorPrimaryDark);
+            Add("BadgeBorderColorSuccess", Colors.BadgeBorderColorSuccessDark);
+            Add("BadgeBorderColorWarning", Colors.BadgeBorderColorWarningDark);
+            Add("BadgeBorderColorDanger", Colors.BadgeBorderColorDangerDark);
+            Add("EditAfspraakRoundedStrokeColor", Colors.Grey500);
+            Add("DefaultLinkColor", Colors.PrimaryDefault);
+            Add("DefaultIconColor", Colors.Grey100);
+            Add("ItemDeletedIndicatorColor", Colors.DangerDefault);
+            Add("ItemChangedIndicatorColor", Colors.PrimaryDarker);
+            Add("DefaultTouchEffectColor", Colors.Grey50);
+            Add("PageDetailTitleBackgroundColor", Colors.Grey900);
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using Pelmefen.Api.Enum;
+using Pelmefen.UI.Extension;
+using Xamarin.Forms;
+
+namespace Pelmefen.UI.Themes
+{
+    public class PelmefenLoLight : ResourceDictionary
+    {
+        public PelmefenLoLight()
+        {
+            Add("DictionaryType", "Theme");
+            Add("CurrentTheme", Theme.Light);
+
+            Add("NavigationBackgroundColor", Colors.White);
+            Add("NavigationBarBackgroundColor", Colors.PrimaryDefault);
+            Add("ModalPageHeaderBackgroundColor", Colors.PrimaryDefault);
+            Add("ModalContentPageBackgroundColor", Colors.PrimaryDefault);
+            Add("NavigationBarTextColor", Colors.White);
+            Add("ContentPageBackgroundColor", Colors.White);
+            Add("ContentViewBackgroundColor", Colors.White);
+            Add("GroupingHeaderContentViewBackgroundColor", Colors.Grey50);
+            Add("InternetViewBackgroundColor", Colors.Grey50);
+            Add("GridDefaultBackgroundColor", Colors.White);
+            Add("MasterListViewGridBackgroundColor", Colors.Transparent);
+            Add("MasterListViewGridNoClickBackgroundColor", Colors.White);
+            Add("FlyoutPageGridBackgroundColor", Colors.White);
+            Add("ProfilePictureWidgetTextColor", Colors.PrimaryDefault);
+            Add("DefaultSeparatorColor", Colors.Grey300);
+            Add("PrimaryCheckboxColor", Colors.PrimaryDefault);
+            Add("SuccessCheckboxColor", Colors.SuccessDefault);
+            Add("UnCheckedCheckboxColor", Colors.Grey200);
+            Add("DefaultLabelTextColor", Colors.Grey800);
+            Add("PrimaryLabelTextColor", Colors.PrimaryDefault);
+            Add("DisabledLabelTextColor", Colors.Grey600);
+            Add("DefaultConnectivityLabelTextColor", Colors.Grey600);
+            Add("NoConnectionLabelTextColor", Colors.DangerDefault);
+            Add("HuiswerkTypeLabelTextColor", Colors.PrimaryDarker);
+            Add("HuiswerkTypeLabelBackgroundColor", Colors.BadgeBackgroundColorDefault);
+            Add("HuiswerkTypeLabelBorderColor", Colors.BadgeBorderColorDefault);
+            Add("AfgerondTypeLabelTextColor", Colors.Grey800);
+            Add("AfgerondTypeLabelBackgroundColor", Colors.BadgeBackgroundColorSuccess);
+            Add("AfgerondTypeLabelBorderColor", Colors.BadgeBorderColorSuccess);
+            Add("ToetsTypeLabelTextColor", Colors.White);
+            Add("ToetsTypeLabelBackgroundColor", Colors.BadgeBackgroundColorPrimary);
+            Add("ToetsTypeLabelBorderColor", Colors.BadgeBorderColorPrimary);
+            Add("RoundedBorderLabelTextColor", Colors.White);
+            Add("RoundedBorderLabelBackgroundColor", Colors.Black);
+            Add("LesuurLabelBackgroundColor", Colors.HighlightColor);
+            Add("LesuurLabelTextColor", Colors.Grey800);
+            Add("RedenLabelTextColor", Colors.Black);
+            Add("StackLayoutBackgroundColor", Colors.Transparent);
+            Add("NavigationStackLayoutBackgroundColor", Colors.ExtraLightBlue);
+            Add("ListViewBackgroundColor", Colors.Transparent);
+            Add("ListViewNoScrollBackgroundColor", Colors.White);
+            Add("FullWidthLineListViewBackgroundColor", Colors.Grey50);
+            Add("DefaultEntryBackgroundColor", Colors.White);
+            Add("DefaultEntryTextColor", Colors.Grey800);
+            Add("DefaultEntryPlaceholderColor", Colors.Grey500);
+            Add("EditorTextColor", Colors.Grey800);
+            Add("ButtonEnabledBackgroundColor", Colors.PrimaryDefault);
+            Add("ButtonDisabledBackgroundColor", Colors.Grey50);
+            Add("ButtonDisabledTextColor", Colors.Grey500);
+            Add("AfmeldenButtonTextColor", Colors.DangerDefault);
+            Add("ButtonBorderColor", Colors.Grey300);
+            Add("ButtonTextColor", Colors.White);
+            Add("DefaultButtonTextColor", Colors.Grey800);
+            Add("OutlineButtonTextColor", Colors.PrimaryDefault);
+            Add("OutlineButtonBackgroundColor", Colors.White);
+            Add("OutlineButtonBorderColor", Colors.PrimaryDefault);
+            Add("SearchBarBackgroundColor", Colors.White);
+            Add("SearchBarCancelButtonBackgroundColor", Colors.Grey300);
+            Add("DefaultBadgeBackgroundColor", Color.FromHex("#FF8205"));
+            Add("DefaultBadgeTextColor", Colors.White);
+            Add("InvertedBackgroundColor", Colors.Grey800);
+            Add("TintedBackgroundColor", Colors.Grey100);
+            Add("ConnectivityControlBackgroundColor", Colors.Grey50);
+            Add("GroupHeaderBackgroundColor", Colors.Grey50);
+            Add("WarningTagBackgroundColor", Colors.WarningLighter);
+            Add("GradeBlueBackgroundColor", Colors.ExtraLightBlue);
+            Add("NoGradeBackgroundColor", Colors.Grey100);
+            Add("ItemDeletedBackgroundColor", Colors.DangerLighter);
+            Add("ItemChangedBackgroundColor", Colors.PrimaryLighter);
+            Add("ItemHighlightedBackgroundColor", Colors.HighlightColor);
+            Add("ActivityControlBackgroundColor", Colors.Grey50);
+            Add("OuderavondTitelFotoBackgroundColor", Colors.Grey50);
+            Add("OuderavondTitelFotoTextColor", Colors.Grey800);
+            Add("InvertedTextColor", Colors.Grey100);
+            Add("TitleLabelTextColor", Colors.PrimaryDefault);
+            Add("GradeTextColor", Colors.Grey800);
+            Add("GradeNotValidTextColor", Colors.Grey500);
+            Add("WarningInfoBackgroundColor", Colors.WarningLighter);
+            Add("WarningInfoTextColor", Colors.Black);
+            Add("ContextMenuTextColor", Colors.White);
+            Add("ContextMenuDeleteBackgroundColor", Colors.DangerDefault);
+            Add("MainMenuBackgroundColor", Colors.White);
+            Add("MainMenuSelectionColor", Colors.HighlightColor);
+            Add("MainMenuTextColor", Colors.Grey700);
+            Add("PrimaryDefault", Colors.PrimaryDefault);
+            Add("MainMenuGradientEnd", Colors.MainMenuGradientEnd);
+            Add("WebViewBackgroundColor", Colors.White);
+            Add("BadgeBackgroundColorDefault", Colors.BadgeBackgroundColorDefault);
+            Add("BadgeBackgroundColorPrimary", Colors.BadgeBackgroundColorPrimary);
+            Add("BadgeBackgroundColorSuccess", Colors.BadgeBackgroundColorSuccess);
+            Add("BadgeBackgroundColorWarning", Colors.BadgeBackgroundColorWarning);
+            Add("BadgeBackgroundColorDanger", Colors.BadgeBackgroundColorDanger);
+            Add("BadgeBorderColorDefault", Colors.BadgeBorderColorDefault);
+            Add("BadgeBorderColorPrimary", Colors.BadgeBorderColorPrimary);
+            Add("BadgeBorderColorSuccess", Colors.BadgeBorderColorSuccess);
+            Add("BadgeBorderColorWarning", Colors.BadgeBorderColorWarning);
+            Add("BadgeBorderColorDanger", Colors.BadgeBorderColorDanger);
+            Add("EditAfspraakRoundedStrokeColor", Colors.Grey300);
+            Add("DefaultLinkColor", Colors.PrimaryDefault);
+            Add("DefaultIconColor", Colors.Grey800);
+            Add("ItemDeletedIndicatorColor", Colors.DangerDefault);
+            Add("ItemChangedIndicatorColor", Colors.PrimaryDefault);
+            Add("DefaultTouchEffectColor", Colors.Grey50);
+            Add("PageDetailTitleBackgroundColor", Colors.Grey50);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Pelmefen.Api.Model;
+using Pelmefen.UI.Extension;
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace Pelmefen.UI.Converter
+{
+    public class ContentTypeToIconConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value == null)
+			{
+				return "";
+			}
+			var bron = value as Bron;
+			if (bron != null)
+			{
+				if (bron.BronSoort == Api.Enum.BronSoort.Directory)
+				{
+					return Icons.MapClosed;
+				}
+				else
+				{
+					return Icons.ContentTypeToIconMapper(bron.PelmefenContentType);
+				}
+			}
+			else
+			{
+				return Icons.ContentTypeToIconMapper((string)value);
+			}
+		}
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

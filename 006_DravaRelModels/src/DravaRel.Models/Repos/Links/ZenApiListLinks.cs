@@ -1,0 +1,7 @@
+using System;
+
+namespace DravaRel.Models.Repos.Links {
+  [Serializable]
+  public class ZenApiListLinks : SelfLinks {
+  }
+}

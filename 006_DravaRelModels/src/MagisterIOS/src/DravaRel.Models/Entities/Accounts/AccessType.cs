@@ -1,0 +1,15 @@
+using DravaRel.Utils;
+using Newtonsoft.Json;
+
+namespace DravaRel.Models.Entities.Accounts
+{
+    [JsonConverter(typeof(UnknownEnumConverter), 0)]
+    public enum AccessType
+    {
+        None,
+        Read,
+        Create,
+        Update,
+        Delete
+    }
+}

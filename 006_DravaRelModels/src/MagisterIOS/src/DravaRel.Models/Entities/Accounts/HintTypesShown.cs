@@ -1,0 +1,12 @@
+using System;
+
+namespace DravaRel.Models.Entities.Accounts
+{
+    [Flags]
+    public enum HintTypesShown
+    {
+        None = 0,
+        ToetsResultaten = 0x1,
+        All = ~0
+    }
+}

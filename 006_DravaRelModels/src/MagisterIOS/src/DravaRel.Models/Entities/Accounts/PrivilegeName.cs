@@ -1,0 +1,64 @@
+using System.Runtime.Serialization;
+using DravaRel.Utils;
+using Newtonsoft.Json;
+
+namespace DravaRel.Models.Entities.Accounts
+{
+    /// <summary>
+    /// Fetched from GET /api/groepen
+    /// </summary>
+    [JsonConverter(typeof(UnknownEnumConverter), 0)]
+    public enum PrivilegeName
+    {
+        Unknown = 0,
+
+        [EnumMember(Value = "VerantwoordeLes")]
+        VerantwoordeLes,
+        [EnumMember(Value = "Leerling-NAW")]
+        LeerlingNAW,
+        [EnumMember(Value = "Ouders-NAW")]
+        OudersNAW,
+        [EnumMember(Value = "CijfersToetsen")]
+        CijfersToetsen,
+        [EnumMember(Value = "CijfersToetsenApp")]
+        CijfersToetsenApp,
+        [EnumMember(Value = "Berichten")]
+        Berichten,
+        [EnumMember(Value = "Mededelingen")]
+        Mededelingen,
+        [EnumMember(Value = "Afspraken")]
+        Afspraken,
+        [EnumMember(Value = "Absenties")]
+        Absenties,
+        [EnumMember(Value = "Cijfers")]
+        Cijfers,
+        [EnumMember(Value = "Studiewijzers")]
+        Studiewijzers,
+        [EnumMember(Value = "Projecten")]
+        Projecten,
+        [EnumMember(Value = "EloOpdracht")]
+        EloOpdracht,
+        [EnumMember(Value = "DigitaalLesmateriaal")]
+        DigitaalLesmateriaal,
+        [EnumMember(Value = "Instellingen")]
+        Instellingen,
+        [EnumMember(Value = "Aftekenen")]
+        Aftekenen,
+        [EnumMember(Value = "Terugkommaatregelen")]
+        Terugkommaatregelen,
+        [EnumMember(Value = "Keuzewerktijd")]
+        Keuzewerktijd,
+        [EnumMember(Value = "ProfielEmail")]
+        ProfielEmail,
+        [EnumMember(Value = "privemail")]
+        ProfielPriveEmail,
+        [EnumMember(Value = "ProfielMobiel")]
+        ProfielMobiel,
+        [EnumMember(Value = "LeerlingAutorisatie")]
+        LeerlingAutorisatie,
+        [EnumMember(Value = "Bronnen")]
+        Bronnen,
+        [EnumMember(Value = "ExamenTijdvak")]
+        ExamenTijdvak
+    }
+}

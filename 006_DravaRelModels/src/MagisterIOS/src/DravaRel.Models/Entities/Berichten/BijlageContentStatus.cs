@@ -1,0 +1,9 @@
+namespace DravaRel.Models.Entities.Berichten
+{
+    public enum BijlageContentStatus
+    {
+        InProgress,
+        Failed,
+        Available
+    }
+}

@@ -1,0 +1,9 @@
+namespace DravaRel.Models.Entities.Berichten
+{
+    public enum GelezenStatus
+    {
+        Alle,
+        Ongelezen,
+        Gelezen
+    }
+}

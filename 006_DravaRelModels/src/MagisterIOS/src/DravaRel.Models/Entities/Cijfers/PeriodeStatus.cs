@@ -1,0 +1,8 @@
+namespace DravaRel.Models.Entities.Cijfers
+{
+    public enum PeriodeStatus
+    {
+        Alle,
+        Actief
+    }
+}

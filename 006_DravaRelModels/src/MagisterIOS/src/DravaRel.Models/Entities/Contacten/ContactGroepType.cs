@@ -1,0 +1,10 @@
+namespace DravaRel.Models.Entities.Contacten
+{
+    public enum ContactGroepType
+    {
+        Onbekend = 0,
+
+        Klas = 1,
+        Lesgroep = 2
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DravaRel.Models.Entities
+{
+    public enum SelectionType
+    {
+        NoSelection,
+        Single,
+        Multi
+    }
+}

@@ -1,0 +1,9 @@
+namespace DravaRel.Models.Providers
+{
+    public enum BerichtenUpdate
+    {
+        LoadMore,
+        FetchLatest,
+        ForceRefresh
+    }
+}

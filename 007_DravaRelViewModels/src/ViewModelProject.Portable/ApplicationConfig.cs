@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using DravaRel.Models.Config;
+using DravaRel.Utils.Http;
+using DravaRel.Utils.Piwik;
+
+namespace DravaRel.ViewModels
+{
+    public class ApplicationConfig : IApplicationConfig
+    {
+        public ApplicationConfig(IIdentityAccessManagementConfig identityManagementConfig,
+            IPincodeConfig? pincodeConfig, IPiwikOptions piwikOptions, UserAgent userAgent,
+            DefaultRequestHeaders defaultRequestHeaders)
+        {
+            IdentityAccessManagement =
+                identityManagementConfig ?? throw new ArgumentNullException(nameof(identityManagementConfig));
+            Pincode = pincodeConfig;
+            PiwikOptions = piwikOptions ?? throw new ArgumentNullException(nameof(piwikOptions));
+            UserAgent = userAgent ?? throw new ArgumentNullException(nameof(userAgent));
+            DefaultRequestHeaders = defaultRequestHeaders ??
+                                    new DefaultRequestHeaders((IDictionary<string, string>?) null);
+        }
+
+        public IIdentityAccessManagementConfig IdentityAccessManagement { get; }
+        public IPincodeConfig? Pincode { get; }
+        public IPiwikOptions PiwikOptions { get; }
+        public UserAgent UserAgent { get; }
+        public DefaultRequestHeaders DefaultRequestHeaders { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using DravaRel.Views.MarkupExtensions;
+using DravaRel.ViewModels;
+
+namespace DravaRel.Views.Pages.Mededelingen {
+    public partial class MededelingDetailPage : ContentPage {
+        public MededelingDetailPage() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DravaRel.Views.Pages
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ToetsKoppelenPage : ContentPage
+	{
+		public ToetsKoppelenPage()
+		{
+			InitializeComponent();
+			NavigationPage.SetHasNavigationBar(this, false);
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System.Diagnostics.CodeAnalysis;
+using DravaRel.Utils;
+using DravaRel.ViewModels;
+using Xamarin.CustomControls.RepeaterView;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DravaRel.Views.Views.ToetsenWidgets
+{
+    [ExcludeFromCodeCoverage, XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NewToetsView : ContentView
+    {
+        public NewToetsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
