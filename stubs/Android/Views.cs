@@ -131,23 +131,9 @@ namespace Android.Views
         }
     }
 
-    // Inflates the layouts of the app's Resource class: each layout id lists the view ids it holds.
     public class LayoutInflater
     {
-        public static Dictionary<int, int[]> Layouts { get; } = new Dictionary<int, int[]>();
-
-        public View Inflate(int resource, ViewGroup root)
-        {
-            var view = new ViewGroup(Android.App.Application.Context) { Id = resource };
-            if (Layouts.TryGetValue(resource, out var ids))
-            {
-                foreach (var id in ids)
-                {
-                    view.AddChild(id, new Android.Widget.TextView(view.Context));
-                }
-            }
-            return view;
-        }
+        public View Inflate(int resource, ViewGroup root) => new ViewGroup(Android.App.Application.Context) { Id = resource };
     }
 }
 

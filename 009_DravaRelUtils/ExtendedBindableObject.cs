@@ -1,0 +1,114 @@
+namespace DravaRel.Utils
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Linq.Expressions;
+    using System.Reflection;
+    using System.Runtime.CompilerServices;
+    using Xamarin.Forms;
+
+    public class ExtendedBindableObject : BindableObject
+    {
+        public static class ParamKeys
+        {
+            public const string Mededeling = "mededeling";
+            public const string Refresh = "refresh";
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (Equals(storage, value))
+            {
+                return false;
+            }
+            storage = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
+
+        protected bool SetField<T>(ref T field, T value, Action onChanged = null, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+            {
+                return false;
+            }
+            field = value;
+            OnPropertyChanged(propertyName);
+            onChanged?.Invoke();
+            return true;
+        }
+
+        protected Action OnPropertyChanged(string propertyName, params string[] propertyNames)
+        {
+            var names = new[] { propertyName }.Concat(propertyNames).ToArray();
+            RaisePropertiesChanged(names);
+            return () => RaisePropertiesChanged(names);
+        }
+
+        private void RaisePropertiesChanged(IEnumerable<string> names)
+        {
+            foreach (var name in names)
+            {
+                OnPropertyChanged(name);
+            }
+        }
+
+        public void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        {
+            var name = GetMemberInfo(property).Name;
+            this.OnPropertyChanged(name);
+        }
+
+        protected void CopyProperties<T>(T destination, bool copyPrivateProperties) where T : ExtendedBindableObject
+        {
+            if (destination == null)
+            {
+                throw new ArgumentNullException(nameof(destination));
+            }
+
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly;
+            if (copyPrivateProperties)
+            {
+                flags |= BindingFlags.NonPublic;
+            }
+
+            for (var type = typeof(T); type != null && type != typeof(ExtendedBindableObject); type = type.BaseType)
+            {
+                foreach (var property in type.GetProperties(flags))
+                {
+                    if (property.GetIndexParameters().Length > 0 || !property.CanRead || !property.CanWrite)
+                    {
+                        continue;
+                    }
+
+                    var getter = property.GetGetMethod(copyPrivateProperties);
+                    var setter = property.GetSetMethod(copyPrivateProperties);
+                    if (getter == null || setter == null)
+                    {
+                        continue;
+                    }
+
+                    setter.Invoke(destination, new[] { getter.Invoke(this, null) });
+                }
+            }
+        }
+
+        private System.Reflection.MemberInfo GetMemberInfo(Expression expression)
+        {
+            MemberExpression operand;
+            var lambdaExpression = (LambdaExpression)expression;
+            if (((LambdaExpression)expression).Body is UnaryExpression)
+            {
+                var unaryExpression = (UnaryExpression)lambdaExpression.Body;
+                operand = (MemberExpression)unaryExpression.Operand;
+            }
+            else
+            {
+                operand = (MemberExpression)lambdaExpression.Body;
+            }
+
+            return operand.Member;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DravaRel.Utils.Logging
+{
+    public interface ILoggingApplication
+    {
+        ILogger GetLogger();
+    }
+}

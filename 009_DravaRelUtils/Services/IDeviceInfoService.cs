@@ -1,0 +1,11 @@
+namespace DravaRel.Utils.Services
+{
+    public interface IDeviceInfoService
+    {
+        string GetFullAppVersion();
+        string GetAppVersion();
+        string GetPlatformName();
+        string GetPlatformVersion();
+        string GetModel();
+    }
+}

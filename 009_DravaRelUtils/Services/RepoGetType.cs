@@ -1,0 +1,16 @@
+namespace DravaRel.Utils.Services
+{
+    public enum RepoGetType
+    {
+        Cache,
+        Fetch,
+        ForceFetch,
+        GetOrFetch,
+        GetAndFetch,
+        GetAndForceFetch,
+
+        CachedOrFetch = GetOrFetch,
+        CacheAndRemote = GetAndFetch,
+        GetAndFetchLatest = GetAndForceFetch
+    }
+}
