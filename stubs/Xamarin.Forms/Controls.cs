@@ -50,10 +50,10 @@ namespace Xamarin.Forms
     public class Label : View
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Label), null,
-            propertyChanged: (b, o, n) => { if (n != null) ((Label)b).FormattedText = null; });
+            propertyChanged: (b, o, n) => { if (n != null && ((Label)b).FormattedText != null) b.SetValueFromBinding(FormattedTextProperty, null, LocalLayer); });
         public static readonly BindableProperty FormattedTextProperty = BindableProperty.Create(nameof(FormattedText), typeof(FormattedString), typeof(Label), null,
             propertyChanging: (b, o, n) => ((Label)b).RemoveLogicalChild(o as Element),
-            propertyChanged: (b, o, n) => { if (n != null) { ((Label)b).AddLogicalChild((Element)n); ((Label)b).Text = null; } });
+            propertyChanged: (b, o, n) => { if (n != null) { ((Label)b).AddLogicalChild((Element)n); if (((Label)b).Text != null) b.SetValueFromBinding(TextProperty, null, LocalLayer); } });
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Label), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Label), -1d,
             defaultValueCreator: b => Device.GetNamedSize(NamedSize.Default, b.GetType()));
@@ -322,7 +322,7 @@ namespace Xamarin.Forms
 
         public Picker()
         {
-            items.CollectionChanged += (s, e) => { if (ItemsSource == null) SelectedIndex = CoerceIndex(SelectedIndex); };
+            items.CollectionChanged += (s, e) => { if (ItemsSource == null && !syncing) SetValueFromUser(SelectedIndexProperty, CoerceIndex(SelectedIndex)); };
         }
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
@@ -379,7 +379,7 @@ namespace Xamarin.Forms
             syncing = false;
             var selected = SelectedItem;
             int index = selected == null ? -1 : source.IndexOf(selected);
-            SelectedIndex = index;
+            SetValueFromUser(SelectedIndexProperty, index);
         }
 
         void OnSelectedIndexChanged()
@@ -389,7 +389,7 @@ namespace Xamarin.Forms
                 syncing = true;
                 var source = ItemsSource;
                 int i = SelectedIndex;
-                SelectedItem = i < 0 ? null : source != null ? (i < source.Count ? source[i] : null) : (i < items.Count ? items[i] : null);
+                SetValueFromUser(SelectedItemProperty, i < 0 ? null : source != null ? (i < source.Count ? source[i] : null) : (i < items.Count ? items[i] : null));
                 syncing = false;
             }
             SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
@@ -399,7 +399,7 @@ namespace Xamarin.Forms
         {
             if (syncing) return;
             syncing = true;
-            SelectedIndex = item == null ? -1 : ItemsSource != null ? ItemsSource.IndexOf(item) : items.IndexOf(item as string);
+            SetValueFromUser(SelectedIndexProperty, item == null ? -1 : ItemsSource != null ? ItemsSource.IndexOf(item) : items.IndexOf(item as string));
             syncing = false;
         }
     }

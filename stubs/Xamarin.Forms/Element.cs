@@ -486,10 +486,12 @@ namespace Xamarin.Forms
 
         public ResourceDictionary()
         {
+            var subscribed = new List<ResourceDictionary>();
             merged.CollectionChanged += (s, e) =>
             {
-                if (e.OldItems != null) foreach (ResourceDictionary d in e.OldItems) d.Changed -= RaiseChanged;
-                if (e.NewItems != null) foreach (ResourceDictionary d in e.NewItems) d.Changed += RaiseChanged;
+                foreach (var d in subscribed) d.Changed -= RaiseChanged;
+                subscribed.Clear();
+                foreach (var d in merged) { d.Changed += RaiseChanged; subscribed.Add(d); }
                 RaiseChanged();
             };
         }

@@ -462,7 +462,7 @@ namespace Xamarin.Forms
         // The theme the device reports (the host may change it).
         public static OSAppTheme PlatformTheme { get; set; } = OSAppTheme.Light;
 
-        public INavigation Navigation { get; }
+        internal INavigation Navigation { get; }
 
         public Page MainPage
         {

@@ -817,8 +817,7 @@ namespace Xamarin.Forms.Xaml
 
         object EvalMarkup(MarkupNode m, Ctx ctx, XElement node, object targetObj, Member targetMember)
         {
-            var nsUri = node.GetNamespaceOfPrefix(m.Prefix.Length == 0 ? null : m.Prefix)?.NamespaceName
-                        ?? (m.Prefix.Length == 0 ? node.GetDefaultNamespace().NamespaceName : null);
+            var nsUri = NamespaceOf(node, m.Prefix);
             if (nsUri == null)
                 throw Error("undeclared xmlns prefix " + m.Prefix + " in markup extension " + m, node);
             if (nsUri == XUri || nsUri == X2006Uri)
@@ -1088,6 +1087,11 @@ namespace Xamarin.Forms.Xaml
             throw Error("cannot convert '" + s + "' to " + type.FullName, line);
         }
 
+        static string NamespaceOf(XElement node, string prefix)
+        {
+            return string.IsNullOrEmpty(prefix) ? node.GetDefaultNamespace().NamespaceName : node.GetNamespaceOfPrefix(prefix)?.NamespaceName;
+        }
+
         static XElement ElementOf(IXmlLineInfo line) => line as XElement ?? (line as XAttribute)?.Parent;
 
         BindableProperty ResolveBindablePropertyName(string s, Ctx ctx, IXmlLineInfo line)
@@ -1124,7 +1128,7 @@ namespace Xamarin.Forms.Xaml
             var colon = qualified.IndexOf(':');
             var prefix = colon < 0 ? null : qualified.Substring(0, colon);
             var name = colon < 0 ? qualified : qualified.Substring(colon + 1);
-            var nsUri = node.GetNamespaceOfPrefix(prefix)?.NamespaceName ?? (prefix == null ? node.GetDefaultNamespace().NamespaceName : null);
+            var nsUri = NamespaceOf(node, prefix);
             if (nsUri == null)
                 throw Error("undeclared xmlns prefix " + prefix + " in type name " + qualified, node);
             return ResolveType(nsUri, name, null, node);
