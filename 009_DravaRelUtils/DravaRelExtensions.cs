@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using DravaRel.Utils.Helpers;
 
@@ -131,5 +134,34 @@ namespace DravaRel.Utils
                 yield return item;
             }
         }
+    
+
+        public static (List<T>, List<T>) Split<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        {
+            var matching = new List<T>();
+            var rest = new List<T>();
+            foreach (var item in source)
+            {
+                (predicate(item) ? matching : rest).Add(item);
+            }
+            return (matching, rest);
+        }
+
+        public static void SetPropertyValue<T, TValue>(this T target, Expression<Func<T, TValue>> memberLambda, TValue value)
+        {
+            var member = (memberLambda.Body as MemberExpression)?.Member
+                ?? throw new ArgumentException("Geen property-expressie", nameof(memberLambda));
+            if (member is PropertyInfo property)
+            {
+                property.SetValue(target, value);
+            }
+            else
+            {
+                ((FieldInfo)member).SetValue(target, value);
+            }
+        }
+
+        public static async Task<TResult> Select<T, TResult>(this Task<T> task, Func<T, TResult> selector)
+            => selector(await task.ConfigureAwait(false));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using DravaRel.Models.Entities;
 using DravaRel.Models.Entities.Berichten;
 using DravaRel.Utils.Http.Interfaces;
 using Newtonsoft.Json.Linq;

@@ -55,7 +55,7 @@ namespace DravaRel.Models.Extensions
         }
 
         public static IObservable<T> CatchAndInsertDefaultValue<T, TEx>
-            (this IObservable<T> source, IObjectCache cache, string uri, T defaultT, DateTimeOffset? absoluteExpiration = null)
+            (this IObservable<T> source, IObjectCache cache, string uri, T defaultT = default, DateTimeOffset? absoluteExpiration = null)
             where TEx : Exception
         {
             return source.Catch<T, TEx>(_ => cache.InsertObject(uri, defaultT, absoluteExpiration).Select(u => defaultT));

@@ -62,7 +62,7 @@ namespace DravaRel.Models.Providers
 
                     if (doMerge)
                     {
-                        using (update == BerichtenUpdate.FetchMore ? map.BerichtenInternal.SuspendNotifications() : Disposable.Empty)
+                        using (update == BerichtenUpdate.LoadMore ? map.BerichtenInternal.SuspendNotifications() : Disposable.Empty)
                         {
                             berichten.MergeWith(map.BerichtenInternal, isAppend, false);
                         }
@@ -159,7 +159,7 @@ namespace DravaRel.Models.Providers
 
                 switch (update)
                 {
-                    case BerichtenUpdate.FetchMore:
+                    case BerichtenUpdate.LoadMore:
                         return hasMoreToFetch
                             ? Observable.Empty<(BerichtenQuery, bool)>()
                             : Observable.Return((newAlleBerichtenQuery, false));

@@ -9,7 +9,6 @@ using DravaRel.Models.Entities.Mededelingen;
 using DravaRel.Models.Extensions;
 using ReactiveUI;
 using Splat;
-using DravaRel.Models.Utils;
 
 namespace DravaRel.Models.Providers {
     public class Mededelingen : IMededelingen

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.Models.Entities.Agenda;
 using DravaRel.Models.Entities.Personen;
+using Persoon = DravaRel.Models.Entities.Personen.Persoon;
 using DravaRel.Models.Extensions;
 using DravaRel.Models.Repos;
 using DravaRel.Utils;

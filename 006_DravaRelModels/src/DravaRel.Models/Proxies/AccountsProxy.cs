@@ -4,7 +4,6 @@ using DravaRel.Models.Entities;
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.Utils.Http.Interfaces;
 using DravaRel.Utils.Logging;
-using DravaRel.Utils.Preferences;
 
 namespace DravaRel.Models.Proxies {
   public class AccountsProxy : IAccountsProxy {

@@ -5,14 +5,11 @@ using System.Reactive.Disposables;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using DravaRel.Models.Entities.API;
-using DravaRel.Models.Entities.Messages;
 using DravaRel.Models.Proxies;
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.Models.Entities;
 using DravaRel.Utils.Services;
 using DravaRel.Utils;
-using DravaRel.Utils.Observables;
 
 namespace DravaRel.Models.Repos {
     public class AccountsRepo : BaseRepo, IAccountsRepo {

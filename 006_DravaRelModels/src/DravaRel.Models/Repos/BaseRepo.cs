@@ -26,12 +26,12 @@ namespace DravaRel.Models.Repos
         protected IObjectCache ObjectCache { get; }
 
         public static Endpoint<T> EndPoint<T>(string uri, Func<string, System.Threading.Tasks.Task<T>> fetch,
-            DataRefresh dataRefresh)
+            DataRefresh dataRefresh = DataRefresh.Normal)
         {
             return new Endpoint<T>(uri, u => fetch(u).ToObservable(), dataRefresh);
         }
 
-        public static Endpoint<T> EndPoint<T>(string uri, Func<string, IObservable<T>> fetch, DataRefresh dataRefresh)
+        public static Endpoint<T> EndPoint<T>(string uri, Func<string, IObservable<T>> fetch, DataRefresh dataRefresh = DataRefresh.Normal)
         {
             return new Endpoint<T>(uri, fetch, dataRefresh);
         }
@@ -56,13 +56,13 @@ namespace DravaRel.Models.Repos
         #region string key
 
         protected internal IObservable<T> Get<T>(string key, Func<string, System.Threading.Tasks.Task<T>> fetchFunc,
-            RepoGetType getType, DataRefresh dataRefresh)
+            RepoGetType getType, DataRefresh dataRefresh = DataRefresh.Normal)
         {
             return Get(key, u => fetchFunc(u).ToObservable(), getType, dataRefresh);
         }
 
         protected internal IObservable<T> Get<T>(string key, Func<string, IObservable<T>> fetchFunc, RepoGetType getType,
-            DataRefresh dataRefresh)
+            DataRefresh dataRefresh = DataRefresh.Normal)
         {
             return Get(EndPoint(key, fetchFunc, dataRefresh), getType);
         }

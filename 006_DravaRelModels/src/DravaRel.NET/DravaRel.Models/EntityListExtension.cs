@@ -43,7 +43,7 @@ namespace DravaRel.Models
         /// <param name="includeExternalData"><c>true</c> to copy properties where
         /// the <see cref="ExternalDataAttribute"/> is true.</param>
         public static Unit MergeWith<T>(this IEnumerable<T> source, IList<T> destination,
-            bool appendAndUpdateOnly, bool includeExternalData) where T : EntityBase, IComparable
+            bool appendAndUpdateOnly = false, bool includeExternalData = false) where T : EntityBase, IComparable
         {
             return MergeWith(source, destination, appendAndUpdateOnly, includeExternalData, 20);
         }
@@ -90,7 +90,7 @@ namespace DravaRel.Models
         /// <param name="destination">List to merge with source.</param>
         /// <param name="includeExternalData"><c>true</c> to copy properties where
         /// the <see cref="ExternalDataAttribute"/> is true.</param>
-        public static Unit MergeWith<T>(this T source, IList<T> destination, bool includeExternalData)
+        public static Unit MergeWith<T>(this T source, IList<T> destination, bool includeExternalData = false)
             where T : EntityBase, IComparable
         {
             var item = destination.FirstOrDefault(source.Equals);

@@ -72,7 +72,7 @@ namespace DravaRel.Models.Entities.Agenda
 		internal Afspraak(Afspraak source)
 			: this()
 		{
-			source.CopyProperties(this, copyCollecties: true);
+			source.CopyProperties(this, includeExternalData: true);
 		}
 
 		public static IComparer<Afspraak> DefaultSort => Comparer<Afspraak>.Default;

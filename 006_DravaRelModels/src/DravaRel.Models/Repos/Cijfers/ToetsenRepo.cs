@@ -136,8 +136,8 @@ namespace DravaRel.Models.Repos
 			return Observable.FromAsync(() => toetsenProxy.PostHerkansing(uri, afnameOp)).SelectMany(t =>
 			{
 				var copy = (Toets)original.Clone();
-				copy.Id = t.ToetsId;
-				copy.Links.Self = t.ToetsUri;
+				copy.Id = t.Id;
+				copy.Links.Self = t.Location;
 				return ObjectCache.Fetch(ToetsEndpoint(original, lesperiode))
 					.Zip(ObjectCache.Fetch(HerkansingenEndpoint(original)), ObjectCache.Fetch(ToetsEndpoint(copy, lesperiode)),
 						(_, __, herkansing) => herkansing);

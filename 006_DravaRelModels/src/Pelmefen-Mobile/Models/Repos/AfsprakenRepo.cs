@@ -2,6 +2,7 @@ using DravaRel.Models.Entities;
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.Models.Entities.Agenda;
 using DravaRel.Models.Entities.Personen;
+using Persoon = DravaRel.Models.Entities.Personen.Persoon;
 using DravaRel.Models.Extensions;
 using DravaRel.Models.Providers;
 using DravaRel.Models.Proxies;
@@ -75,7 +76,7 @@ namespace DravaRel.Models.Repos
         }
 
         public Task<IList<Afspraak>> GetGerelateerdeAfspraken(Afspraak afspraak)
-            => agenda.GetGerelateerdeAfspraken(afspraak.Links.GerelateerdeAfspraken).Select(t => t.Items);
+            => agenda.GetGerelateerdeAfspraken(afspraak.Links.GerelateerdeAfspraken).Select(t => (IList<Afspraak>) t.Items);
 
         public Task<Unit> RegistratiesOvernemen(Afspraak from, Afspraak to) =>
             agenda.RegistratiesOvernemen(to.Links.Overnemen, from);
@@ -119,7 +120,7 @@ namespace DravaRel.Models.Repos
                     taak.Type = type;
                     taak.Inhoud = inhoud;
 
-                    taak.MergeWith(afspraak.TakenInternal, concatWhenNew: true);
+                    taak.MergeWith(afspraak.TakenInternal, includeExternalData: true);
 
                     return MergeTaakToCache(afspraak, taak);
                 });
@@ -231,7 +232,7 @@ namespace DravaRel.Models.Repos
                 var afspraak = newAfspraken.FirstOrDefault(a => a.Id == taak.AfspraakId);
                 if (afspraak != null)
                 {
-                    taak.MergeWith(afspraak.TakenInternal, concatWhenNew: false);
+                    taak.MergeWith(afspraak.TakenInternal, includeExternalData: false);
                 }
             }
 
@@ -297,7 +298,7 @@ namespace DravaRel.Models.Repos
             var relevantPeriod = Period.CreatePeriodInBusinessDays(Utils.Services.AppDateTime.Now, 2);
             var wijzigingenCall = period.OverlapsWith(relevantPeriod)
                 ? ObjectCache.GetZenApiList(type, WijzigingenEndpoint())
-                : ObjectCache.GetZenApiList(GetType.Cache, WijzigingenEndpoint());
+                : ObjectCache.GetZenApiList(Repos.GetType.Cache, WijzigingenEndpoint());
 
             return wijzigingenCall.Select(items =>
                                     items.Select(CopyAfspraakEntityDataToOudAndNiew).ToList()
@@ -311,7 +312,7 @@ namespace DravaRel.Models.Repos
                         ObjectCache.GetZenApiList(type, TakenForAfspraakEndpoint(afspraak)),
                         (updatedAfspraak, updatedTaken) =>
                         {
-                            updatedTaken.MergeWith(updatedAfspraak.TakenInternal, false, replaceWhenExists: true);
+                            updatedTaken.MergeWith(updatedAfspraak.TakenInternal, false, includeExternalData: true);
 
                             return updatedAfspraak;
                         }

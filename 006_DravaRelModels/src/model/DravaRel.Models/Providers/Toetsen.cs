@@ -70,7 +70,7 @@ namespace DravaRel.Models.Providers
                         .Select(deelnemers =>
                             {
                                 toets.Status.AantalIngevoerd = deelnemers.Count(d => d.HasBeoordeling);
-                                return deelnemers.MergeWith(toets.DeelnemersInternal, pageSize: 10);
+                                return deelnemers.MergeWith(toets.DeelnemersInternal, false, false, 10);
                             }
                         )
 
@@ -192,7 +192,7 @@ namespace DravaRel.Models.Providers
                     .SelectMany(periode => cijfers.GetLessen(new Period(periode.Begin, periode.Einde), forceRefresh));
             return lessenObservable
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Select(lessen => lessen.MergeWith(this.lessen, performCleanup: true));
+                .Select(lessen => lessen.MergeWith(this.lessen, appendAndUpdateOnly: false));
         }
 
         public IObservable<Toets> CreateHerkansing(Toets origineel, DateTime afnamedatum) =>

@@ -1,5 +1,5 @@
 using DynamicData;
-using Magistereop.Models.Providers;
+using DravaRel.Models.Providers;
 using DravaRel.Models.Entities.Berichten;
 using DravaRel.Models.Entities.Contacten;
 using System;

@@ -6,8 +6,8 @@ namespace DravaRel.Models.Providers
 {
     public interface IContacten
     {
-        Task<(int Total, IList<ContactPersoon> Items)> GetContactPersonenAsync(string searchText, int pageSize, int skip = 0);
+        Task<(int TotalCount, IList<ContactPersoon> Contacten)> GetContactPersonenAsync(string searchText, int pageSize, int skip = 0);
 
-        Task<(int Total, IList<ContactGroep> Items)> GetContactGroepenAsync(string searchText, int pageSize, int skip = 0);
+        Task<(int TotalCount, IList<ContactGroep> Contacten)> GetContactGroepenAsync(string searchText, int pageSize, int skip = 0);
     }
 }

@@ -1,5 +1,6 @@
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.Models.Entities.Personen;
+using Persoon = DravaRel.Models.Entities.Personen.Persoon;
 using System;
 using System.Collections.Generic;
 using System.Reactive;
@@ -13,9 +14,9 @@ namespace DravaRel.Models.Providers
 
         IObservable<Unit> ExtendPersoonWithAdresAndContactGegevens(Persoon persoon, UserAccount account, bool forceRefresh = false);
 
-        Task<(int Total, IList<Medewerker> Items)> GetMedewerkersAsync(string searchText, int pageSize, int skip = 0);
+        Task<(int totalCount, IList<Medewerker> medewerkers)> GetMedewerkersAsync(string searchText, int pageSize, int skip = 0);
 
-        Task<(int Total, IList<Leerling> Items)> GetLeerlingenAsync(string searchText, int pageSize, int skip = 0);
+        Task<(int totalCount, IList<Leerling> leerlingen)> GetLeerlingenAsync(string searchText, int pageSize, int skip = 0);
 
         IObservable<Unit> ExtendLeerlingWithStamklas(Leerling leerling, bool forceRefresh = false);
 

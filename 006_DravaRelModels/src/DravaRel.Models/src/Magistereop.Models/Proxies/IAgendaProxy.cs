@@ -20,8 +20,8 @@ namespace DravaRel.Models.Proxies
         Task<ZenApiList<Afspraak>> GetGerelateerdeAfspraken(string uri);
         Task<Unit> RegistratiesOvernemen(string uri, Afspraak from);
         Task DeleteTaak(string uri);
-        Task<(int StatusCode, string Location)> PostTaak(string uri, Taak taak);
+        Task<(int Id, string Self)> PostTaak(string uri, Taak taak);
         Task PutTaak(string uri, Taak taak);
-        Task<(int StatusCode, string Location)> PostAfspraak(string uri, Afspraak afspraak);
+        Task<(int Id, string Self)> PostAfspraak(string uri, Afspraak afspraak);
     }
 }

@@ -29,12 +29,12 @@ namespace DravaRel.Models.Proxies
 
         Task DeleteToets(string uri, Toets toets);
 
-        Task<(Cijfer Cijfer, IList<Entities.Cijfers.Cijfer> CijferKolom)> PutBeoordeling(string uri, Resultaat resultaat);
+        Task<(Cijfer Cijfer, IList<Entities.Cijfers.Cijfer> AlleCijferkolommen)> PutBeoordeling(string uri, Resultaat resultaat);
 
-        Task<(int StatusCode, string Location)> PostToets(string uri, Toets toets);
+        Task<(int Id, string Location)> PostToets(string uri, Toets toets);
 
         Task UpdateLes(string uri, int lesId);
 
-        Task<(int StatusCode, string Location)> PostHerkansing(string uri, System.DateTime afnameOp);
+        Task<(int Id, string Location)> PostHerkansing(string uri, System.DateTime afnameOp);
     }
 }

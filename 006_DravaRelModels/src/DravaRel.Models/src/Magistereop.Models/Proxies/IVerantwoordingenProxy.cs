@@ -9,7 +9,7 @@ namespace DravaRel.Models.Proxies
     {
         Task<ZenApiList<Verantwoordingen>> Verantwoordingen(string uri);
 
-        Task<(int StatusCode, string Location)> PostVerantwoording(string uri, PostVerantwoording content);
+        Task<(int Id, string Location)> PostVerantwoording(string uri, PostVerantwoording content);
 
         Task DeleteVerantwoording(string uri);
 

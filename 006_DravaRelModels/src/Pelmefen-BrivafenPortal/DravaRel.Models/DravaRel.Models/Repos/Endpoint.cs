@@ -6,7 +6,7 @@ namespace DravaRel.Models.Repos
     [System.Diagnostics.DebuggerDisplay("Endpoint {Uri} ({DataRefresh})")]
     public class Endpoint<T>
     {
-        public Endpoint(string uri, Func<string, IObservable<T>> fetch, BaseRepo.DataRefresh dataRefresh)
+        public Endpoint(string uri, Func<string, IObservable<T>> fetch = null, BaseRepo.DataRefresh dataRefresh = BaseRepo.DataRefresh.Normal)
         {
             Uri = uri;
             Fetch = fetch;

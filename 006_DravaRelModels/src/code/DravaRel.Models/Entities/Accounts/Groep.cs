@@ -1,4 +1,3 @@
-using DravaRel.Models.Util;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Security.Cryptography;

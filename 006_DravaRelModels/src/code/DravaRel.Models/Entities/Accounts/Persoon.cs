@@ -1,4 +1,3 @@
-using DravaRel.Models.Util;
 using Newtonsoft.Json;
 using System;
 using System.Security.Cryptography;

@@ -10,6 +10,7 @@ namespace DravaRel.Models.Entities.Accounts
         Read,
         Create,
         Update,
-        Delete
+        Delete,
+        All
     }
 }

@@ -7,6 +7,7 @@ namespace DravaRel.Models.Entities.Accounts
     {
         None = 0,
         ToetsResultaten = 0x1,
+        FirstTimeHere = 0x2,
         All = ~0
     }
 }

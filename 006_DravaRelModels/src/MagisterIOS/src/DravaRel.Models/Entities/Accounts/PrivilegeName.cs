@@ -59,6 +59,10 @@ namespace DravaRel.Models.Entities.Accounts
         [EnumMember(Value = "Bronnen")]
         Bronnen,
         [EnumMember(Value = "ExamenTijdvak")]
-        ExamenTijdvak
+        ExamenTijdvak,
+        [EnumMember(Value = "AgendaLesBijwerken")]
+        AgendaLesBijwerken,
+        [EnumMember(Value = "Registratie")]
+        Registratie
     }
 }

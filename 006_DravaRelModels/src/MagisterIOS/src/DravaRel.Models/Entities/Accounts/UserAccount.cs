@@ -362,7 +362,7 @@ namespace DravaRel.Models.Entities.Accounts
             return hasInstelling;
         }
 
-        public bool HasNAWPrivilege(Persoon persoon)
+        public bool HasNAWPrivilege(Personen.Persoon persoon)
         {
             PrivilegeName? privilege = null;
 

@@ -20,6 +20,11 @@ namespace DravaRel.Models.Entities.Agenda
         OuderavondGesprek = 5,
         Keuzewerktijd = 6,
         /// <summary>An examination.</summary>
-        Examen = 7
+        Examen = 7,
+        Toets = 8,
+        Uitval = 9,
+        Extern = 10,
+        Meeting = 11,
+        NietOnderwijs = 12
     }
 }

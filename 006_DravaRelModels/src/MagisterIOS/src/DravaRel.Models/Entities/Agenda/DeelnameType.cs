@@ -20,6 +20,10 @@ namespace DravaRel.Models.Entities.Agenda
         /// <summary>Study</summary>
         Studie = 4,
         /// <summary>Administrative organisational unit</summary>
-        AdministratieveEenheid = 5
+        AdministratieveEenheid = 5,
+        Docent = 6,
+        Lokaal = 7,
+        Vak = 8,
+        NietDoorgegaan = 9
     }
 }

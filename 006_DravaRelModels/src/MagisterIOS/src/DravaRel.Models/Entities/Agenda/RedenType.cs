@@ -18,6 +18,13 @@ namespace DravaRel.Models.Entities.Agenda
         MateriaalVergeten = 5,
         Ziek = 6,
         Uitgestuurd = 7,
-        Present = 8
+        Present = 8,
+        ZelfAanwezig = 9,
+        LaatZien = 10,
+        Briefje = 11,
+        Afwachten = 12,
+        Bezuinigd = 13,
+        Herstelactie = 14,
+        Klantenservice = 15
     }
 }

@@ -14,6 +14,7 @@ namespace DravaRel.Models.Entities.Agenda
         Proefwerk = 2,
         Tentamen = 3,
         SchriftelijkeOverhoring = 4,
-        MondelingeOverhoring = 5
+        MondelingeOverhoring = 5,
+        Anders = 6
     }
 }

@@ -23,6 +23,8 @@ namespace DravaRel.Models.Entities.Cijfers
         [EnumMember(Value = "werkinformatieAfnamedatumAanpassen")]
         WerkinformatieAfnamedatumAanpassen = 128,
         [EnumMember(Value = "magGekoppeldAanOpdracht")]
-        MagGekoppeldAanOpdracht = 256
+        MagGekoppeldAanOpdracht = 256,
+        [EnumMember(Value = "geenToetskolom")]
+        GeenToetskolom = 512
     }
 }

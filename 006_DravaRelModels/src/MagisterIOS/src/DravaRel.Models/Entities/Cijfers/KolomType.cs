@@ -22,6 +22,7 @@ namespace DravaRel.Models.Entities.Cijfers
         Eindcijfer = 13,
         Tekortpunten = 14,
         BoomTop = 15,
-        VakVoorwaarde = 16
+        VakVoorwaarde = 16,
+        Artikel = 17
     }
 }

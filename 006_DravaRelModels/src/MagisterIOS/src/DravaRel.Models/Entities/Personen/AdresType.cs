@@ -11,6 +11,7 @@ namespace DravaRel.Models.Entities.Personen
         /// </summary>
         Onbekend = 0,
         Woon = 1,
-        Post = 2
+        Post = 2,
+        Bezoek = 3
     }
 }

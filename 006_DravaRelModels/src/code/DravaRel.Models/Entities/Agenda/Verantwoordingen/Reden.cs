@@ -219,8 +219,8 @@ namespace DravaRel.Models.Entities.Agenda.Verantwoordingen
                 {
                     Reden reden = redenen.First();
                     return reden.IsMultiSelect
-                        ? SelectionType.MultiSelect
-                        : SelectionType.SingleSelect;
+                        ? SelectionType.Multi
+                        : SelectionType.Single;
                 }
 
                 default:
@@ -228,7 +228,7 @@ namespace DravaRel.Models.Entities.Agenda.Verantwoordingen
                     if (redenen.Any(r => !r.IsMultiSelect))
                         throw new ArgumentException("Cannot select multiple single select redenen.", nameof(redenen));
 
-                    return SelectionType.MultiSelect;
+                    return SelectionType.Multi;
                 }
             }
         }

@@ -1,0 +1,8 @@
+using System;
+
+namespace DravaRel.Models.Exceptions.ServiceExceptions
+{
+	public class NoInternetConnectionException : Exception
+	{
+	}
+}
