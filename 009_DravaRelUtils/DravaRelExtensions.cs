@@ -163,5 +163,32 @@ namespace DravaRel.Utils
 
         public static async Task<TResult> Select<T, TResult>(this Task<T> task, Func<T, TResult> selector)
             => selector(await task.ConfigureAwait(false));
+
+        public static async Task HandleException(this Task task, Func<Exception, Task> onError)
+        {
+            try
+            {
+                await task.ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                await onError(ex).ConfigureAwait(false);
+            }
+        }
+
+        public static async Task HandleException(this Task task, Action<Exception> onError)
+        {
+            try
+            {
+                await task.ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                onError(ex);
+            }
+        }
+
+        public static DateTime StartOfWeek(this DateTime date, DayOfWeek firstDay)
+            => date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDay + 7) % 7));
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using DynamicData;
 using DynamicData.Binding;
 
@@ -16,8 +15,5 @@ namespace DravaRel.Utils.Services
         }
 
         public IObservable<IChangeSet<T>> ToObservableChangeSet() => source.ToObservableChangeSet();
-
-        public string StringJoin(Func<T, string> selector, string separator = ", ")
-            => string.Join(separator, this.Select(selector).Where(s => !string.IsNullOrWhiteSpace(s)));
     }
 }

@@ -14,6 +14,7 @@ namespace Prism.Ioc
 {
     public interface IContainerProvider
     {
+        object Resolve(Type type);
     }
 
     public interface IContainerRegistry
