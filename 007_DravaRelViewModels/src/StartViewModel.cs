@@ -30,11 +30,9 @@ using DravaRel.Models.Entities.Mededelingen;
 using Prism.Navigation;
 using ReactiveUI;
 
-using DravaRel.ViewModels.Resources;
 
 using Xamarin.Essentials;
 using Xamarin.Forms.Internals;
-using DravaRel.Utils.ClassExtensions;
 
 namespace DravaRel.ViewModels
 {
@@ -119,7 +117,7 @@ namespace DravaRel.ViewModels
                 .Connect()
                 .Sort(SortExpressionComparer<Leerling>.Ascending(m => m.NextBirthday), SortOptimisations.None, 100)
                 .Bind(out var firstJarigen, 25)
-                .DoOnMainThread()
+                .DoOnMainThread(_ => { })
                 .Subscribe(changes =>
                 {
                     RaisePropertyChanged(() => MoreJarigenCount);
@@ -429,7 +427,7 @@ namespace DravaRel.ViewModels
         {
             IsBusy = true;
 
-            if (afspraak.Type != SchedulePeriodType.Absent)
+            if (afspraak.Type != AfspraakType.Onbekend)
             {
                 await Services.UI.NavigationService.NavigateAsync(GetViewName<AfspraakDetailViewModel>(), new NavigationParameters { { "afspraak", afspraak } });
             }

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using Magister.Api.Enum;
+using DravaRel.Utils;
 
 namespace Magister.Api.EventArgs
 {
@@ -24,20 +25,6 @@ namespace Magister.Api.EventArgs
         public long DownloadedFileSize { get; set; }
     }
 
-
-    public class Period
-    {
-        public DateTime Begin { get; set; }
-        public DateTime End { get; set; }
-
-
-        public Period(DateTime begin, DateTime end)
-        {
-            Begin = begin;
-            End = begin.Ticks > end.Ticks ? begin : end;
-        }
-        
-    }
 
     /// <summary>
     /// Een periode in UTC, Local kan automatisch geconverteerd worden

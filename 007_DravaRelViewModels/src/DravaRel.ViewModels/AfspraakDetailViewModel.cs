@@ -36,8 +36,8 @@ namespace DravaRel.ViewModels
       AppointmentViewModel appointmentViewModel)
       : base(model, services)
     {
-      this.AddChildViewModel((SimpleViewModelBase) lessonViewModel ?? throw new ArgumentNullException(nameof (lessonViewModel)));
-      this.AddChildViewModel((SimpleViewModelBase) appointmentViewModel ?? throw new ArgumentNullException(nameof (appointmentViewModel)));
+      this.AddChildViewModel((IChildViewModel) lessonViewModel ?? throw new ArgumentNullException(nameof (lessonViewModel)));
+      this.AddChildViewModel((IChildViewModel) appointmentViewModel ?? throw new ArgumentNullException(nameof (appointmentViewModel)));
     }
 
     public LessonViewModel LessonViewModel => this.GetChildViewModel<LessonViewModel>();

@@ -58,7 +58,7 @@ namespace DravaRel.ViewModels
 		}
 
 		public System.Windows.Input.ICommand ToggleBiometric =>
-			Commands.GetLogCommand<bool>(value => OnToggleSwitch(value), name: nameof(ToggleBiometric));
+			Commands.GetLogCommand<bool>(value => OnToggleSwitch(value), callerName: nameof(ToggleBiometric));
 		public string BiometricSubTitle =>
 			!IsBiometricEnrolled ? Services.UI.TranslationService.Translate(() => AppResources.NoBiometricEnrolledLabel) :
 			AvailableAuthenticationType == AuthenticationType.Face ? Services.UI.TranslationService.Translate(() => AppResources.FaceIdInfoLabel) :

@@ -1,6 +1,5 @@
 using DravaRel.Models;
 using DravaRel.Models.Entities.Accounts;
-using DravaRel.ViewModels.PincodeUserControl;
 using DravaRel.ViewModels.Services;
 using Prism.Common;
 using Prism.Navigation;
@@ -32,7 +31,7 @@ namespace DravaRel.ViewModels
 				OnPropertyChanged();
 			}
 		}
-		public ICommand PincodeWijzigenCommand => Commands.GetLogCommand(async () => await NavigateToPincodeWijzigen(Model.Accounts.ActiveUserAccount), name: nameof(PincodeWijzigenCommand));
+		public ICommand PincodeWijzigenCommand => Commands.GetLogCommand(async () => await NavigateToPincodeWijzigen(Model.Accounts.ActiveUserAccount), callerName: nameof(PincodeWijzigenCommand));
 		
 		public override IObservable<Unimplemented> Initialize(INavigationParameters parameters)
 		{

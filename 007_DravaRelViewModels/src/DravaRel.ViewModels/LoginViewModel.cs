@@ -29,7 +29,7 @@ namespace DravaRel.ViewModels
         {
             this.identityAccessManagement = identityAccessManagement ?? throw new ArgumentNullException(nameof(identityAccessManagement));
 
-            this.SetupAndDisposeConnectivity(() => IsConnected);
+            this.SetupAndDisposeConnectivity(vm => vm.IsConnected);
 
             this.WhenValueChanged(_ => IsConnected)
                 .Where(isConnected => isConnected)

@@ -1,6 +1,5 @@
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.ViewModels.Localization;
-using DravaRel.ViewModels.PincodeUserControl;
 using DravaRel.ViewModels.Services;
 using System.Threading.Tasks;
 

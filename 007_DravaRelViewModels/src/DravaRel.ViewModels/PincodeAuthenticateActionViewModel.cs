@@ -60,7 +60,7 @@ namespace DravaRel.ViewModels
 				}
 				else
 				{
-					await NavigateBack(new AuthenticateViewModel(UserAccount), needVisibleAuthenticationPage: false);
+					await NavigateBack(new AuthenticateViewModel(UserAccount), animated: false);
 				}
 			}
 		}

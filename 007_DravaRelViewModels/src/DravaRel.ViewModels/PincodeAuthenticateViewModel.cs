@@ -20,7 +20,7 @@ namespace DravaRel.ViewModels
 		{
 			Title = AppResources.PincodeInvoerenLabel;
 			PincodeViewProperties = new PincodeInvoerenProperties(userAccount);
-			PincodeViewProperties.BiometricsCommand = Commands.GetLogCommand(() => AuthenticateBiometrics(), name: nameof(PincodeViewProperties.BiometricsCommand));
+			PincodeViewProperties.BiometricsCommand = Commands.GetLogCommand(() => AuthenticateBiometrics(), callerName: nameof(PincodeViewProperties.BiometricsCommand));
 		}
 
 		public override void OnNavigatedTo(INavigationParameters parameters)
@@ -41,7 +41,7 @@ namespace DravaRel.ViewModels
 		public override async Task OnValidPin()
 		{
 			await Model.Accounts.ResetFailedPinAttempts(UserAccount);
-			await NavigateBack(new PincodeDone(), needVisibleAuthenticationPage: true);
+			await NavigateBack(new PincodeDone(), animated: true);
 		}
 
 		public override async Task OnInvalidPin()
@@ -79,7 +79,7 @@ namespace DravaRel.ViewModels
 			switch (result.Status)
 			{
 				case FingerprintAuthenticationResultStatus.Succeeded:
-					LastSleepTime = AppDateTime.Now;
+					ViewModelBase.LastSleepTime = AppDateTime.Now;
 					await OnValidPin();
 					break;
 				case FingerprintAuthenticationResultStatus.Canceled:

@@ -10,7 +10,6 @@ using DravaRel.Models.Extensions;
 using DravaRel.ViewModels.Extensions;
 using DravaRel.ViewModels.Interfaces;
 using DravaRel.ViewModels.Localization;
-using DravaRel.ViewModels.Messages;
 using DravaRel.ViewModels.Services;
 using System;
 using System.Collections.Generic;

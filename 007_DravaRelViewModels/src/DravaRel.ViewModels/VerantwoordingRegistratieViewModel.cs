@@ -138,7 +138,7 @@ namespace DravaRel.ViewModels
             Commands.GetLogCommand<SelectableReden>(
                 async (selectableReden) => await OnRedenClicked(selectableReden),
 
-                onCanExecute: null
+                canExecute: null
             );
 
         public bool ReadyToSend => !IsBusy && IsConnected &&

@@ -3,9 +3,7 @@ using DravaRel.Models.Entities.Accounts;
 using DravaRel.Models.Entities.Agenda;
 using DravaRel.Models.Entities.Agenda.Verantwoordingen;
 using DravaRel.Models.Extensions;
-using DravaRel.Models.Validation;
 using DravaRel.Utils.Http.ServiceExceptions;
-using DravaRel.Utils.UI;
 using DravaRel.ViewModels.Localization;
 using DravaRel.ViewModels.Services;
 using Prism.Navigation;
@@ -198,7 +196,7 @@ namespace DravaRel.ViewModels
 				Afspraak.Leerlingen
 					.ToObservableChangeSet()
 					.Sort(LeerlingDeelnemer.DefaultSort, resetThreshold: 50)
-					.Bind(out ReadOnlyObservableCollection<LeerlingDeelnemer> leerlingenBindingCollection, initialSize: 25)
+					.Bind(out ReadOnlyObservableCollection<LeerlingDeelnemer> leerlingenBindingCollection, resetThreshold: 25)
 					.Subscribe()
 					.DisposeWith(Subscriptions);
 
@@ -211,7 +209,7 @@ namespace DravaRel.ViewModels
 					.DisposeWith(Subscriptions);
 
 				this.WhenValueChanged(vm => vm.Afspraak.IsVerantwoord)
-					.DoOnMainThread()
+					.DoOnMainThread(_ => { })
 					.Subscribe(_ => RaisePropertyChanged(() => CanEditRegistration))
 					.DisposeWith(Subscriptions);
 

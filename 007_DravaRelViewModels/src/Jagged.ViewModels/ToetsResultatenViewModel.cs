@@ -6,7 +6,6 @@ using DravaRel.Models.Entities.Accounts;
 using DravaRel.Models.Entities.Cijfers;
 using DravaRel.Models.Entities.Personen;
 using DravaRel.Models.Extensions;
-using DravaRel.Models.Logging;
 using DravaRel.ViewModels.Extensions;
 using DravaRel.ViewModels.Localization;
 using DravaRel.ViewModels.Services;
@@ -27,7 +26,7 @@ namespace DravaRel.ViewModels
 	{
 		public ToetsResultatenViewModel(IModel model, IServices services) : base(model, services)
 		{
-			this.SetupAndDisposeConnectivity(this, _ => IsConnected);
+			this.SetupAndDisposeConnectivity(vm => vm.IsConnected);
 		}
 
 		public Toets Toets
@@ -112,7 +111,7 @@ namespace DravaRel.ViewModels
 					IsBusyRefreshing = refresh;
 
 					var getFotos = Observable.Defer(() => Model.Personen.ExtendPersonsWithFoto(Toets.Deelnemers
-						.Cast<Persoon>()
+						.Cast<DravaRel.Models.Entities.Personen.Persoon>()
 						.Where(leerling => leerling != null)
 						.ToList(), false));
 

@@ -46,7 +46,7 @@ namespace DravaRel.ViewModels
             infiniteLoadSubject = new Subject<BerichtenUpdate>();
             IsActionButtonVisible = Model.Accounts.ActiveUserAccount.HasPrivilege(PrivilegeName.Bericht, AccessType.Insert);
 
-            this.SetupAndDisposeConnectivity(() => IsConnected);
+            this.SetupAndDisposeConnectivity(vm => vm.IsConnected);
 
             infiniteLoadSubject.Where(_ => !IsBusy && Map != null)
                 .SelectMany(update =>
@@ -54,7 +54,7 @@ namespace DravaRel.ViewModels
                     IsBusyRefreshing = update == BerichtenUpdate.Refresh;
                     IsBusy = !IsBusyRefreshing;
                     var refresh = Observable.If(() => update == BerichtenUpdate.Refresh || update == BerichtenUpdate.Update,
-                            Model.Berichten.UpdateMappen(updateContent: true));
+                            Model.Berichten.UpdateMappen(forceRefresh: true));
 
                     var getNext = Model.Berichten.ExtendMapWithBerichten(Map, update)
                         .DoOnMainThread(_ => IsDoneInitializing = true)
@@ -187,7 +187,7 @@ namespace DravaRel.ViewModels
                     await Services.UI.NavigationService.NavigateAsync(GetViewName<NewBerichtViewModel>(), useModalNavigation: true);
                 },
                 canExecute: () => !IsBusy,
-                commandName: nameof(ActionButtonCommand));
+                callerName: nameof(ActionButtonCommand));
         }
         public ICommand BerichtSelectedCommand
         {
@@ -197,21 +197,21 @@ namespace DravaRel.ViewModels
                     await NavigateToDetail(bericht);
                 },
                 canExecute: (Bericht bericht) => !IsBusy,
-                commandName: nameof(BerichtSelectedCommand));
+                callerName: nameof(BerichtSelectedCommand));
         }
         public ICommand LoadMoreCommand
         {
             get => Commands.GetLogCommand(
                 execute: (bool atBottom) => OnLoadMore(atBottom),
                 canExecute: (bool atBottom) => !IsBusy && !IsBusyRefreshing,
-                commandName: nameof(LoadMoreCommand));
+                callerName: nameof(LoadMoreCommand));
         }
         public ICommand RemoveBerichtCommand
         {
             get => Commands.GetLogCommand(
                 execute: (Bericht bericht) => OnRemoveBericht(bericht),
                 canExecute: (Bericht _) => !(IsBusy || IsBusyRefreshing) && IsConnected,
-                commandName: nameof(RemoveBerichtCommand));
+                callerName: nameof(RemoveBerichtCommand));
         }
 
         public override IObservable<Unit> Initialize(Prism.Navigation.INavigationParameters parameters)
@@ -281,7 +281,7 @@ namespace DravaRel.ViewModels
             IsBusy = true;
 
             await Services.UI.NavigationService.NavigateAsync(GetViewName<BerichtDetailViewModel>(),
-                new Prism.Navigation.NavigationParameters { { "bericht", bericht } }, loaderAlwaysVisible: true);
+                new Prism.Navigation.NavigationParameters { { "bericht", bericht } });
 
             IsBusy = false;
         }

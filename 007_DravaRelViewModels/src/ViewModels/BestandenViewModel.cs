@@ -64,7 +64,7 @@ namespace DravaRel.ViewModels
             get => Commands.GetLogCommand(
                 execute: (Bestand bestand) => DeleteBestand(bestand),
                 canExecute: (Bestand bestand) => !IsBusy,
-                commandName: nameof(DeleteBestandCommand));
+                callerName: nameof(DeleteBestandCommand));
         }
         public ICommand NewBestandCommand
         {
@@ -74,7 +74,7 @@ namespace DravaRel.ViewModels
                     await AddNewBestand();
                 },
                 canExecute: () => !IsBusy,
-                commandName: nameof(NewBestandCommand));
+                callerName: nameof(NewBestandCommand));
         }
         public ICommand CancelClickedCommand
         {
@@ -84,7 +84,7 @@ namespace DravaRel.ViewModels
                     await GoBack();
                 },
                 canExecute: () => !IsBusy,
-                commandName: nameof(CancelClickedCommand));
+                callerName: nameof(CancelClickedCommand));
         }
 
         private async Task AddNewBestand()

@@ -3,6 +3,7 @@ namespace Magister.Api.Enum
     public enum Theme
     {
         Light,
-        Dark
+        Dark,
+        Regular = Light
     }
 }

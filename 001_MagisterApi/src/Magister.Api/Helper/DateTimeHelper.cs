@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using Magister.Api.Extension;
 
 namespace Magister.Api.Helper
@@ -11,7 +12,7 @@ namespace Magister.Api.Helper
     {
         public static List<DayOfWeek> AllDaysOfWeek
         {
-            get { return Enum.GetValues(typeof(DayOfWeek)).Cast<DayOfWeek>().ToList(); }
+            get { return System.Enum.GetValues(typeof(DayOfWeek)).Cast<DayOfWeek>().ToList(); }
         }
 
         /// <summary>

@@ -36,10 +36,10 @@ where TEnum : struct
             }
 
             TEnum result;
-            return Enum.TryParse(value, true, out result) ? result : defaultValue;
+            return System.Enum.TryParse(value, true, out result) ? result : defaultValue;
         }
 
-        public static U Clone<U>(U source)
+        public static U Clone<U>(this U source)
         {
             return JsonConvert.DeserializeObject<U>(JsonConvert.SerializeObject(source));
         }

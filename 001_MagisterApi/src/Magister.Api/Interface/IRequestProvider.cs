@@ -7,7 +7,7 @@ namespace Magister.Api.Interface
 
     public interface IRequestProvider 
     {
-        IObservable<T> GetAsync<T>(string baseUrl, string relativeUrl, Func<string> getIamAccesToken, Func<Task> onRetry = null) where T : class;
+        IObservable<T> GetAsync<T>(string baseUrl, string relativeUrl, Func<string> getIamAccesToken = null, Func<Task> onRetry = null) where T : class;
         IObservable<T> PostAsync<T>(string baseUrl, string relativeUrl, Func<string> getIamAccesToken, Object data, Func<Task> onRetry = null) where T : class;
         IObservable<T> PostAsync<T>(Uri uri, FormUrlEncodedContent content, Func<string> iam_AccessToken = null) where T : class;
 

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Magister.Api.Comparer;
 using Magister.Api.Enum;
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using Magister.Api.Helper;
 using Magister.Api.Interface;
 using Magister.Api.Model;
@@ -368,7 +369,7 @@ namespace Magister.Api.Providers
             }
             catch(Exception exc)
             {
-                Helpers.ReportWarning(exc, "Afspraken", "MergeAfsprakenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
+                Helper.Helpers.ReportWarning(exc, "Afspraken", "MergeAfsprakenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
                 throw new Providers.Base.ProviderException(Providers.Base.ProviderResources.ERROR_AFSPRAKEN_OPHALEN, exc, Providers.Base.ProviderExceptionSeverity.Error);
             }
         }
@@ -499,7 +500,7 @@ namespace Magister.Api.Providers
             }
             catch(Exception exc)
             {
-                Helpers.ReportWarning(exc, "Afspraken", "MergeMaatregelenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
+                Helper.Helpers.ReportWarning(exc, "Afspraken", "MergeMaatregelenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
                 throw new Providers.Base.ProviderException(Providers.Base.ProviderResources.ERROR_AFSPRAKEN_OPHALEN, exc, Providers.Base.ProviderExceptionSeverity.Error);
             }
         }

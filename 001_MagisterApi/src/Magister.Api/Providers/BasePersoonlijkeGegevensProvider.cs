@@ -10,6 +10,7 @@ using Magister.Api.Service.Dto;
 using Magister.Api.Service.Interface;
 using Magister.Api.Service.Mapper;
 using DravaRel.Models.Entities.Accounts;
+using UserAccount = Magister.Api.Model.UserAccount;
 using System.Reactive.Linq;
 
 namespace Magister.Api.Providers

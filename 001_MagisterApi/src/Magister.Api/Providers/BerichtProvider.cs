@@ -1,6 +1,5 @@
 using DravaRel.Utils;
 using Magister.Api.Comparer;
-using Magister.Api.Constants;
 using Magister.Api.Enum;
 using Magister.Api.Helper;
 using Magister.Api.Interface;
@@ -414,7 +413,7 @@ namespace Magister.Api.Providers
             }
             catch (Exception exception)
             {
-                Helpers.ReportWarning(exception, "Berichten", "MergeBerichtenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
+                Helper.Helpers.ReportWarning(exception, "Berichten", "MergeBerichtenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
                 throw new Providers.Base.ProviderException(ProviderResources.ERROR_BERICHTEN_OPHALEN, exception, ProviderExceptionSeverity.Warning);
             }
         }
@@ -513,7 +512,7 @@ namespace Magister.Api.Providers
             }
             catch (Exception exception)
             {
-                Helpers.ReportWarning(exception, "Berichten", "MergeBerichtMappenenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
+                Helper.Helpers.ReportWarning(exception, "Berichten", "MergeBerichtMappenenInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
                 throw new Providers.Base.ProviderException(ProviderResources.ERROR_MAPPEN_OPHALEN, exception, ProviderExceptionSeverity.Warning);
             }
         }

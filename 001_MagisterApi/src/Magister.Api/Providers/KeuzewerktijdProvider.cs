@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using Magister.Api.Interface;
 
 namespace Magister.Api.Providers

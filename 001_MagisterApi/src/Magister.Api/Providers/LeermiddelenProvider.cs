@@ -129,7 +129,7 @@ namespace Magister.Api.Providers
             }
             catch (Exception ex)
             {
-                Helpers.ReportWarning(ex, "Leermiddelen", $"{nameof(LeermiddelenProvider)}.{nameof(MergeLeermiddelenInCache)}");
+                Helper.Helpers.ReportWarning(ex, "Leermiddelen", $"{nameof(LeermiddelenProvider)}.{nameof(MergeLeermiddelenInCache)}");
                 throw new ProviderException(ProviderResources.ERROR_LEERMIDDELEN_OPHALEN, ex, ProviderExceptionSeverity.Error);
             }
         }

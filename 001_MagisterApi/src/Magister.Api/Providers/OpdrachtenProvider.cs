@@ -109,7 +109,7 @@ namespace Magister.Api.Providers
             var endpoint = opdrachtVersie.Links.First(link => link.Rel == RelType.Self).Href;
             var dto = Magister.Api.Model.Mapper.OpdrachtenMapper.ToDto(opdrachtVersie);
 
-            return this.requestProvider.PutAsync(endpoint, dto)
+            return this.requestProvider.PutAsync<OpdrachtVersieDto>(endpoint, dto)
                 .Do((versieDto) =>
                 {
                     this.MergeOpdrachtVersieInCache(versieDto.ToModel());
@@ -223,7 +223,7 @@ namespace Magister.Api.Providers
             }
             catch (Exception ex)
             {
-                Helpers.ReportWarning(ex, "Opdrachten", "OpdrachtenProvider.MergeOpdrachtenInCache");
+                Helper.Helpers.ReportWarning(ex, "Opdrachten", "OpdrachtenProvider.MergeOpdrachtenInCache");
 
                 throw new ProviderException(
                     ProviderResources.ERROR_OPDRACHTEN_OPHALEN,

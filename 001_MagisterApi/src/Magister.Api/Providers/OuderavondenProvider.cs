@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using DravaRel.Utils.Http.ServiceExceptions;
 
 namespace Magister.Api.Providers
 {

@@ -5,9 +5,9 @@ using Magister.Api.Interface;
 using Magister.Api.Model;
 using Magister.Api.Providers.Interfaces;
 using Magister.Api.Service.Base;
-using Magister.Core.Interfaces;
+using DravaRel.Utils.Logging;
 using DravaRel.Models.Config;
-using DravaRel.Utils.Auth.TokenContent;
+using static DravaRel.Utils.Auth.TokenContent;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -15,6 +15,8 @@ using System.Net.Http;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using DravaRel.Utils.Auth;
+using DravaRel.Utils.Http.ServiceExceptions;
 
 namespace Magister.Api.Providers
 {

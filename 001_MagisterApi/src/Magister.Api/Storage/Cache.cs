@@ -4,10 +4,8 @@ using System.Linq;
 using System.Reflection;
 using Magister.Api.Interface;
 using Magister.Api.Model;
-using Magister.Api.Model.Leerling;
 using Magister.Api.Model.Ouderavonden;
 using Magister.Api.Model.Toestemmingen;
-using Magister.Api.Model.Versie;
 
 namespace Magister.Api.Storage
 {

@@ -31,7 +31,7 @@ namespace Magister.Api.Storage
                 cacheIO.SaveCache(DataCacheFileName(userAccountId), dataString, CacheType.Data);
             } catch (Exception e)
             {
-                Helpers.ReportError(e, nameof(DataCache), $"Save: Fout bij serializeren DataCache:{e?.Message}");
+                Helper.Helpers.ReportError(e, nameof(DataCache), $"Save: Fout bij serializeren DataCache:{e?.Message}");
             }
         }
 
@@ -53,7 +53,7 @@ namespace Magister.Api.Storage
                 }
             } catch (Exception e)
             {
-                Helpers.ReportError(e, nameof(DataCache), $"LoadCache: Fout bij initialiseren DataCache:{e?.Message}");
+                Helper.Helpers.ReportError(e, nameof(DataCache), $"LoadCache: Fout bij initialiseren DataCache:{e?.Message}");
             } finally
             {
                 if (Data == null)

@@ -124,7 +124,7 @@ namespace Magister.Api.Model.Base
         {
             get
             {
-                return Helpers.BestandsGrootteToString(Grootte);
+                return Helper.Helpers.BestandsGrootteToString(Grootte);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Magister.Api.Enum;
-using Magister.Api.Utils;
 using Newtonsoft.Json;
 
 namespace Magister.Api.Service.Dto

@@ -2,19 +2,19 @@ using System;
 using System.Net.Http;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Pelmefen.Api.Helper;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers.Base;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Api.Service.Interface;
+using Magister.Api.Helper;
+using Magister.Api.Interface;
+using Magister.Api.Model;
+using Magister.Api.Providers.Base;
+using Magister.Api.Providers.Interfaces;
+using Magister.Api.Service.Interface;
 using DravaRel.Models.Repos;
-using Pelmefen.Api.Interface;
+using Magister.Api.Interface;
 using DravaRel.Models.Config;
-using Pelmefen.Api.Model;
+using Magister.Api.Model;
 using DravaRel.Utils.Auth;
 
-namespace Pelmefen.Api.Providers
+namespace Magister.Api.Providers
 {
     public class AccountsCompositionProvider : Provider, IAccountsCompositionProvider
     {

@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Pelmefen.Api.Comparer;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Helper;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Interface.Implementation;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Model.Base;
-using Pelmefen.Api.Providers.Base;
-using Pelmefen.Api.Service.Dto;
-using Pelmefen.Api.Service.Interface;
-using Pelmefen.Api.Service.Mapper;
-using Pelmefen.Api.Service.Response;
+using Magister.Api.Comparer;
+using Magister.Api.Enum;
+using Magister.Api.Helper;
+using Magister.Api.Interface;
+using Magister.Api.Interface.Implementation;
+using Magister.Api.Model;
+using Magister.Api.Model.Base;
+using Magister.Api.Providers.Base;
+using Magister.Api.Service.Dto;
+using Magister.Api.Service.Interface;
+using Magister.Api.Service.Mapper;
+using Magister.Api.Service.Response;
 
-namespace Pelmefen.Api.Providers
+namespace Magister.Api.Providers
 {
     public class CijferProvider
     {
@@ -336,7 +336,7 @@ namespace Pelmefen.Api.Providers
             }
             catch (Exception ex)
             {
-                Helpers.ReportWarning(ex, "Cijfers", "MergeCijfersInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
+                Helper.Helpers.ReportWarning(ex, "Cijfers", "MergeCijfersInDb: Exception in transactie, rollback moet hebben plaats gevonden.");
 
                 throw new ProviderException(ProviderResources.ERROR_CIJFERS_OPHALEN, ex, ProviderExceptionSeverity.Warning);
             }

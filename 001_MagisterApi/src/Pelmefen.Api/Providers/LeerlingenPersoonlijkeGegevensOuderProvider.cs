@@ -1,17 +1,17 @@
 using DravaRel.Models.Entities.Accounts;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers.Base;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Api.Service.Dto;
-using Pelmefen.Api.Service.Interface;
-using Pelmefen.Api.Service.Mapper;
+using Magister.Api.Enum;
+using Magister.Api.Interface;
+using Magister.Api.Model;
+using Magister.Api.Providers.Base;
+using Magister.Api.Providers.Interfaces;
+using Magister.Api.Service.Dto;
+using Magister.Api.Service.Interface;
+using Magister.Api.Service.Mapper;
 using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 
-namespace Pelmefen.Api.Providers
+namespace Magister.Api.Providers
 {
     /// <summary>
     /// De provider voor de persoonlijke gegevens het account rechten dat gekoppeld is aan de actieve gebruiker, als ouder.

@@ -1,19 +1,20 @@
 using DravaRel.Models.Entities.Accounts;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers.Base;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Api.Service.Dto;
-using Pelmefen.Api.Service.Interface;
-using Pelmefen.Api.Service.Mapper;
+using UserAccount = Magister.Api.Model.UserAccount;
+using Magister.Api.Enum;
+using Magister.Api.Interface;
+using Magister.Api.Model;
+using Magister.Api.Providers.Base;
+using Magister.Api.Providers.Interfaces;
+using Magister.Api.Service.Dto;
+using Magister.Api.Service.Interface;
+using Magister.Api.Service.Mapper;
 using System;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using AccessType = DravaRel.Models.Entities.Accounts.AccessType;
 
-namespace Pelmefen.Api.Providers
+namespace Magister.Api.Providers
 {
     /// <summary>
     /// De provider voor de persoonlijke gegevens het account rechten dat gekoppeld is aan de actieve gebruiker.
@@ -74,7 +75,7 @@ namespace Pelmefen.Api.Providers
         }
 
         /// <summary>
-        /// Update de profiel gegevens op Pelmefen en de lokale database.
+        /// Update de profiel gegevens op Magister en de lokale database.
         /// </summary>
         /// <param name="persoonlijkeGegevens"> De persoonlijke gegevens om te updaten.</param>
         public async Task UpdateProfielGegegevens(PersoonlijkeGegevens persoonlijkeGegevens, int personId)
@@ -108,7 +109,7 @@ namespace Pelmefen.Api.Providers
                 persoonlijkeGegevens.Communicatie.EmailPrive = oldPersoonlijkeGegevens.Communicatie.EmailPrive;
             }
 
-            // Update de gegevens on Pelmefen
+            // Update de gegevens on Magister
             var persoonlijkeGegevensOpgeslagen = await UpdatePersoonlijkeGegevens(persoonlijkeGegevens, personId).ConfigureAwait(false);
 
             if (!persoonlijkeGegevensOpgeslagen)

@@ -1,16 +1,16 @@
-using Pelmefen.Api.Comparer;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Exceptions;
-using Pelmefen.Api.Helper;
-using Pelmefen.Api.Helpers;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers.Base;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Api.Service.Dto;
-using Pelmefen.Api.Service.Interface;
-using Pelmefen.Api.Service.Mapper;
-using Pelmefen.Api.Service.Response;
+using Magister.Api.Comparer;
+using Magister.Api.Enum;
+using Magister.Api.Exceptions;
+using Magister.Api.Helper;
+using Magister.Api.Helpers;
+using Magister.Api.Interface;
+using Magister.Api.Model;
+using Magister.Api.Providers.Base;
+using Magister.Api.Providers.Interfaces;
+using Magister.Api.Service.Dto;
+using Magister.Api.Service.Interface;
+using Magister.Api.Service.Mapper;
+using Magister.Api.Service.Response;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +19,7 @@ using System.Net.Http;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 
-namespace Pelmefen.Api.Providers
+namespace Magister.Api.Providers
 {
     public class StudiewijzersProvider : IStudiewijzersProvider
     {
@@ -279,7 +279,7 @@ namespace Pelmefen.Api.Providers
             StudiewijzerOnderdeel onderdeelClone = onderdeelCache.Clone();
             foreach (StudiewijzerOnderdeelBijlage bijlage in onderdeelClone.Bronnen)
             {
-                if (bijlage.BronSoort == StudiewijzerOnderdeelBijlageSoort.Link)
+                if (bijlage.BronSoort == BronSoort.Map)
                 {
                     // Create file count in mapCache
                     bijlage.AantalBijlagenInMap = onderdeelClone.Bronnen.Count(b => b.ParentId == bijlage.Id);

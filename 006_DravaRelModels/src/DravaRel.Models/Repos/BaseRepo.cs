@@ -12,6 +12,7 @@ namespace DravaRel.Models.Repos
             VerySlow = 60 * 24 * 7,
             Slow = 60 * 24,
             Normal = 10,
+            TenMinutes = 10,
             Fast = 1,
             Instant = 0
         }

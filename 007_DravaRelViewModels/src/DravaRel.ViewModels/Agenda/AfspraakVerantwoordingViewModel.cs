@@ -6,8 +6,6 @@ using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using DravaRel.Models.Entities.Agenda;
 using DravaRel.Models.Entities.Agenda.Verantwoordingen;
-using DravaRel.Models.Entities.Shared;
-using DravaRel.Models.Services;
 using DravaRel.Utils;
 using PropertyChanged;
 using Prism.Services;

@@ -74,7 +74,7 @@ namespace DravaRel.ViewModels.Extensions
         }
 
 
-        public static Func<Exception, Task> DefaultOnErrorAsync(IServices services)
+        public static Func<Exception, Task> DefaultOnErrorAsync(this IServices services)
         {
             return async ex =>
             {

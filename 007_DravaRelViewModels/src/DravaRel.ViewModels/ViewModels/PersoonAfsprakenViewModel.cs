@@ -12,7 +12,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using static DravaRel.Utils.Commands;
+using static DravaRel.ViewModels.Commands;
 
 namespace DravaRel.ViewModels
 {
@@ -51,7 +51,7 @@ namespace DravaRel.ViewModels
 
         public DateTime Day => AppDateTime.Today;
 
-        public bool HasAfspraken => Persoon?.AfsprakenVandaag.Any(a => a.Type != Afspraaktype.VrijeDag) == true;
+        public bool HasAfspraken => Persoon?.AfsprakenVandaag.Any(a => a.Type != AfspraakType.Roostervrij) == true;
 
         public ICommand AfspraakSelectedCommand => GetLogCommand(() =>
         {

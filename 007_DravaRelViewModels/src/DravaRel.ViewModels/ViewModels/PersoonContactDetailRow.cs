@@ -1,4 +1,5 @@
 using DravaRel.Models;
+using DravaRel.Models.Extensions;
 using DravaRel.ViewModels.Extensions;
 using DravaRel.ViewModels.Localization;
 using DravaRel.ViewModels.Services;
@@ -14,7 +15,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Xamarin.Essentials;
-using static DravaRel.Utils.Commands;
+using static DravaRel.ViewModels.Commands;
 
 namespace DravaRel.ViewModels
 {

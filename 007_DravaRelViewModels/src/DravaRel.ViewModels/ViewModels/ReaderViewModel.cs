@@ -10,7 +10,7 @@ using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using static DravaRel.Utils.Commands;
+using static DravaRel.ViewModels.Commands;
 
 namespace DravaRel.ViewModels
 {

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static DravaRel.Utils.Commands;
+using static DravaRel.ViewModels.Commands;
 
 namespace DravaRel.ViewModels
 {

@@ -14,7 +14,7 @@ using System.Web;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static DravaRel.Utils.Commands;
+using static DravaRel.ViewModels.Commands;
 
 namespace DravaRel.ViewModels
 {

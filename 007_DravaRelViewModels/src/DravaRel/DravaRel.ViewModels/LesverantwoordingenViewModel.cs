@@ -43,7 +43,7 @@ namespace DravaRel.ViewModels
         (
             execute: () => OnVerantwoordClicked(),
             canExecute: () => CanClickVerantwoord(),
-            commandName: nameof(VerantwoordClickedCommand)
+            callerName: nameof(VerantwoordClickedCommand)
         );
 
         public Afspraak Afspraak
@@ -108,7 +108,7 @@ namespace DravaRel.ViewModels
                 Afspraak = param;
                 this.RaisePropertyChanged(() => VerantwoordClickedCommand);
 
-                _ = this.WhenValueChanged(vm => vm.VerantwoordingenViewModel.IsBusy, notifyInitialValue: true)
+                _ = this.WhenValueChanged(vm => vm.VerantwoordingenViewModel.IsBusy, notifyOnInitialValue: true)
                     .Do(_ => IsBusy = VerantwoordingenViewModel.IsBusy)
                     .Subscribe()
                     .DisposeWith(Subscriptions);

@@ -2,8 +2,6 @@ using DravaRel.Models;
 using DravaRel.Models.Entities.Personen;
 using DravaRel.Models.Extensions;
 using DravaRel.ViewModels.Extensions;
-using DravaRel.ViewModels.Extensions.ExpressionExtensions;
-using DravaRel.ViewModels.Overzicht.Dashboard;
 using DravaRel.ViewModels.Services;
 using DravaRel.ViewModels.ViewModels;
 using Prism.Navigation;

@@ -21,9 +21,12 @@ using DravaRel.Models.Repos;
 
 
 using DravaRel.Models.Entities.Accounts;
+using UserAccount = Magister.Api.Model.UserAccount;
+using Persoon = Magister.Api.Model.Persoon;
 using DravaRel.Utils.Auth;
 using DravaRel.Models.Entities;
 using DravaRel.Utils.Logging;
+using DravaRel.Utils.Http.ServiceExceptions;
 using Magister.Api.Providers.Interfaces;
 using AccountDto = Magister.Api.Service.Dto.AccountDto;
 
@@ -77,7 +80,7 @@ namespace Magister.Api.Providers
             }
             catch (Exception ex)
             {
-                Helpers.ReportError(ex, "UserAccountsProvider.GetUserAccounts", ex?.Message ?? "null");
+                Helper.Helpers.ReportError(ex, "UserAccountsProvider.GetUserAccounts", ex?.Message ?? "null");
                 throw new ProviderException(ProviderResources.ERROR_USERACCOUNTS_OPHALEN, ex);
             }
         }

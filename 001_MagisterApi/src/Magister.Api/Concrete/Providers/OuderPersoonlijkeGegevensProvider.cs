@@ -4,13 +4,12 @@ namespace Magister.Api.Providers
     using Interface;
     using Interfaces;
     using Model;
-    using Service.Clients;
     using Service.Interface;
     using Service.Mapper;
     using Service.Response;
-    using Service.Results;
     using System;
     using System.Linq;
+    using System.Reactive.Linq;
     using System.Threading.Tasks;
 
     public class OuderPersoonlijkeGegevensProvider : BasePersoonlijkeGegevensProvider, IOuderPersoonlijkeGegevensProvider
@@ -71,7 +70,7 @@ namespace Magister.Api.Providers
             }
 
             dataCache.Data.InsertOrReplacePersoonlijkeGegevens(persoonlijkeGegevens.PersoonIdPersoonlijkeGegevens, persoonlijkeGegevens);
-            messengerService.Send<OuderPersoonlijkeGegevensProvider, PersoonlijkeGegevens>(this, Enum.MessageType.Update.ToString(), persoonlijkeGegevens);
+            messengerService.Send<OuderPersoonlijkeGegevensProvider, PersoonlijkeGegevens>(this, Api.Enum.MessageType.Update.ToString(), persoonlijkeGegevens);
         }
     }
 }

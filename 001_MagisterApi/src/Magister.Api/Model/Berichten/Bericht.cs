@@ -10,8 +10,13 @@ using ReactiveUI;
 
 namespace Magister.Api.Model
 {
-    public class Bericht : BaseModel
+    public class Bericht : BaseModel, IReactiveObject
     {
+        public event System.ComponentModel.PropertyChangingEventHandler PropertyChanging;
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        void IReactiveObject.RaisePropertyChanging(System.ComponentModel.PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
+        void IReactiveObject.RaisePropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
+
         private int _id;
         private int _mapId;
         private string _mapTitel;

@@ -7,8 +7,13 @@ using ReactiveUI;
 
 namespace Magister.Api.Model
 {
-    public class BerichtMap : BaseModel
+    public class BerichtMap : BaseModel, IReactiveObject
     {
+        public event System.ComponentModel.PropertyChangingEventHandler PropertyChanging;
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        void IReactiveObject.RaisePropertyChanging(System.ComponentModel.PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
+        void IReactiveObject.RaisePropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
+
         private int _id;
         private string _naam;
         private int _ongelezenBerichten;

@@ -4,6 +4,8 @@ namespace Magister.Api.Model.Ouderavonden
 	{
 		Geen,
 		Vroeg,
-		Laat
+		Laat,
+		GeenVoorkeur = 0,
+		UNDEFINED = -1
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Magister.Api.Common;
 
 namespace Magister.Api.Service.Dto
 {

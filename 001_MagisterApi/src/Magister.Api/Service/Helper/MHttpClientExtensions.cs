@@ -11,6 +11,7 @@ using Magister.Api.Service.Base;
 using Magister.Api.Service.Dto;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using DravaRel.Utils.Http.ServiceExceptions;
 
 namespace Magister.Api.Service.Helper
 {

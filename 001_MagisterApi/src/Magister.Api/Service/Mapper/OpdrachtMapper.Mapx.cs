@@ -5,7 +5,6 @@ using Magister.Api.Model.Opdrachten;
 using Magister.Api.Service.Dto.Common;
 using Magister.Api.Service.Dto.Opdrachten;
 using Opdracht = Magister.Api.Model.Opdrachten.Opdracht;
-using Vak = Magister.Api.Model.Opdrachten.Vak;
 
 namespace Magister.Api.Service.Mapper
 {

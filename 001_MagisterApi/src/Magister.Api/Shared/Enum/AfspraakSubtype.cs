@@ -7,6 +7,7 @@ namespace Magister.Api.Enum
         Schriftelijk = 2,
         Digitaal = 3,
         Oefen = 4,
-        Tentamen = 5
+        Tentamen = 5,
+        Gewoon = 1
     }
 }

@@ -9,6 +9,8 @@ namespace Magister.Api.Enum
         Scorm = 4,
         DigitaalLesmateriaal = 5,
         ScormMetWachtwoord = 6,
-        Noordhoff = 7
+        Noordhoff = 7,
+        Directory = 0,
+        Bijlage = 1
     }
 }

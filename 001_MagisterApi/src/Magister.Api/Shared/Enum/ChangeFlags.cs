@@ -10,6 +10,7 @@ namespace Magister.Api.Enum
         Replace = 8,
         Refresh = 16,
         Selected = 32,
-        ObjectState = 64
+        ObjectState = 64,
+        New = 1
     }
 }

@@ -10,5 +10,11 @@ namespace Magister.Api.Enum
         MondelingeOverhoring = 5,
         Informatie = 6,
         Aantekening = 7,
+        Default = 0,
+        Normaal = 0,
+        HtmlIncluded = 1,
+        Repetitie = 2,
+        Toets = 4,
+        Mondeling = 5
     }
 }

@@ -4,6 +4,7 @@ namespace Magister.Api.Enum
     {
         NietIngeschreven = 0,
         Ingeschreven = 1,
-        VerplichtIngeschreven = 2
+        VerplichtIngeschreven = 2,
+        VOLZET = 3
     }
 }

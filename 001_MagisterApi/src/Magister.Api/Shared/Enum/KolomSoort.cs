@@ -16,6 +16,14 @@ namespace Magister.Api.Enum
         CevoKolCIE = 11,
         Weegfactor = 12,
         Eindcijfer = 13,
-        TekortPunten = 14
+        TekortPunten = 14,
+        NormaalGemiddelde = 2,
+        GewogenPeriode = 15,
+        GewogenSchoolJaar = 16,
+        GewogenTijdvak = 17,
+        NormaalMateriaalGemiddelde = 18,
+        GewogenMateriaalPeriode = 19,
+        GewogenMateriaalSchooljaar = 20,
+        GewogenMateriaalTijdvak = 21
     }
 }

@@ -8,5 +8,8 @@ namespace Magister.Api.Enum
         Scorm = 3,
         DTDL = 4,
         Map = 5,
+        Opdrachtcentrum = 2,
+        ProtectedRead = 5,
+        SWF = 6
     }
 }

@@ -4,6 +4,8 @@ namespace Magister.Api.Enum
     {
         NotSupported = 0,
         Light = 1,
-        Dark = 2
+        Dark = 2,
+        Unspecified = 0,
+        Unsupported = 0
     }
 }

@@ -9,6 +9,8 @@ namespace Magister.Api.Enum
         Ingeleverd = 4,
         NietGestart = 5,
         OpnieuwInleveren = 7,
-        NietIngeleverd = 8
+        NietIngeleverd = 8,
+        Geopend = 2,
+        OpdrachtNieuw = 5
     }
 }

@@ -5,6 +5,8 @@ namespace Magister.Api.Enum
         Ingeleverd = 0,
         Openstaand = 1,
         Beoordeeld = 2,
-        Afgerond = 3
+        Afgerond = 3,
+        ActieInleveren = 1,
+        Verlopen = 3
     }
 }

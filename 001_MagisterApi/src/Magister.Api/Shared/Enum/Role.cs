@@ -4,6 +4,7 @@ namespace Magister.Api.Enum
     {
         None = 0,
         Leerling = 1,
-        Ouder = 2
+        Ouder = 2,
+        Student = 1
     }
 }

@@ -3,6 +3,7 @@ namespace Magister.Api.Enum
     public enum Soort
     {
         Bericht = 1,
-        Mededeling = 2
+        Mededeling = 2,
+        Mail = 1
     }
 }

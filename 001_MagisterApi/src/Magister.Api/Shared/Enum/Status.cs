@@ -12,6 +12,7 @@ namespace Magister.Api.Enum
         Afgesloten = 7,
         Ingezet = 8,
         Verplaatst = 9,
-        GewijzigdEnVerplaatst = 10
+        GewijzigdEnVerplaatst = 10,
+        Ingepland = 2
     }
 }

@@ -19,6 +19,7 @@ using Magister.Api.Service.Interface;
 using Magister.Api.Service.Dto;
 using Magister.Api.Service.Base;
 using Magister.Api.Enum;
+using DravaRel.Utils.Http.ServiceExceptions;
 
 
 namespace Magister.Api.Providers
@@ -91,7 +92,7 @@ namespace Magister.Api.Providers
         }
 
 
-        public async Task<(string meldingId, string afgekeurMelding)> PostAbsentieMelding(int personId, PeriodUTC ziekMeldPeriode, string opmerking)
+        public async Task<(string Nummer, string Bericht)> PostAbsentieMelding(int personId, PeriodUTC ziekMeldPeriode, string opmerking)
         {
             return await requestProvider
                 .PostAsync<HttpResponseMessage>(EndPoints.PostAbsentieMelding(personId), new AbsentieMeldingDto(ziekMeldPeriode.Begin.ToUniversalTime(), ziekMeldPeriode.End.ToUniversalTime(), opmerking))

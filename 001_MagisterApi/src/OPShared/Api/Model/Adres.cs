@@ -1,7 +1,7 @@
-using Pelmefen.Api.Model.Base;
+using Magister.Api.Model.Base;
 using Newtonsoft.Json;
 
-namespace Pelmefen.Api.Model
+namespace Magister.Api.Model
 {
 	public class Adres : BaseModel
 	{

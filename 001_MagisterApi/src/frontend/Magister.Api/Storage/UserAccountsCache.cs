@@ -6,7 +6,7 @@ using Magister.Api.Exceptions;
 using Magister.Api.Interface;
 using Magister.Api.Model;
 using Magister.Api.Providers.Interfaces;
-using Magister.Core.Interfaces;
+using DravaRel.Utils.Logging;
 using Newtonsoft.Json;
 using DravaRel.Utils.Auth;
 using Magister.Api.Helper;

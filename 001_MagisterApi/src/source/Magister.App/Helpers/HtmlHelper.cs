@@ -17,7 +17,7 @@ namespace Magister.Api.Helpers
 		private const string htmlstart = "<html><body>";
 		private const string htmlend = "</body></html>";
 
-		public static string ReFormatHTML(string input)
+		public static string ReFormatHTML(this string input)
 		{
 			if (string.IsNullOrEmpty(input))
 			{
@@ -46,7 +46,7 @@ namespace Magister.Api.Helpers
 			return input;
 		}
 
-		public static string StripHTML(string input)
+		public static string StripHTML(this string input)
 		{
 			if (string.IsNullOrEmpty(input))
 			{

@@ -2551,5 +2551,11 @@ namespace DravaRel.ViewModels.Localization {
                 return ResourceManager.GetString("NoAccessMessage", resourceCulture);
             }
         }
+
+        public static string ToetsDeleted {
+            get {
+                return ResourceManager.GetString("ToetsDeleted", resourceCulture);
+            }
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DravaRel.Models;
 using DravaRel.Models.Entities.Accounts;
-using DravaRel.Models.Enums;
 using DravaRel.Models.Providers;
 using DravaRel.Utils;
 using Prism.Navigation;

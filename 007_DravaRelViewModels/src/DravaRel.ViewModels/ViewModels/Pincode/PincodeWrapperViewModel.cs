@@ -2,7 +2,6 @@ using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using DravaRel.Models;
-using DravaRel.Models.Enums;
 using DravaRel.Models.Providers;
 using DravaRel.Utils;
 using Prism.AppModel;

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using DynamicData;
 using DynamicData.Binding;
 using DravaRel.Models;
-using DravaRel.Models.Data.Caching;
 using DravaRel.Models.Entities.Berichten;
 using DravaRel.Models.Entities.Contacten;
 using DravaRel.Models.Entities.Personen;

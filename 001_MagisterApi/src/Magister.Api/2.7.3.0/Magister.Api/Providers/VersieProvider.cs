@@ -31,7 +31,7 @@ namespace Magister.Api.Providers
             }
             catch (Exception ex)
             {
-                Helpers.ReportError(ex, "VersieProvider.GetVersieAsync", ex?.Message ?? "null");
+                Helper.Helpers.ReportError(ex, "VersieProvider.GetVersieAsync", ex?.Message ?? "null");
                 return null;
             }
         }

@@ -1,13 +1,14 @@
  using Magister.Api.Helper;
 using Magister.Api.Interface;
  using Magister.Api.Model;
-using Magister.Api.Model.DravaRel.Models.Entities;
+using DravaRel.Models.Entities;
 using Magister.Api.Providers.Interfaces;
 using DravaRel.Models.Config;
 using System;
  using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using DravaRel.Utils.Auth;
 
 namespace Magister.Api.Providers
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using DravaRel.Utils.Propertynotifier;
-using DravaRel.Utils.Propertynotifier.PropertyNotifierWithType;
 using Magister.Api.Model.Base;
 using Magister.Api.Model.Common;
 using System;
@@ -17,7 +15,7 @@ namespace Magister.Api.Model.Opdrachten
             {
                 if (Equals(this.Links, value)) return;
                 this.links = value;
-                this.NotifyChanged(x => x.Links);
+                RaisePropertyChanged(nameof(Links));
             }
         }
 
@@ -29,7 +27,7 @@ namespace Magister.Api.Model.Opdrachten
             {
                 if (this.Datum == value) return;
                 this.datum = value;
-                this.NotifyChanged(x => x.Datum);
+                RaisePropertyChanged(nameof(Datum));
             }
         }
     }

@@ -16,7 +16,6 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Container;
 using Unity.Resolution;
 
 namespace Magister.Api.Interface.Implementation

@@ -1,10 +1,10 @@
 using System;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Comparer;
-using Pelmefen.Api.Service.Dto;
+using Magister.Api.Enum;
+using Magister.Api.Comparer;
+using Magister.Api.Service.Dto;
 using Newtonsoft.Json;
 
-namespace Pelmefen.Api.Model
+namespace Magister.Api.Model
 {
 	public class Absentie
 	{

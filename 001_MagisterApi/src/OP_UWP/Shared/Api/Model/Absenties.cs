@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelmefen.Api.Service.Dto;
+using Magister.Api.Service.Dto;
 
-namespace Pelmefen.Api.Model
+namespace Magister.Api.Model
 {
 	public class Absenties
 	{

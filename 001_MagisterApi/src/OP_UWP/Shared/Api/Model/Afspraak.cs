@@ -1,14 +1,14 @@
 using System;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Helpers;
-using Pelmefen.Api.Model.Base;
+using Magister.Api.Enum;
+using Magister.Api.Helpers;
+using Magister.Api.Model.Base;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Pelmefen.Api.EventArgs;
+using Magister.Api.EventArgs;
 using Newtonsoft.Json;
 
-namespace Pelmefen.Api.Model
+namespace Magister.Api.Model
 {
 	public class Afspraak : BaseModel
 	{

@@ -1,7 +1,7 @@
-using Pelmefen.Api.Model.Base;
+using Magister.Api.Model.Base;
 using Newtonsoft.Json;
 
-namespace Pelmefen.Api.Model
+namespace Magister.Api.Model
 {
 	public class AfspraakBijlage : BaseBijlageExtension
 	{
@@ -14,7 +14,7 @@ namespace Pelmefen.Api.Model
 			{
 				if (_afspraakId == value) return;
 				_afspraakId = value;
-				NotifyPropertyChanged(nameof(AfspraakId));
+				RaisePropertyChanged(nameof(AfspraakId));
 			}
 		}
 	}

@@ -5,6 +5,8 @@ namespace Magister.Api.Model.Ouderavonden
 		Uitgenodigd,
 		Afgemeld,
 		Ingeschreven,
-		Geroosterd
+		Geroosterd,
+		Gerooosterd = 3,
+		Ingepland = 3
 	}
 }

@@ -1,5 +1,4 @@
 using System.Net.Http;
-using DravaRel.Utils.Net;
 
 // ReSharper disable InconsistentNaming
 

@@ -1,4 +1,4 @@
-namespace Magister.Api.Providers.Enum
+namespace Magister.Api.Enum
 {
     public enum Operation
     {

@@ -11,7 +11,7 @@ namespace Magister.Api.Providers.Interfaces
         IEnumerable<Absentie> GetPeriodeFromCache(PeriodUTC periodUTC, Guid userAccountId);
         void ZetAbsentiesOpGelezen();
 
-        Task<(string absentieUrl, string ziekmeldUrl)> PostAbsentieMelding(int personId, PeriodUTC ziekMeldPeriode, string opmerking);
+        Task<(string Nummer, string Bericht)> PostAbsentieMelding(int personId, PeriodUTC ziekMeldPeriode, string opmerking);
         Task<Absenties> Synchronize(PeriodUTC periodeUTC, Magister.Api.Enum.SaveCacheMethod method, int personId, Guid userAccountId);
         Task<Absenties> GetPeriode(PeriodUTC periodeUTC, Magister.Api.Enum.SaveCacheMethod method, int personId, Guid userAccountId);
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using Magister.Api.Model;
 using Magister.Api.Enum;
 
@@ -24,6 +25,10 @@ namespace Magister.Api.Providers.Interfaces
         Task<bool> ReplaceAfspraakKWTAsync(int oldAfspraakId, int newAfspraakId, int personId);
 
         Task<bool> DeleteAfspraakAsync(Afspraak afspraak, int personId);
+
+        Task<Afspraak> PostAfspraakAsync(Afspraak afspraak, int personId);
+
+        Task<Afspraak> UpdateAfspraakAsync(Afspraak afspraak, int personId);
 
         List<Afspraak> GetCached(Guid userAccountId, Period period);
 

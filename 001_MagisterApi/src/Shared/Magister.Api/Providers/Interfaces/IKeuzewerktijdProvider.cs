@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using Magister.Api.Model;
 
 namespace Magister.Api.Providers.Interfaces

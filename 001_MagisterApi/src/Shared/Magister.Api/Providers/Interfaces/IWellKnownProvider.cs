@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Magister.Api.Model;
+using DravaRel.Utils.Auth;
 
 namespace Magister.Api.Providers.Interfaces {
     public interface IWellKnownProvider {

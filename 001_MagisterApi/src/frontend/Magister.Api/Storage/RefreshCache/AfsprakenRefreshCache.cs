@@ -1,4 +1,5 @@
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using Magister.Api.Helper;
 using System;
 using System.Collections.Generic;

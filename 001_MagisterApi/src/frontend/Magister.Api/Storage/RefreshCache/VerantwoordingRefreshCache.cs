@@ -1,4 +1,5 @@
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

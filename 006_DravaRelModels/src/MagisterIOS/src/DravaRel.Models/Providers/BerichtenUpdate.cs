@@ -4,6 +4,9 @@ namespace DravaRel.Models.Providers
     {
         LoadMore,
         FetchLatest,
-        ForceRefresh
+        ForceRefresh,
+        Default = LoadMore,
+        Update = FetchLatest,
+        Refresh = ForceRefresh
     }
 }

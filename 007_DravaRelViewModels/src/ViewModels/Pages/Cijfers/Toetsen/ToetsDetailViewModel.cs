@@ -189,7 +189,7 @@ namespace DravaRel.ViewModels
                 .CatchDefaultOnError(Services);
         }
 
-        private IObservable<Unit> OnDeleteClicked() => Observable.FromAsync(() => DeleteToetsConfirmationDialog()).Where(delete => delete).SelectMany(_ => ModelAction(toets => Model.Toetsen.Delete(toets), new SnackbarData(AppResources.ToetsDeleted)));
+        private IObservable<Unit> OnDeleteClicked() => Observable.FromAsync(() => DeleteToetsConfirmationDialog()).Where(delete => delete).SelectMany(_ => ModelAction(toets => Model.Toetsen.DeleteToets(toets), new SnackbarData(AppResources.ToetsDeleted)));
 
         private IObservable<Unit> ModelAction(Func<Toets, IObservable<Unit>> func, SnackbarData snackbarData)
         {
@@ -208,9 +208,9 @@ namespace DravaRel.ViewModels
         {
             return Toets.CheckKoppelingStatus
             (
-                gekoppeld: NavigateGekoppeld(),
-                nietGekoppeldEnkeleStudie: NavigateNietGekoppeldEnkeleStudie(),
-                nietGekoppeldMeerdereStudies: NavigateNietGekoppeldMeerdereStudies()
+                gekoppeldFunc: NavigateGekoppeld(),
+                nietGekoppeldEnkeleStudieFunc: NavigateNietGekoppeldEnkeleStudie(),
+                nietGekoppeldMeerdereStudiesFunc: NavigateNietGekoppeldMeerdereStudies()
             )
             .ValueOr(() => IsConnected ? NavigateNotPossibleDialog() : Services.UI.DialogService.ShowNoInternetDialog());
         }

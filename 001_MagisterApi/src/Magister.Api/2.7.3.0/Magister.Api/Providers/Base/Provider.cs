@@ -4,7 +4,7 @@
 
 namespace Magister.Api.Providers.Base
 {
-    public class ConnectivityEventArgs : EventArgs
+    public class ConnectivityEventArgs : System.EventArgs
     {
         public bool IsConnected { get; set; }
     }

@@ -10,7 +10,7 @@ namespace Magister.Api.Providers.Base
         /// <param name="message"></param>
         /// <param name="ex"></param>
         /// <param name="severity"></param>
-        public ProviderException(string message, Exception ex, ProviderExceptionSeverity severity = ProviderExceptionSeverity.Error)
+        public ProviderException(string message, Exception ex = null, ProviderExceptionSeverity severity = ProviderExceptionSeverity.Error)
             : base(message, ex)
         {
             this.Severity = severity;

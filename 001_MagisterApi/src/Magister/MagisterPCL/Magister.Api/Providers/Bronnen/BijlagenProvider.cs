@@ -49,12 +49,12 @@ namespace Magister.Api.Providers
                 catch (FileManagerException e)
                 {
                     if (e.LogThis)
-                        Helpers.ReportError(e, nameof(HandleBron), e.Message);
+                        Helper.Helpers.ReportError(e, nameof(HandleBron), e.Message);
                     throw new ProviderException(e.Message, e, ProviderExceptionSeverity.Error);
                 }
                 catch (System.Exception e)
                 {
-                    Helpers.ReportError(e, nameof(HandleBron), e.Message);
+                    Helper.Helpers.ReportError(e, nameof(HandleBron), e.Message);
                     throw new ProviderException(ProviderResources.ERROR_GENERAL, e, ProviderExceptionSeverity.Failure);
                 }
             }
@@ -92,7 +92,7 @@ namespace Magister.Api.Providers
                 catch (FileManagerException e)
                 {
                     if (e.LogThis)
-                        Helpers.ReportError(e, "Download", e.InnerException == null ? e.Message : e.InnerException.Message);
+                        Helper.Helpers.ReportError(e, "Download", e.InnerException == null ? e.Message : e.InnerException.Message);
 
                     throw new ProviderException(e.Message, e, ProviderExceptionSeverity.Error);
                 }
@@ -121,7 +121,7 @@ namespace Magister.Api.Providers
             catch (FileManagerException e)
             {
                 if (e.LogThis)
-                    Helpers.ReportError(e, nameof(OpenFile), e.Message);
+                    Helper.Helpers.ReportError(e, nameof(OpenFile), e.Message);
                 throw new ProviderException(e.Message, e, ProviderExceptionSeverity.Error);
             }
         }
@@ -136,7 +136,7 @@ namespace Magister.Api.Providers
             catch (FileManagerException e)
             {
                 if (e.LogThis)
-                    Helpers.ReportError(e, nameof(DeleteFile), e.Message);
+                    Helper.Helpers.ReportError(e, nameof(DeleteFile), e.Message);
                 throw new ProviderException(e.Message, e, ProviderExceptionSeverity.Error);
             }
         }
@@ -152,7 +152,7 @@ namespace Magister.Api.Providers
             }
             catch (System.Exception e)
             {
-                Helpers.ReportError(e, nameof(FileNeedsDownloading), e.Message);
+                Helper.Helpers.ReportError(e, nameof(FileNeedsDownloading), e.Message);
                 throw new ProviderException(ProviderResources.ERROR_GENERAL, e, ProviderExceptionSeverity.Failure);
             }
         }
@@ -165,7 +165,7 @@ namespace Magister.Api.Providers
             }
             catch (System.Exception e)
             {
-                Helpers.ReportError(e, nameof(FileExists), e.Message);
+                Helper.Helpers.ReportError(e, nameof(FileExists), e.Message);
                 throw new ProviderException(ProviderResources.ERROR_GENERAL, e, ProviderExceptionSeverity.Failure);
             }
         }

@@ -154,7 +154,7 @@ namespace Magister.Api.Providers
             }
             catch (System.Exception e)
             {
-                Helpers.ReportWarning(e, "Bronnen", $"{nameof(BronnenProvider)}.{nameof(MergeBronnenInCache)}");
+                Helper.Helpers.ReportWarning(e, "Bronnen", $"{nameof(BronnenProvider)}.{nameof(MergeBronnenInCache)}");
                 throw new ProviderException(ProviderResources.ERROR_OPDRACHTEN_OPHALEN, e, ProviderExceptionSeverity.Error);
             }
         }

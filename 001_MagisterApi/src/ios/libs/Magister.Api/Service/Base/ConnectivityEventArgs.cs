@@ -2,7 +2,7 @@ using System;
 
 namespace Magister.Api.Service.Base
 {
-    public class ConnectivityEventArgs : EventArgs
+    public class ConnectivityEventArgs : System.EventArgs
     {
         public bool IsConnected { get; set; }
     }

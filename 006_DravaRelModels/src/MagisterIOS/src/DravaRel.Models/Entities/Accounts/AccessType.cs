@@ -11,6 +11,10 @@ namespace DravaRel.Models.Entities.Accounts
         Create,
         Update,
         Delete,
-        All
+        All,
+        Inzien = Read,
+        Insert = Create,
+        Updaten = Update,
+        WriteOnly = Update
     }
 }

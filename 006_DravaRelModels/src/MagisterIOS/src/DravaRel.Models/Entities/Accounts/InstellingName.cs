@@ -9,6 +9,7 @@ namespace DravaRel.Models.Entities.Accounts
     {
         Unknown = 0,
         [EnumMember(Value = "overnemenVerantwoordingRegistraties")]
-        OvernemenVerantwoordingRegistraties
+        OvernemenVerantwoordingRegistraties,
+        RegistratiesOvernemenBijVerantwoorden = OvernemenVerantwoordingRegistraties
     }
 }

@@ -63,6 +63,28 @@ namespace DravaRel.Models.Entities.Accounts
         [EnumMember(Value = "AgendaLesBijwerken")]
         AgendaLesBijwerken,
         [EnumMember(Value = "Registratie")]
-        Registratie
+        Registratie,
+        [EnumMember(Value = "Bericht")]
+        Bericht,
+        [EnumMember(Value = "Messaging")]
+        Messaging,
+        [EnumMember(Value = "MessageRecipients")]
+        MessageRecipients,
+        [EnumMember(Value = "ZieMededelingen")]
+        ZieMededelingen,
+        [EnumMember(Value = "Toetsen")]
+        Toetsen,
+        [EnumMember(Value = "MobielAdres")]
+        MobielAdres,
+        [EnumMember(Value = "EmailAdres")]
+        EmailAdres,
+        [EnumMember(Value = "PrivateEmail")]
+        PrivateEmail,
+        [EnumMember(Value = "OverZevenZienGegevensNietAanOuders")]
+        OverZevenZienGegevensNietAanOuders,
+        [EnumMember(Value = "StudiewijzerDocument")]
+        StudiewijzerDocument,
+        [EnumMember(Value = "ProjectDocument")]
+        ProjectDocument
     }
 }

@@ -329,7 +329,7 @@ namespace DravaRel.Models.Entities.Accounts
 
         public bool IsMedewerker => !string.IsNullOrEmpty(Medewerker?.Code);
 
-        public virtual bool HasPrivilege(PrivilegeName privilegeName, AccessType accessType, params Rol[] rollen)
+        public virtual bool HasPrivilege(PrivilegeName privilegeName, AccessType accessType = AccessType.Read, params Rol[] rollen)
         {
             IQueryable<Groep> groepen = Groepen.AsQueryable();
 

@@ -17,6 +17,8 @@ namespace DravaRel.Models.Entities.Agenda
         Schriftelijk = 2,
         Digitaal = 3,
         Oefen = 4,
-        Tentamen = 5
+        Tentamen = 5,
+        OefenExamen = Oefen,
+        ProefOfVoorexamen = Tentamen
     }
 }

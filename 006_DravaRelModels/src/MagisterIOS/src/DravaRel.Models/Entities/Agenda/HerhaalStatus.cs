@@ -14,6 +14,7 @@ namespace DravaRel.Models.Entities.Agenda
         /// <summary>Repetition.</summary>
         Herhaling = 1,
         /// <summary>Appointment has been modified.</summary>
-        Gewijzigd = 2
+        Gewijzigd = 2,
+        GeenHerhaalafspraak = Geen
     }
 }

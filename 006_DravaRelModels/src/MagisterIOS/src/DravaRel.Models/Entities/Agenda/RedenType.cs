@@ -25,6 +25,12 @@ namespace DravaRel.Models.Entities.Agenda
         Afwachten = 12,
         Bezuinigd = 13,
         Herstelactie = 14,
-        Klantenservice = 15
+        Klantenservice = 15,
+        Aanwezig = Present,
+        Afwezig = Absent,
+        Te_Laat = TeLaat,
+        Huiswerk = HuiswerkVergeten,
+        Materialen = MateriaalVergeten,
+        Ziekte = Ziek
     }
 }

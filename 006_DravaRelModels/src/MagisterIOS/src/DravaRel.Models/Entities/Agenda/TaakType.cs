@@ -15,6 +15,8 @@ namespace DravaRel.Models.Entities.Agenda
         Tentamen = 3,
         SchriftelijkeOverhoring = 4,
         MondelingeOverhoring = 5,
-        Anders = 6
+        Anders = 6,
+        H = Huiswerk,
+        AT = Anders
     }
 }

@@ -28,6 +28,10 @@ namespace DravaRel.Models.Entities.Agenda
         /// <summary>
         /// Appointment has been canceled.
         /// </summary>
-        Vervallen = 4
+        Vervallen = 4,
+        Ongewijzigd = Geen,
+        Unchanged = Geen,
+        Geannuleerd = Vervallen,
+        Cancelled = Vervallen
     }
 }

@@ -9,6 +9,7 @@ namespace DravaRel.Models.Entities.Cijfers
         Geen = 0,
         HerkansingHoogste = 1,
         HerkansingLaatste = 2,
-        Docent = 3
+        Docent = 3,
+        Nee = Geen
     }
 }

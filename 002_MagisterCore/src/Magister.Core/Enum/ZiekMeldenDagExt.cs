@@ -1,5 +1,6 @@
 using System;
 using Magister.Api.EventArgs;
+using DravaRel.Utils;
 
 namespace Magister.Core.Enum
 {

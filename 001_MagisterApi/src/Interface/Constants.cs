@@ -1,0 +1,7 @@
+namespace Magister.Api.Interface.Implementation
+{
+    public static class Constants
+    {
+        public const string UserAgentName = "Magister";
+    }
+}

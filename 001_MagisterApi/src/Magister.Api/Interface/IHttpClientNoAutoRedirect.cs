@@ -1,0 +1,6 @@
+namespace Magister.Api.Interface
+{
+    public interface IHttpClientNoAutoRedirect : IMHttpClient
+    {
+    }
+}

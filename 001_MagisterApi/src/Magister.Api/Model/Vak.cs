@@ -1,0 +1,11 @@
+namespace Magister.Api.Model
+{
+	public class Vak
+	{
+		public int Id { get; set; }
+
+		public string Naam { get; set; }
+
+		public string Code { get; set; }
+	}
+}

@@ -1,8 +1,0 @@
-using System;
-
-namespace Magister.Api.Service.Base
-{
-    public class ServiceNotFoundException : Exception
-    {
-    }
-}

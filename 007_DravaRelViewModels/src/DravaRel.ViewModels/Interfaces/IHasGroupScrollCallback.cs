@@ -1,0 +1,9 @@
+using System;
+
+namespace DravaRel.ViewModels.Interfaces
+{
+    public interface IHasGroupScrollCallback<TGroup, TItem>
+    {
+        Action<(TGroup group, TItem afspraak, bool animated)> InvokeScrollAction { get; set; }
+    }
+}

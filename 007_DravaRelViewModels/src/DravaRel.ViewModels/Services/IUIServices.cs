@@ -1,0 +1,9 @@
+namespace DravaRel.ViewModels.Services
+{
+    public interface IUIServices
+    {
+        INavigationService NavigationService { get; }
+        IDialogService DialogService { get; }
+        ITranslationService TranslationService { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DravaRel.ViewModels
+{
+    public interface IModalViewModel
+    {
+        bool OnBackButtonPressed();
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace DravaRel.ViewModels
+{
+    public interface IPincodeConfig
+    {
+        TimeSpan TimeTillPinRequired { get; }
+        TimeSpan TimeTillPincodeWijzigenFlowCancelled { get; }
+        TimeSpan TimeTillPinReset { get; }
+        int MaxAttempts { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DravaRel.ViewModels
+{
+    public interface IViewModel
+    {
+    }
+}
