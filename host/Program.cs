@@ -28,7 +28,9 @@ namespace Magister.Host
             Plugins.PhoneState.AppDataDirectory = data;
             Context.DataDirectory = data;
 
-            SynchronizationContext.SetSynchronizationContext(new MainThreadSynchronizationContext());
+            var mainThread = new MainThreadSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(mainThread);
+            ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(mainThread);
             Device.SetMainThread();
             var browser = new Browser(server);
             var activity = new Magister.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };

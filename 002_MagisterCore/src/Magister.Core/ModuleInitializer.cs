@@ -47,6 +47,7 @@ namespace Magister.Core
             dependencyContainer.RegisterTypeSingleton<IDialogService, DialogService>();
             dependencyContainer.RegisterTypeSingleton<IUserContextService, UserContextService>();
             dependencyContainer.RegisterTypeSingleton<IBrowser, MBrowser>();
+            dependencyContainer.RegisterTypeSingleton<IMessengerService, MessengerService>();
 
             dependencyContainer.RegisterType<IAuthenticateService, AuthenticateService>();
             dependencyContainer.RegisterType<IDateTimeService, DateTimeService>();

@@ -4,7 +4,6 @@ using Xamarin.Forms.Internals;
 using Prism.Behaviors;
 using DravaRel.ViewModels;
 using DravaRel.ViewModels.Extensions;
-using DravaRel.Views.Behaviours;
 using DravaRel.Views.Controls;
 using DravaRel.Views.Localization;
 using DravaRel.Views.Templates;

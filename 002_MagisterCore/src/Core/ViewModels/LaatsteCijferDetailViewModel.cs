@@ -1,6 +1,6 @@
 using System;
 using Magister.Api.Enum;
-using DravaRel.Utils.Extentions;
+using DravaRel.Utils.Extensions;
 
 namespace Magister.Core.ViewModels
 {

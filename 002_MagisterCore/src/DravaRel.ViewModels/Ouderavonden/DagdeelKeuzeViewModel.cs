@@ -3,6 +3,7 @@ using Magister.Core.ViewModels.Base;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels.Ouderavonden
 {

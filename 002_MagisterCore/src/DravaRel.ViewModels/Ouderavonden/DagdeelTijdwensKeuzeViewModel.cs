@@ -5,6 +5,7 @@ using System.Globalization;
 using Xamarin.Forms;
 using Magister.Core.Interfaces;
 using Magister.Core.Extension;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels.Ouderavonden
 {

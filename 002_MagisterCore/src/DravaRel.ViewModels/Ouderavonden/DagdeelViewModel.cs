@@ -2,6 +2,7 @@ using Magister.Api.Model.Ouderavonden;
 using Magister.Core.ViewModels.Base;
 using System;
 using System.Globalization;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels.Ouderavonden
 {

@@ -3,6 +3,7 @@ using Magister.Api.Enum;
 using Magister.Api.Helper;
 using Magister.Core.ObservableCollection;
 using Magister.Core.ViewModels.Base;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels  
 {

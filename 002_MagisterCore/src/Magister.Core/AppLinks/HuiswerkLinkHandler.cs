@@ -91,7 +91,7 @@ namespace Magister.Core.AppLinks
 			}
 
 			if (values.TryGetValue("location", out var locationStr)
-				&& Enum.TryParse<AppLinkType>(locationStr, true, out var locationEnum))
+				&& System.Enum.TryParse<AppLinkType>(locationStr, true, out var locationEnum))
 			{
 				result.Location = locationEnum;
 			}

@@ -74,7 +74,7 @@ namespace Magister.Core.AppLinks
 			}
 
 			if (values.TryGetValue("location", out string locationStr)
-				&& Enum.TryParse(locationStr, true, out AppLinkType locationEnum))
+				&& System.Enum.TryParse(locationStr, true, out AppLinkType locationEnum))
 			{
 				result.Location = locationEnum;
 			}

@@ -11,7 +11,7 @@ namespace Magister.Core.Extension
         public static AppLinkType GetAppLinkType(this string url)
         {
             if (UrlHelper.GetQueryParameters(url).TryGetValue(LOCATIONKEY,out string locationString)
-                && Enum.TryParse(locationString, true, out AppLinkType type))
+                && System.Enum.TryParse(locationString, true, out AppLinkType type))
             {
                 return type;
             }

@@ -5,7 +5,7 @@ namespace Magister.Core.Extension
 {
     public static class FlagExtensions
     {
-        public static bool HasAnyFlag(this ChangeFlags value, Enum flags)
+        public static bool HasAnyFlag(this ChangeFlags value, System.Enum flags)
         {
             return (Convert.ToInt32(value) & Convert.ToInt32(flags)) != 0;
         }

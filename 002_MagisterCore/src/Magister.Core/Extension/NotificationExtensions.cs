@@ -12,7 +12,7 @@ namespace Magister.Core.Extension
         {
             if (notificationDictionaryPayload == null || notificationDictionaryPayload.Count == 0) return null;
 
-            if(!notificationDictionaryPayload.ContainsKey(PushNotificationPropertyName.Type.ToString()) || ! Enum.TryParse(notificationDictionaryPayload[PushNotificationPropertyName.Type.ToString()],true, out PushNotificationType type))
+            if(!notificationDictionaryPayload.ContainsKey(PushNotificationPropertyName.Type.ToString()) || ! System.Enum.TryParse(notificationDictionaryPayload[PushNotificationPropertyName.Type.ToString()],true, out PushNotificationType type))
             {
                 type = PushNotificationType.Onbekend;
             }
@@ -24,7 +24,7 @@ namespace Magister.Core.Extension
             String uuid = notificationDictionaryPayload.ContainsKey(PushNotificationPropertyName.Uuid.ToString()) ? notificationDictionaryPayload[PushNotificationPropertyName.Uuid.ToString()] : null;
             String title = notificationDictionaryPayload.ContainsKey(PushNotificationPropertyName.Title.ToString()) ? notificationDictionaryPayload[PushNotificationPropertyName.Title.ToString()] : null;
 
-            if (!notificationDictionaryPayload.ContainsKey(PushNotificationPropertyName.PersoonType.ToString()) || !Enum.TryParse(notificationDictionaryPayload[PushNotificationPropertyName.PersoonType.ToString()], true, out PushNotificationPersoonType persoonType))
+            if (!notificationDictionaryPayload.ContainsKey(PushNotificationPropertyName.PersoonType.ToString()) || !System.Enum.TryParse(notificationDictionaryPayload[PushNotificationPropertyName.PersoonType.ToString()], true, out PushNotificationPersoonType persoonType))
             {
                 persoonType = PushNotificationPersoonType.Onbekend;
             }

@@ -3,6 +3,7 @@ using Magister.Core.Interfaces;
 using Plugin.Toasts;
 using System;
 using System.Threading.Tasks;
+using DravaRel.Utils.Logging;
 
 namespace Magister.Core.Helper
 {

@@ -18,7 +18,7 @@ namespace Magister.Core.Helper
 {
     public static class ServiceCallHelper
     {
-        public static async Task<T> HandleProviderCallExceptions<T>(this Task<T> call, IDialogService dialogService, IUserAccountsProvider userAccountsProvider, IAuthenticateService authenticateService, IUserContextService userContextService, Func<Exception, T> exceptionHandler)
+        public static async Task<T> HandleProviderCallExceptions<T>(this Task<T> call, IDialogService dialogService, IUserAccountsProvider userAccountsProvider, IAuthenticateService authenticateService, IUserContextService userContextService, Func<Exception, T> exceptionHandler = null)
         {
             try
             {
@@ -127,7 +127,7 @@ namespace Magister.Core.Helper
 
             await dialogService.ShowAlertAsync(ViewModelResourceStrings.DIALOG_TITLE_ACCESS, ViewModelResourceStrings.ALERT_ACCOUNT_GEEN_TOEGANG);
 
-            await DependencyContainer.Instance.Resolve<IApplication>().SwitchUser<INavigationService>(null, null, async that => await that.SetMainPageAsync(Pages.AllAccounts, null, true));
+            await DependencyContainer.Instance.Resolve<IApplication>().SwitchUser<INavigationService>(DependencyContainer.Instance.Resolve<INavigationService>(), null, async that => await that.SetMainPageAsync(Pages.AllAccounts, null, true));
         }
 
         public static void SubscribeLogOnError<T>(this IObservable<T> source)

@@ -1,9 +1,9 @@
 using System;
 using DravaRel.Models.Entities.Accounts;
 
-namespace Magister.Api.Model
+namespace Magister.Core.Model
 {
-    public class HoofdMenuDetailViewModel : Magister.Core.ViewModels.Base.ExtendedBindableObject
+    public class HoofdMenuDetailViewModel : DravaRel.Utils.ExtendedBindableObject
     {
         private int _id;
         private int _parentId;

@@ -2,7 +2,6 @@ using Magister.Api.Model;
 using Magister.Api.Model.Ouderavonden;
 using Magister.Api.Providers.Interfaces;
 using Magister.Core.ObservableCollection;
-using Magister.Core.Properties;
 using Magister.Core.ViewModels.Base;
 using Magister.Core.Interfaces;
 using System;

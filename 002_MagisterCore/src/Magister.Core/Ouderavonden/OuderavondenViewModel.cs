@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using Magister.Api;
 using Xamarin.Forms;
 using System.Collections.Generic;
-using Magister.Core.Extensions;
+using Magister.Core.Extension;
 
 namespace Magister.Core.ViewModels.Ouderavonden
 {

@@ -15,6 +15,7 @@ using DravaRel.Models.Entities.Accounts;
 using Xamarin.Forms;
 using Magister.Api.Interface;
 using Magister.Api.Model.Opdrachten;
+using DravaRel.Utils;
 using Command = Xamarin.Forms.Command;
 
 namespace Magister.Core.ViewModels

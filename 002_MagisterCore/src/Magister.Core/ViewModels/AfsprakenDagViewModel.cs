@@ -8,6 +8,7 @@ using Magister.Core.ObservableCollection;
 using Magister.Core.ViewModels.Base;
 using Prism.Navigation;
 using Xamarin.Forms;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels
 {

@@ -19,6 +19,7 @@ using PrivilegeName = DravaRel.Models.Entities.Accounts.PrivilegeName;
 using AccessType = DravaRel.Models.Entities.Accounts.AccessType;
 using Magister.Core.Interfaces;
 using Plugin.Connectivity.Abstractions;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels
 {
@@ -240,7 +241,7 @@ namespace Magister.Core.ViewModels
             // De eerste en laatste datum wat beschikbaar is maximaal, en kan niet verder gaan dan de
             // de eerste week van vorig schooljaar, en de laatste week van dit schooljaar
             var eersteDatum = DateTimeHelper.GetPeriodeJaar(SelectedDate);
-            eersteDatum.Begin = eersteDatum.Begin.StartOfWeek(DayOfWeek.Monday);
+            eersteDatum.Begin = DateTimeExtensions.StartOfWeek(eersteDatum.Begin, DayOfWeek.Monday);
             eersteDatum.End = eersteDatum.End.EndOfWeek(DayOfWeek.Sunday);
 
             MinimumDate = eersteDatum.Begin;
@@ -405,7 +406,7 @@ namespace Magister.Core.ViewModels
                 AfspraakDagViewModelCollection.Add(viewModel);
 
                 // Maak ook items aan voor de navigator
-                if (datum.Date == datum.StartOfWeek(DayOfWeek.Monday).Date)
+                if (datum.Date == DateTimeExtensions.StartOfWeek(datum, DayOfWeek.Monday).Date)
                 {
                     NavigatorWeekViewModelCollection.Add(new NavigatorWeekViewModel {Date = datum});
                 }

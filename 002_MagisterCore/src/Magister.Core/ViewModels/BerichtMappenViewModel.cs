@@ -100,7 +100,7 @@ namespace Magister.Core.ViewModels
                                                                                           {
                                                                                               var maps = await berichtProvider.CreateMapWithNameAsync(result.Text, UserContextService.HuidigKindPersoonId);
                                                                                               HandleResult(maps);
-                                                                                          }, requestData: false);
+                                                                                          }, false);
                                                                          await HandleApiErrorResult(apiResult);
                                                                      }
                                                                  }));
@@ -116,7 +116,7 @@ namespace Magister.Core.ViewModels
                                                                                      {
                                                                                          await berichtProvider.WijzigMapAsync(map, UserContextService.HuidigKindPersoonId);
                                                                                          await ResetToSelectionMode(SelectionMode.Default);
-                                                                                     }, requestData: false);
+                                                                                     }, false);
                                                                 }
                                                             }, _ => CanHernoemMap));
 
@@ -348,7 +348,7 @@ namespace Magister.Core.ViewModels
                                          }
                                      }
                                  }
-                             }, requestData: false);
+                             }, false);
 
             await ResetToSelectionMode(SelectionMode.Default);
         }

@@ -20,6 +20,7 @@ using Xamarin.Forms;
 using ReactiveUI;
 using Unity;
 using System.Threading;
+using DravaRel.Utils.Logging;
 
 namespace Magister.Core.ViewModels
 {

@@ -137,8 +137,8 @@ namespace Magister.Core.ViewModels
         public async System.Threading.Tasks.Task GetDataInternalAsync()
         {
             var bronnen = SelectedObject == null
-                ? await bronnenProvider.GetBronMappenAsync(UserContextService.HuidigKindPersoonId)
-                : await bronnenProvider.GetBronnenFromMapAsync(UserContextService.HuidigKindPersoonId, SelectedObject);
+                ? await bronnenProvider.GetBronMappenAsync(UserContextService.HuidigKindPersoonId, Source.Internal)
+                : await bronnenProvider.GetBronnenFromMapAsync(UserContextService.HuidigKindPersoonId, SelectedObject, Source.Internal);
             await HandleResult(bronnen);
 
             NoData = Collection.Count == 0;

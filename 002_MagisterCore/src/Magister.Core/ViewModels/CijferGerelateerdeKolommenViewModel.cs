@@ -67,7 +67,7 @@ namespace Magister.Core.ViewModels
             try
             {
                 // cache first
-                FillCollection(await cijferProvider.GetCijfersGerelateerdeKolommenAsync(UserContextService.HuidigKindPersoonId, kolomId));
+                FillCollection(await cijferProvider.GetCijfersGerelateerdeKolommenAsync(UserContextService.HuidigKindPersoonId, kolomId, Source.Internal));
 
                 if (ShouldRefresh())
                 {

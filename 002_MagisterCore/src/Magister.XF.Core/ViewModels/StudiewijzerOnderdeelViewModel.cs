@@ -85,7 +85,7 @@ namespace Magister.Core.ViewModels
         {
             try
             {
-                SelectedObject = await studiewijzersProvider.GetStudiewijzerOnderdeelAsync(UserContextService.HuidigKindPersoonId, studiewijzerId, studiewijzerOnderdeelId);
+                SelectedObject = await studiewijzersProvider.GetStudiewijzerOnderdeelAsync(UserContextService.HuidigKindPersoonId, studiewijzerId, studiewijzerOnderdeelId, Api.Enum.Source.Internal);
 
                 // Data synchroniseren indien nodig
                 if (this.ShouldRefresh(SelectedObject.StudiewijzerOnderdeelDetail))
@@ -124,7 +124,7 @@ namespace Magister.Core.ViewModels
         {
             foreach (StudiewijzerOnderdeelBijlage bijlage in SelectedObject.Bronnen.Where(b => b.ModuleSoort == Api.Enum.ModuleSoort.Opdrachtcentrum))
             {
-                Api.Model.Opdrachten.Opdracht opdracht = await opdrachtenProvider.GetOpdrachtDetailAsync(UserContextService.HuidigKindPersoonId, bijlage.Referentie);
+                Api.Model.Opdrachten.Opdracht opdracht = await opdrachtenProvider.GetOpdrachtDetailAsync(UserContextService.HuidigKindPersoonId, bijlage.Referentie, Api.Enum.Source.Internal);
                 bijlage.SubOmschrijving = opdracht?.DisplayStatusDatum;
             }
         }

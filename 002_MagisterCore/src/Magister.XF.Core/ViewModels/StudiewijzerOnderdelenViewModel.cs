@@ -3,7 +3,6 @@ using Magister.Api.Interface;
 using Magister.Api.Model;
 using Magister.Api.Providers;
 using Magister.Api.Providers.Interfaces;
-using Magister.Api.Providers.MessageService;
 using Magister.Core.Enums;
 using Magister.Core.Helper;
 using Magister.Core.Interfaces;

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using Magister.Api.Model;
 using Magister.Api.Providers;
 using Magister.Api.Providers.Interfaces;
-using Magister.Api.Providers.MessageService;
 using Magister.Core.Enums;
 using Magister.Core.Helper;
 using Magister.Core.Interfaces;

@@ -62,7 +62,7 @@ namespace Magister.Core.ViewModels
         }
 
         public Command GelezenCommand => new Command(() => NavigationService.PopPopupAsync());
-        public Command OpenUrlCommand => new Command(() => Device.OpenUri(new Uri($"{IAMSettings.GetAuthorityUrl()}/profile")));
+        public Command OpenUrlCommand => new Command(() => Device.OpenUri(new Uri($"{IAMSettings.GetAuthorityUrl(UserAccountsProvider?.GetActiveUserAccount()?.SchoolHost)}/profile")));
 
         public UpdateViewModel()
         {

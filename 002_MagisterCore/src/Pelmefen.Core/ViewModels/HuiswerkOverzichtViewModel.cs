@@ -1,18 +1,17 @@
-using Pelmefen.Api;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.EventArgs;
-using Pelmefen.Api.Extension;
-using Pelmefen.Api.Helper;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Core.Enums;
-using Pelmefen.Core.Interfaces;
-using Pelmefen.Core.ObservableCollection;
-using Pelmefen.Core.Pages.ViewModels;
-using Pelmefen.Core.Resource;
-using Pelmefen.Core.ViewModels.Base;
+using Magister.Api;
+using Magister.Api.Enum;
+using Magister.Api.EventArgs;
+using Magister.Api.Extension;
+using Magister.Api.Helper;
+using Magister.Api.Interface;
+using Magister.Api.Model;
+using Magister.Api.Providers;
+using Magister.Api.Providers.Interfaces;
+using Magister.Core.Enums;
+using Magister.Core.Interfaces;
+using Magister.Core.ObservableCollection;
+using Magister.Core.Resource;
+using Magister.Core.ViewModels.Base;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +19,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
-namespace Pelmefen.Core.ViewModels
+namespace Magister.Core.ViewModels
 {
     public class HuiswerkOverzichtViewModel : ViewModelCollection<Afspraak>, IInitializable
     {
@@ -49,7 +48,7 @@ namespace Pelmefen.Core.ViewModels
 
         List<DateTime> DateQueue = new List<DateTime>();
 
-        public PelmefenObservableCollection<HuiswerkGroupObservableCollection> GroupedCollection = new PelmefenObservableCollection<HuiswerkGroupObservableCollection>();
+        public MagisterObservableCollection<HuiswerkGroupObservableCollection> GroupedCollection = new MagisterObservableCollection<HuiswerkGroupObservableCollection>();
 
         public Command GotoDetailCommand
         {
@@ -169,13 +168,13 @@ namespace Pelmefen.Core.ViewModels
 
         public async override Task GetDataExternalAsync()
         {
-            var apiResult = await TryApiCall(() => GetDataForPeriodeExternAsync(SelectedDate), showErrorBox: false);
+            var apiResult = await TryApiCall(() => GetDataForPeriodeExternAsync(SelectedDate), false);
             await HandleApiErrorResult(apiResult);
         }
 
         void GetDataInternalAsync()
         {
-            var period = DateTimeHelper.GetPeriod(SelectedDate, Pelmefen.Api.Helper.TijdEenheid.Week);
+            var period = DateTimeHelper.GetPeriod(SelectedDate, Magister.Api.Helper.TijdEenheid.Week);
             var periodUTC = new PeriodUTC(period.Begin, period.End);
             var list = afsprakenProvider.GetAfsprakenEnMaatregelenEnExamensFromCache(periodUTC);
             HandleCollection(list, SelectedDate.Ticks);

@@ -1,14 +1,14 @@
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Core.Interfaces;
-using Pelmefen.Core.ViewModels.Base;
+using Magister.Api.Enum;
+using Magister.Api.Model;
+using Magister.Api.Providers;
+using Magister.Api.Providers.Interfaces;
+using Magister.Core.Interfaces;
+using Magister.Core.ViewModels.Base;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
 
-namespace Pelmefen.Core.ViewModels
+namespace Magister.Core.ViewModels
 {
     public class HuiswerkViewModel : ViewModelDetail<Afspraak>, IInitializable
     {
@@ -143,7 +143,7 @@ namespace Pelmefen.Core.ViewModels
             {
                 await ((AfsprakenProvider)afsprakenProvider).UpdateAfspraakAsync(SelectedObject, UserContextService.HuidigKindPersoonId);
                 HandleUpdate(SelectedObject);
-            }, showErrorBox: false);
+            }, false);
             await HandleApiErrorResult(apiResult);
             RaisePropertyChanged(nameof(DisplayAfrondenHuiswerk));
             updating = false;
@@ -166,7 +166,7 @@ namespace Pelmefen.Core.ViewModels
                 externalGet = true;
                 HandleResult(await afsprakenProvider.GetAfspraakAsync(SelectedObject.AfspraakId, Source.External, UserContextService.HuidigKindPersoonId));
                 externalGet = false;
-            }, showErrorBox: false);
+            }, false);
             await HandleApiErrorResult(apiResult);
         }
 

@@ -1,13 +1,13 @@
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.Model;
-using Pelmefen.Core.Interfaces;
-using Pelmefen.Core.Resource;
-using Pelmefen.Core.ViewModels.Base;
+using Magister.Api.Enum;
+using Magister.Api.Model;
+using Magister.Core.Interfaces;
+using Magister.Core.Resource;
+using Magister.Core.ViewModels.Base;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
-namespace Pelmefen.Core.ViewModels
+namespace Magister.Core.ViewModels
 {
     public class KeuzewerktijdInhoudViewModel : ViewModelDetail<KeuzewerktijdKeuze>, IInitializable
     {

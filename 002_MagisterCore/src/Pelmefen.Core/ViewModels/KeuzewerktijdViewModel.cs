@@ -1,21 +1,22 @@
 using Acr.UserDialogs;
-using Pelmefen.Api;
-using Pelmefen.Api.Enum;
-using Pelmefen.Api.EventArgs;
-using Pelmefen.Api.Interface;
-using Pelmefen.Api.Model;
-using Pelmefen.Api.Providers;
-using Pelmefen.Api.Providers.Interfaces;
-using Pelmefen.Core.Enums;
-using Pelmefen.Core.Interfaces;
-using Pelmefen.Core.ObservableCollection;
-using Pelmefen.Core.ViewModels.Base;
+using Magister.Api;
+using Magister.Api.Enum;
+using Magister.Api.EventArgs;
+using Magister.Api.Interface;
+using Magister.Api.Model;
+using Magister.Api.Providers;
+using Magister.Api.Providers.Interfaces;
+using Magister.Core.Enums;
+using Magister.Core.Interfaces;
+using Magister.Core.ObservableCollection;
+using Magister.Core.ViewModels.Base;
 using DravaRel.Models.Entities.Accounts;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using DravaRel.Utils;
 
-namespace Pelmefen.Core.ViewModels
+namespace Magister.Core.ViewModels
 {
     public class KeuzewerktijdViewModel : ViewModelDetail<Keuzewerktijd>, IInitializable
     {
@@ -181,7 +182,7 @@ namespace Pelmefen.Core.ViewModels
                 Period period = new Period(SelectedObject.Begin, SelectedObject.Einde);
                 var newSelectedObject = await keuzewerktijdProvider.GetKeuzewerktijdAsync(period, UserContextService.HuidigKindPersoonId);
                 Initialize((newSelectedObject, false));
-            }, showErrorBox: false);
+            }, false);
             await HandleApiErrorResult(apiResult);
             return succeed;
         }
@@ -256,7 +257,7 @@ namespace Pelmefen.Core.ViewModels
                 }
 
                 await afsprakenProvider.ReplaceAfspraakKWTAsync(idAfspraakVanaf, idAfspraakNaar, UserContextService.HuidigKindPersoonId);
-            }, showErrorBox: false);
+            }, false);
             await HandleApiErrorResult(apiResult);
         }
 

@@ -7,7 +7,6 @@ using Magister.Api.Interface;
 using Magister.Core.Interfaces;
 
 using Magister.Api.Exceptions;
-using Magister.Core.Interfaces.Services;
 using Magister.Core.Resource;
 using Magister.Api.Providers;
 using Magister.Api.Providers.Interfaces;
@@ -16,6 +15,7 @@ using Magister.Api.Model.Base;
 using Magister.Core.Mapper;
 using Magister.Core.Helper;
 using Magister.Core.ViewModels.Base;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels.Accounts
 {

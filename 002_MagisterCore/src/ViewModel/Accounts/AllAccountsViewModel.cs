@@ -15,6 +15,7 @@ using Magister.Core.Interfaces;
 using Magister.Core.Helper;
 using Magister.Core.Mapper;
 using DravaRel.ViewModels;
+using IApplication = Magister.Api.Interface.IApplication;
 
 namespace Magister.Core.ViewModels.Accounts
 {
@@ -31,11 +32,11 @@ namespace Magister.Core.ViewModels.Accounts
             PageTitle = "Accounts";
             AccountCollection = new ObservableCollection<AccountsViewModel>();
 
-            messengerService.Subscribe<UserAccountsProvider>(this, UserAccountsProvider.MESSAGE_ACCOUNT_CREATED_OR_UPDATED, sender =>
+            messengerService.Subscribe<UserAccountsProvider>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_CREATED_OR_UPDATED, sender =>
             {
                 NavigateFromCreateOrUpdateMessage();
             });
-            messengerService.Subscribe<UserAccountsProvider>(this, UserAccountsProvider.MESSAGE_ACCOUNT_DELETED, sender =>
+            messengerService.Subscribe<UserAccountsProvider>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_DELETED, sender =>
             {
                 GetAccountsFromCache();
             });

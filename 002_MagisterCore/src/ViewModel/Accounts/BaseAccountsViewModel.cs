@@ -14,6 +14,7 @@ using Magister.Core.ViewModels.Base;
 using Magister.Api.Interface;
 using Magister.Api.Helper;
 using DravaRel.ViewModels;
+using IApplication = Magister.Api.Interface.IApplication;
 using Magister.Core.Resource;
 using Magister.Core.Helper;
 

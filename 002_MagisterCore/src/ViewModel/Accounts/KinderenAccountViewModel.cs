@@ -1,10 +1,10 @@
 using DravaRel.ViewModels;
+using IApplication = Magister.Api.Interface.IApplication;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Magister.Core.Interfaces.Services;
 using Magister.Core.Mapper;
 using Magister.Api.Exceptions;
 using Magister.Api.Interface;
@@ -30,8 +30,8 @@ namespace Magister.Core.ViewModels.Accounts
         {
             KinderenCollection = new ObservableCollection<AccountsViewModel>();
 
-            this.messengerService.Subscribe<UserAccountsProvider>(this, UserAccountsProvider.MESSAGE_ACCOUNT_CREATED_OR_UPDATED, OnAccountCreatedOrUpdatedMessage);
-            this.messengerService.Subscribe<UserAccountsProvider, List<UserAccount>>(this, UserAccountsProvider.MESSAGE_ACCOUNT_DELETED, async (s, k) => await OnAccountDeletedMessage(s, k));
+            this.messengerService.Subscribe<UserAccountsProvider>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_CREATED_OR_UPDATED, OnAccountCreatedOrUpdatedMessage);
+            this.messengerService.Subscribe<UserAccountsProvider, List<UserAccount>>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_DELETED, async (s, k) => await OnAccountDeletedMessage(s, k));
         }
 
         #region Properties
@@ -53,8 +53,8 @@ namespace Magister.Core.ViewModels.Accounts
 
         public override void CleanUp()
         {
-            messengerService.Unsubscribe<UserAccountsProvider>(this, UserAccountsProvider.MESSAGE_ACCOUNT_CREATED_OR_UPDATED);
-            messengerService.Unsubscribe<UserAccountsProvider, List<UserAccount>>(this, UserAccountsProvider.MESSAGE_ACCOUNT_DELETED);
+            messengerService.Unsubscribe<UserAccountsProvider>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_CREATED_OR_UPDATED);
+            messengerService.Unsubscribe<UserAccountsProvider, List<UserAccount>>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_DELETED);
         }
 
         public override void Initialize(object parameter)

@@ -111,6 +111,13 @@ namespace DravaRel.Views.Controls
             }
         }
 
+        private T GetParent<T>(Element element) where T : Element
+        {
+            while (element != null && !(element is T))
+                element = element.Parent;
+            return (T)element;
+        }
+
         [Obsolete]
         private void OnItemTapped()
         {

@@ -11,12 +11,19 @@ namespace DravaRel.Views.Pages
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class StartPage : ContentPage
 	{
+		private StartPage StartPageName;
+
+		public StartPage()
+		{
+			InitializeComponent();
+		}
+
 		private DataTemplate CreateJarigeTemplate()
 		{
 			return new DataTemplate(CreateJarigeView);
 		}
 
-		private object CreateJarigeView()
+		internal object CreateJarigeView()
 		{
 			var jarigeGrid = new Grid
 			{

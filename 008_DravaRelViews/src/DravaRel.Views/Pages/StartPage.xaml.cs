@@ -41,7 +41,7 @@ namespace DravaRel.Views.Pages
 
             var frameStyle = new Style(typeof(Frame));
             frameStyle.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = true });
-            frameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(8) });
+            frameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(8) });
 
             var resources = new ResourceDictionary();
             resources.Add("BoolNegationConverter", boolNegationConverter);
@@ -355,7 +355,7 @@ namespace DravaRel.Views.Pages
                 ItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical) { Span = 4 }
             };
             jarigenCollection.SetBinding(ItemsView.ItemsSourceProperty, new Binding("FirstJarigen"));
-            jarigenCollection.SetBinding(MarginProperty, new Binding("HasMoreJarigen", converter: moreJarigenMarginConverter));
+            jarigenCollection.SetBinding(View.MarginProperty, new Binding("HasMoreJarigen", converter: moreJarigenMarginConverter));
 
             var emptyStack = new StackLayout { Spacing = 8 };
             emptyStack.Children.Add(new SvgCachedImage

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using DravaRel.Utils;
 using DravaRel.ViewModels;
-using Xamarin.CustomControls.RepeaterView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -242,7 +242,7 @@ namespace Magister.Core.ViewModels
                 Begin = DuurtHeleDag == false ? (Date.Date + StartTijd).ToUniversalTime() : Date.Date.ToUniversalTime(),
                 Einde = DuurtHeleDag == false ? (Date.Date + EindTijd).ToUniversalTime() : (Date.Date.AddDays(1)).ToUniversalTime(),
                 Status = Status.Ingepland,
-                Type = (AfspraakType)Enum.Parse(typeof(AfspraakType), TypeAfspraak),
+                Type = (AfspraakType)System.Enum.Parse(typeof(AfspraakType), TypeAfspraak),
                 InfoType =  InfoType.Normaal,
                 Subtype = AfspraakSubtype.Gewoon,
                 WeergaveType = 1,
@@ -268,10 +268,20 @@ namespace Magister.Core.ViewModels
         {
             if (newEindTijd <= _startTijd)
             {
-                _startTijd = MaxTimeSpan(new TimeSpan(0, 0, 0), _eindTijd.Add(-new TimeSpan(1, 0, 0)));
+                _startTijd = new TimeSpan(0, 0, 0).MaxTimeSpan(_eindTijd.Add(-new TimeSpan(1, 0, 0)));
                 
                 RaisePropertyChanged("StartTijd");
             }
+        }
+
+        public override Task GetDataExternalAsync()
+        {
+            return Task.FromResult(0);
+        }
+
+        public override Task RefreshDataAsync()
+        {
+            return Task.FromResult(0);
         }
 
         public async Task InitializeAsync(object parameter)

@@ -39,5 +39,6 @@ namespace Magister.Core.Enums
 		OuderavondInschrijvingSamenvatting,
 		ToestemmingenIntro, Toestemmingen, ToestemmingenInformatie, ToestemmingenGelukt, Toestemming,
 		Themas,
+		WelcomePage, ListAccountsPage, HoofdMenuPage, NewFeaturesNagger, ToestemmingenNagger, BijlagenPage,
 	}
 }

@@ -11,5 +11,7 @@ namespace Magister.Core.Interfaces
 		Task<Unit> Login(string schoolHost = null, LOUserInfo existingUserInfo = null);
 
 		Task<Uri> GetProfileUri(UserAccount account);
+
+		Task Logout(UserAccount account);
 	}
 }

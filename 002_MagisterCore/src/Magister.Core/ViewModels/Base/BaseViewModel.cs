@@ -5,6 +5,8 @@ namespace Magister.Core.ViewModels.Base
     using Interfaces;
     using Plugin.Connectivity.Abstractions;
     using Unity;
+    using DravaRel.Utils;
+    using DravaRel.Utils.Logging;
 
     public class BaseViewModel : ExtendedBindableObject, IInitializable
     {

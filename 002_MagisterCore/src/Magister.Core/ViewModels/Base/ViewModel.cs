@@ -15,6 +15,7 @@ namespace Magister.Core.ViewModels.Base
     using Magister.Core.Services;
     using Magister.Api.Providers.Interfaces;
     using Magister.Api;
+    using DravaRel.Utils.Logging;
 
     public abstract class ViewModel : BaseNotifyPropertyChanged
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Magister.Core.Exceptions;
 using Magister.Core.ObservableCollection;
 using Magister.Api.Model.Base;
 using Magister.Api.Extensions;

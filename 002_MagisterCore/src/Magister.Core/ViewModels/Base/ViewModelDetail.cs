@@ -1,7 +1,5 @@
 using System;
 
-using Magister.Core.Exceptions;
-using Magister.Api.Providers.Exceptions;
 using Magister.Core.ObservableCollection;
 using Magister.Api.Model.Base;
 using Magister.Api.Extensions;

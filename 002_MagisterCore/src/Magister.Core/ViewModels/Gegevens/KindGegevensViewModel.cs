@@ -6,7 +6,7 @@ namespace Magister.Core.ViewModels.Gegevens
     using Magister.Api.Model;
     using Magister.Api.Model.Toestemmingen;
     using Magister.Core.Enums;
-    using Magister.Core.Extensions;
+    using Magister.Core.Extension;
     using Magister.Core.Helper;
     using Magister.Core.Interfaces;
     using System;

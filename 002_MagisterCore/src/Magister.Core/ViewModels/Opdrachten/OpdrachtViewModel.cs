@@ -6,7 +6,7 @@ using Magister.Api.Model.Base;
 using Magister.Api.Model.Opdrachten;
 using Magister.Api.Providers;
 using Magister.Api.Providers.Interfaces;
-using Magister.Core.Extensions;
+using Magister.Core.Extension;
 using Magister.Core.Helper;
 using Magister.Core.Interfaces;
 using Magister.Core.Resource;

@@ -6,7 +6,7 @@ using Magister.Api.Enum;
 using Magister.Api.Model.Opdrachten;
 using Magister.Api.Providers;
 using Magister.Core.Enums;
-using Magister.Core.Extensions;
+using Magister.Core.Extension;
 using Magister.Core.Interfaces;
 using Magister.Core.Resource;
 using Magister.Core.ViewModels.Base;
@@ -42,7 +42,7 @@ namespace Magister.Core.ViewModels.Opdrachten
 				var wasHuidigeStatusFilterChanged = huidigeStatusFilter != value;
 
 				huidigeStatusFilter = value;
-				RaisePropertyChanged();
+				RaisePropertyChanged(nameof(HuidigeStatusFilter));
 
 				if (wasHuidigeStatusFilterChanged)
 				{
@@ -59,7 +59,7 @@ namespace Magister.Core.ViewModels.Opdrachten
 			{
 				if (Equals(statusFilterItems, value)) return;
 				statusFilterItems = value;
-				RaisePropertyChanged();
+				RaisePropertyChanged(nameof(StatusFilterItems));
 			}
 		}
 		#endregion

@@ -8,7 +8,6 @@ using Magister.Api.Model;
 using Magister.Api.Model.Ouderavonden;
 using Magister.Api.Providers.Interfaces;
 using Magister.Core.Enums;
-using Magister.Core.Exceptions;
 using Magister.Core.Extension;
 using Magister.Core.Helper;
 using Magister.Core.Interfaces;

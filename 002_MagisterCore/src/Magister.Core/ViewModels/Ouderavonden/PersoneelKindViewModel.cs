@@ -4,6 +4,7 @@ using System.Linq;
 using Magister.Api.Model.Ouderavonden;
 using Magister.Core.Enums;
 using Magister.Core.ViewModels.Base;
+using DravaRel.Utils;
 
 namespace Magister.Core.ViewModels.Ouderavonden
 {
@@ -123,10 +124,10 @@ namespace Magister.Core.ViewModels.Ouderavonden
             }
             var gespreksverzoek = gespreksVerzoeken?.FirstOrDefault(verzoek => verzoek.IdPersoonLeerling == ouderavondPersoneel.IdPersoonLeerling && verzoek.Medewerker.Id == ouderavondPersoneel.Personeelslid.Id);
             PersoneelKeuzeType = gespreksverzoek != null
-                ? OuderavondPersoneelKeuzeType.GespreksVerzoek
+                ? OuderavondPersoneelKeuzeType.Gespreksverzoeken
                 : string.IsNullOrEmpty(ouderavondPersoneel.VakOmschrijving)
-                    ? OuderavondPersoneelKeuzeType.Locatie
-                    : OuderavondPersoneelKeuzeType.Vakleerkracht;
+                    ? OuderavondPersoneelKeuzeType.Overige
+                    : OuderavondPersoneelKeuzeType.Docenten;
 
         }
 

@@ -1,6 +1,5 @@
 using Magister.Api.Interface;
 using Magister.Api.Model;
-using Magister.Api.Model.Enum;
 using Magister.Api.Model.Toestemmingen;
 using Magister.Api.Providers.Interfaces;
 using Magister.Core.Enums;

@@ -4,12 +4,10 @@ using Magister.Api.Helpers;
 using Magister.Api.Interface;
 using Magister.Api.Model;
 using Magister.Core.Enums;
-using Magister.Core.Exceptions;
 using Magister.Core.Helper;
 using Magister.Core.Interfaces;
 using Magister.Core.ObservableCollection;
 using Magister.Core.Services;
-using Magister.Core.Services.Interface;
 using Magister.Core.ViewModels.Base;
 using DravaRel.Models.Entities.Accounts;
 using DravaRel.ViewModels.Localization;
@@ -153,7 +151,7 @@ namespace Magister.Core.ViewModels
       bericht.HeeftBijlagen = false;
       bericht.Soort = Api.Enum.Soort.Mail;
       bericht.Begin = DateTime.Now;
-      bericht.Inhoud = $"{bericht.NieuweInhoud.EntersToHtmlBR()}<br/>{bericht.Inhoud}";
+      bericht.Inhoud = $"{HtmlHelper.EntersToHtmlBR(bericht.NieuweInhoud)}<br/>{bericht.Inhoud}";
       
 
       ApiErrorResult apiErrorResult = await TryApiCall(async () =>

@@ -5,7 +5,6 @@ using Magister.Core.ViewModels.Base;
 using Plugin.DeviceInfo;
 using Magister.Api.Helper;
 using System.Threading.Tasks;
-using Magister.Api.DependencyServices.Analytics;
 using Xamarin.Forms;
 
 namespace Magister.Core.ViewModels
@@ -35,7 +34,7 @@ namespace Magister.Core.ViewModels
       {
         if(string.Equals(applicatie, value, StringComparison.Ordinal)) return;
         applicatie = value;
-        OnPropertyChanged(() => Applicatie);
+        RaisePropertyChanged(() => Applicatie);
       }
     }
 
@@ -47,7 +46,7 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(uitgever, value, StringComparison.Ordinal)) return;
         uitgever = value;
-        OnPropertyChanged(() => Uitgever);
+        RaisePropertyChanged(() => Uitgever);
       }
     }
 
@@ -59,8 +58,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(versie, value, StringComparison.Ordinal)) return;
         versie = value;
-        OnPropertyChanged(() => OpenFeedbackMailCommand);
-        OnPropertyChanged(() => Versie);
+        RaisePropertyChanged(() => OpenFeedbackMailCommand);
+        RaisePropertyChanged(() => Versie);
       }
     }
 
@@ -72,8 +71,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(deviceType, value, StringComparison.Ordinal)) return;
         deviceType = value;
-        OnPropertyChanged(() => OpenFeedbackMailCommand);
-        OnPropertyChanged(() => DeviceType);
+        RaisePropertyChanged(() => OpenFeedbackMailCommand);
+        RaisePropertyChanged(() => DeviceType);
 
       }
     }
@@ -86,8 +85,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(platform, value, StringComparison.Ordinal)) return;
         platform = value;
-        OnPropertyChanged(() => OpenFeedbackMailCommand);
-        OnPropertyChanged(() => Platform);
+        RaisePropertyChanged(() => OpenFeedbackMailCommand);
+        RaisePropertyChanged(() => Platform);
 
       }
     }
@@ -100,8 +99,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(oSVersie, value, StringComparison.Ordinal)) return;
         oSVersie = value;
-        OnPropertyChanged(() => OpenFeedbackMailCommand);
-        OnPropertyChanged(() => OSVersie);
+        RaisePropertyChanged(() => OpenFeedbackMailCommand);
+        RaisePropertyChanged(() => OSVersie);
       }
     }
 
@@ -113,8 +112,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(privacyverklaring, value, StringComparison.Ordinal)) return;
         privacyverklaring = value;
-        OnPropertyChanged(() => OpenPrivacyverklaringCommand);
-        OnPropertyChanged(() => Privacyverklaring);
+        RaisePropertyChanged(() => OpenPrivacyverklaringCommand);
+        RaisePropertyChanged(() => Privacyverklaring);
       }
     }
 
@@ -126,8 +125,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(responsibleDisclosure, value, StringComparison.Ordinal)) return;
         responsibleDisclosure = value;
-        OnPropertyChanged(() => OpenResponsibleDisclosureCommand);
-        OnPropertyChanged(() => ResponsibleDisclosure);
+        RaisePropertyChanged(() => OpenResponsibleDisclosureCommand);
+        RaisePropertyChanged(() => ResponsibleDisclosure);
       }
     }
 
@@ -170,7 +169,7 @@ namespace Magister.Core.ViewModels
       }
       catch (Exception ex)
       {
-        ex.ReportError("OpenUrl", ex.Message);
+        Helpers.ReportError(ex, "OpenUrl", ex.Message);
         return null;
       }
     }

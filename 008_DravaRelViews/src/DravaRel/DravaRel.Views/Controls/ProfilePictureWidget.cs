@@ -1,4 +1,3 @@
-using DravaRel.Models.Contracts;
 using DravaRel.Models.Entities;
 using DravaRel.Models.Entities.Contacten;
 using DravaRel.Models.Entities.Personen;

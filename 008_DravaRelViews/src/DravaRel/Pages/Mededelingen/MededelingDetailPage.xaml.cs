@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DravaRel.Views.MarkupExtensions;
 using DravaRel.ViewModels;
 
 namespace DravaRel.Views.Pages.Mededelingen {

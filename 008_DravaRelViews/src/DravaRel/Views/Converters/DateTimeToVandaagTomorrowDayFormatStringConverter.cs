@@ -10,7 +10,7 @@ namespace DravaRel.Views.Converters
     public class DateTimeToVandaagTomorrowDayFormatStringConverter : BindableObject, IValueConverter
     {
         public static readonly BindableProperty UseColonProperty = BindableProperty.Create("UseColon", typeof(bool), typeof(DateTimeToVandaagTomorrowDayFormatStringConverter));
-        public static readonly BindableProperty IsCapitalizedProperty = BindableProperty.Create("UseColon", typeof(bool), typeof(DateTimeToVandaagTomorrowDayFormatStringConverter), true);
+        public static readonly BindableProperty IsCapitalizedProperty = BindableProperty.Create("IsCapitalized", typeof(bool), typeof(DateTimeToVandaagTomorrowDayFormatStringConverter), true);
 
         public bool UseColon
         {

@@ -9,6 +9,7 @@ namespace DravaRel.Views.Pages
     using System.Diagnostics.CodeAnalysis;
     using Xamarin.Forms;
     using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+    using Xamarin.Forms.Xaml;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewAfspraakPage : ModalContentPage

@@ -92,7 +92,7 @@ namespace Magister.Core.ViewModels
                     else
                     {
                         var dialogService = DependencyContainer.Instance.Resolve<IDialogService>();
-                        dialogService.ShowToast("Geen toestemmingen...");
+                        dialogService.ShowToast("Geen toestemmingen...", null);
                     }
                 }));
             }

@@ -138,7 +138,7 @@ namespace Magister.Core.ViewModels
                 navigationService.NavigateToPageAsync(Pages.Bericht, (parameter.Id, parameter.MapId));
             }));
 
-        public ICommand VerwijderCommand => Commands.GetLogCommand(async obj =>
+        public ICommand VerwijderCommand => Commands.GetLogCommand<object>(async obj =>
         {
             if (mode == SelectionMode.Default)
             {
@@ -151,7 +151,7 @@ namespace Magister.Core.ViewModels
 
         public bool CanDeleteMessages => IsConnected && HeeftBerichtMakenRecht() && SelectedCollection.Count > 0;
 
-        public ICommand VerwijderMultiCommand => Commands.GetLogCommand(async obj =>
+        public ICommand VerwijderMultiCommand => Commands.GetLogCommand<object>(async obj =>
         {
             if (mode == SelectionMode.Berichten)
             {
@@ -177,7 +177,7 @@ namespace Magister.Core.ViewModels
             }
         }, obj => CanMarkeerMessage));
 
-        public ICommand OngelezenCommand => Commands.GetLogCommand(async obj =>
+        public ICommand OngelezenCommand => Commands.GetLogCommand<object>(async obj =>
         {
             if (obj != null)
             {

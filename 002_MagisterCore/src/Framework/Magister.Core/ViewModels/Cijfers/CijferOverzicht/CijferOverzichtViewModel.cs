@@ -7,7 +7,6 @@ using Magister.Core.Enums;
 using Magister.Core.Interfaces;
 using Magister.Core.Mapper;
 using Magister.Core.ViewModels.Base;
-using Magister.Core.Views.Cijfers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -173,7 +172,7 @@ namespace Magister.Core.ViewModels
             if (periodeList.Count == 0)
             {
                 if (IsShowing)
-                    RaisePropertyChanged(nameof(RebuildUI));
+                    RaisePropertyChanged("RebuildUI");
                 else
                     isDirty = true;
 
@@ -187,7 +186,7 @@ namespace Magister.Core.ViewModels
                 if (!IsPulledToRefresh)
                 {
                     if (IsShowing)
-                        RaisePropertyChanged(nameof(RebuildUI));
+                        RaisePropertyChanged("RebuildUI");
                     else
                         isDirty = true;
                 }
@@ -197,7 +196,7 @@ namespace Magister.Core.ViewModels
                 if (IsPulledToRefresh || providerNotification)
                 {
                     if (IsShowing)
-                        RaisePropertyChanged(nameof(RefreshListviewBindings));
+                        RaisePropertyChanged("RefreshListviewBindings");
                     else
                         refreshListviewBindings = true;
 
@@ -207,7 +206,7 @@ namespace Magister.Core.ViewModels
                 if (!IsPulledToRefresh && CijferPeriodes != null && CijferPeriodes.Count > 0)
                 {
                     if (IsShowing)
-                        RaisePropertyChanged(nameof(SetCurrentPage));
+                        RaisePropertyChanged("SetCurrentPage");
                     else
                         setCurrentPage = true;
                 }
@@ -244,14 +243,14 @@ namespace Magister.Core.ViewModels
 
             if (isDirty)
             {
-                RaisePropertyChanged(nameof(RebuildUI));
+                RaisePropertyChanged("RebuildUI");
                 isDirty = false;
             }
 
             if (setCurrentPage)
             {
-                RaisePropertyChanged(nameof(RebuildUI));
-                RaisePropertyChanged(nameof(SetCurrentPage));
+                RaisePropertyChanged("RebuildUI");
+                RaisePropertyChanged("SetCurrentPage");
                 setCurrentPage = false;
             }
 
@@ -263,7 +262,7 @@ namespace Magister.Core.ViewModels
 
             if (refreshListviewBindings)
             {
-                RaisePropertyChanged(nameof(RefreshListviewBindings));
+                RaisePropertyChanged("RefreshListviewBindings");
                 refreshListviewBindings = false;
                 providerNotification = false;
             }

@@ -7,7 +7,6 @@ using Magister.Core.Enums;
 using Magister.Core.Interfaces;
 using Magister.Core.Mapper;
 using Magister.Core.ViewModels.Base;
-using Magister.Core.Views.Cijfers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

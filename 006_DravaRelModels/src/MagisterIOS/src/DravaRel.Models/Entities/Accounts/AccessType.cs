@@ -15,6 +15,14 @@ namespace DravaRel.Models.Entities.Accounts
         Inzien = Read,
         Insert = Create,
         Updaten = Update,
-        WriteOnly = Update
+        WriteOnly = Update,
+        Creeren = Create,
+        Leesbewerking = Read,
+        RO = Read,
+        Edit = Update,
+        Modify = Update,
+        MuteerbaarRecht = Update,
+        RW = Update,
+        Write = Update
     }
 }

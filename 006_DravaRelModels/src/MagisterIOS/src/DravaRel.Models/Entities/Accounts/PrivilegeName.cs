@@ -85,6 +85,44 @@ namespace DravaRel.Models.Entities.Accounts
         [EnumMember(Value = "StudiewijzerDocument")]
         StudiewijzerDocument,
         [EnumMember(Value = "ProjectDocument")]
-        ProjectDocument
+        ProjectDocument,
+        [EnumMember(Value = "Agenda")]
+        Agenda,
+        [EnumMember(Value = "BerichtenBasis")]
+        BerichtenBasis,
+        [EnumMember(Value = "HUISWERK")]
+        HUISWERK,
+        [EnumMember(Value = "KEUZEWERKTIJD")]
+        KEUZEWERKTIJD,
+        [EnumMember(Value = "Kalender")]
+        Kalender,
+        [EnumMember(Value = "MailboxenAanmaken")]
+        MailboxenAanmaken,
+        [EnumMember(Value = "Opdracht")]
+        Opdracht,
+        [EnumMember(Value = "OuderEersteStapRegistratieVerzorging")]
+        OuderEersteStapRegistratieVerzorging,
+        [EnumMember(Value = "OuderLesdagShopperForm")]
+        OuderLesdagShopperForm,
+        [EnumMember(Value = "OverPersoonLeerlingPersoonslijstEmail")]
+        OverPersoonLeerlingPersoonslijstEmail,
+        [EnumMember(Value = "OverPersoonLeerlingPersoonslijstEmailPrive")]
+        OverPersoonLeerlingPersoonslijstEmailPrive,
+        [EnumMember(Value = "OverPersoonLeerlingPersoonslijstMobiel")]
+        OverPersoonLeerlingPersoonslijstMobiel,
+        [EnumMember(Value = "OverPersoonLeerlingSchermlijstPersoonslijstActief")]
+        OverPersoonLeerlingSchermlijstPersoonslijstActief,
+        [EnumMember(Value = "PersoonlijkeInfo29")]
+        PersoonlijkeInfo29,
+        [EnumMember(Value = "PersoonlijkeInfo30")]
+        PersoonlijkeInfo30,
+        [EnumMember(Value = "PersoonlijkeInfo31")]
+        PersoonlijkeInfo31,
+        [EnumMember(Value = "PersoonlijkeInfo32")]
+        PersoonlijkeInfo32,
+        [EnumMember(Value = "Rooster")]
+        Rooster,
+        [EnumMember(Value = "Ouderavonden")]
+        Ouderavonden
     }
 }

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace DravaRel.Views.Controls
+{
+    public class CustomSearchBar : SearchBar
+    {
+    }
+}

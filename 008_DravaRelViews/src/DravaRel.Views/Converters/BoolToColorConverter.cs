@@ -1,0 +1,17 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace DravaRel.Views.Converters
+{
+    public class BoolToColorConverter : IValueConverter
+    {
+        public Color TrueColor { get; set; }
+
+        public Color FalseColor { get; set; }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is bool b && b ? TrueColor : FalseColor;
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => value is Color color && color == TrueColor;
+    }
+}
