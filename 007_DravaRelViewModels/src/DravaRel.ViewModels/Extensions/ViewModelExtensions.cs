@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
-using System.Reflection;
 using DynamicData;
 using DynamicData.Binding;
 using DravaRel.Utils;
@@ -111,15 +110,6 @@ namespace DravaRel.ViewModels.Extensions
             return viewModel.Services.Connectivity
                 .WhenValueChanged(conn => conn.IsConnected, notifyOnInitialValue)
                 .Do(isConnected => viewModel.SetPropertyValue(property, isConnected));
-        }
-
-        private static void SetPropertyValue<TViewModel, TProperty>(this TViewModel viewModel,
-            Expression<Func<TViewModel, TProperty>> property, TProperty value)
-        {
-            if (property.Body is MemberExpression member && member.Member is PropertyInfo propertyInfo)
-            {
-                propertyInfo.SetValue(viewModel, value);
-            }
         }
     }
 }
