@@ -245,7 +245,7 @@ namespace Xamarin.Forms
             for (int i = 0; i < parts.Count; i++)
             {
                 var (b, o) = parts[i];
-                if (!o.TryGetValue(out var v)) v = b.FallbackValue ?? BindableProperty.UnsetValue;
+                if (!o.TryGetValue(out var v)) v = b.FallbackValue;
                 else
                 {
                     if (b.Converter != null) v = b.Converter.Convert(v, typeof(object), b.ConverterParameter, CultureInfo.CurrentUICulture);

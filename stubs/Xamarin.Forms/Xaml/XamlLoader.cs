@@ -389,7 +389,7 @@ namespace Xamarin.Forms.Xaml
             {
                 if (child is XElement e)
                 {
-                    if (IsDirective(e))
+                    if (IsDirective(e) && !xTypes.ContainsKey(e.Name.LocalName))
                     {
                         if (e.Name.LocalName != "Arguments")
                             throw Error("unsupported x:" + e.Name.LocalName + " element", e);
@@ -706,7 +706,9 @@ namespace Xamarin.Forms.Xaml
             if (children.Count == 1)
             {
                 var value = Provide(Create(children[0], ctx, out var key), obj, m, ctx, children[0]);
-                if (!isCollection || value == null || m.Type.IsInstanceOfType(value) || value is BindingBase || value is DynamicResource || value is string)
+                var itemFits = isCollection && value != null && m.Type.GetInterfaces().Append(m.Type)
+                    .Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>) && i.GetGenericArguments()[0].IsInstanceOfType(value));
+                if (!isCollection || value == null || m.Type.IsInstanceOfType(value) || (!itemFits && (value is BindingBase || value is DynamicResource || value is string)))
                 {
                     SetMember(obj, m, value, ctx, children[0]);
                     return;
