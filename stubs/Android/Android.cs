@@ -4,6 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+namespace Android
+{
+    public sealed class Resource
+    {
+        public sealed class Attribute
+        {
+            public const int ProgressBarStyleHorizontal = 16842872;
+        }
+    }
+}
+
 namespace Android.Runtime
 {
     public enum JniHandleOwnership { DoNotTransfer, TransferLocalRef, TransferGlobalRef }
@@ -29,6 +40,7 @@ namespace Android.OS
     }
 
     public interface IParcelable { }
+    public interface IBinder { }
 
     public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
 
@@ -119,6 +131,9 @@ namespace Android.Content
     {
         public static string DataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "magister-device");
         public static List<Intent> StartedActivities { get; } = new List<Intent>();
+        public const string NotificationService = "notification";
+        public const string InputMethodService = "input_method";
+        private readonly Dictionary<string, object> services = new Dictionary<string, object>();
 
         public virtual Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
         public virtual Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
@@ -126,6 +141,17 @@ namespace Android.Content
         public virtual Java.IO.File CacheDir => new Java.IO.File(Path.Combine(DataDirectory, "cache"));
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual void StartActivity(Intent intent) => StartedActivities.Add(intent);
+
+        public virtual object GetSystemService(string name)
+        {
+            lock (services)
+            {
+                if (!services.TryGetValue(name, out var service))
+                    services[name] = service = name == NotificationService ? new Android.App.NotificationManager()
+                        : name == InputMethodService ? new Android.Views.InputMethods.InputMethodManager() : null;
+                return service;
+            }
+        }
     }
 
     public class Intent
@@ -190,6 +216,27 @@ namespace Android.App
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
 
+    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4 }
+
+    public class NotificationChannel
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public string Id { get; }
+        public string Name { get; }
+        public NotificationImportance Importance { get; }
+    }
+
+    public class NotificationManager
+    {
+        private readonly List<NotificationChannel> channels = new List<NotificationChannel>();
+        public IList<NotificationChannel> NotificationChannels { get { lock (channels) return channels.ToArray(); } }
+
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            lock (channels) { if (!channels.Exists(c => c.Id == channel.Id)) channels.Add(channel); }
+        }
+    }
+
     public static class Application
     {
         public static Android.Content.Context Context { get; set; } = new Android.Content.Context();
@@ -203,6 +250,7 @@ namespace Android.App
         public Android.Views.LayoutInflater LayoutInflater { get; } = new Android.Views.LayoutInflater();
         public bool IsFinishing { get; private set; }
         public bool IsInBackground { get; private set; }
+        public Android.Views.View CurrentFocus { get; set; }
 
         public Activity() { Application.Context = this; }
 

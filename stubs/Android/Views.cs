@@ -102,6 +102,7 @@ namespace Android.Views
         public int MinWidth { get; private set; }
         public bool WillNotDraw { get; private set; }
         public int[] Padding { get; private set; } = new int[4];
+        public Android.OS.IBinder WindowToken { get; set; }
 
         public void AddChild(int id, View child) { child.Id = id; children[id] = child; }
         public View FindViewById(int id) => children.TryGetValue(id, out var v) ? v : null;
@@ -134,6 +135,23 @@ namespace Android.Views
     public class LayoutInflater
     {
         public View Inflate(int resource, ViewGroup root) => new ViewGroup(Android.App.Application.Context) { Id = resource };
+    }
+}
+
+namespace Android.Views.InputMethods
+{
+    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+
+    public class InputMethodManager
+    {
+        public bool IsAcceptingText { get; set; }
+
+        public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags)
+        {
+            var wasShown = IsAcceptingText && windowToken != null;
+            if (wasShown) IsAcceptingText = false;
+            return wasShown;
+        }
     }
 }
 

@@ -7,6 +7,7 @@ using DravaRel.Android.Shared.Renderers;
 using DravaRel.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using ListView = Xamarin.Forms.ListView;
 
 [assembly: ExportRenderer(typeof(CustomListView), typeof(CustomListViewRenderer))]
 

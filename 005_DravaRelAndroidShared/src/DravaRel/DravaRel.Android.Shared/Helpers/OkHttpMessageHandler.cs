@@ -23,7 +23,7 @@ namespace DravaRel.Android.Shared.Helpers
 
         protected override async Task<Proxy> GetJavaProxy(Uri destination, CancellationToken cancellationToken)
         {
-            Proxy proxy = Proxy.NoProxy;
+            Proxy proxy = Java.Net.Proxy.NoProxy;
             if (destination != null)
             {
                 var proxyHost = JavaSystem.GetProperty("http.proxyHost");

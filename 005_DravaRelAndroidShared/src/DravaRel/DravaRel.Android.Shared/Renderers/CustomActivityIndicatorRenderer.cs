@@ -3,7 +3,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
-using ActivityIndicator = DravaRel.Views.Controls.ActivityIndicator;
+using ActivityIndicator = Xamarin.Forms.ActivityIndicator;
+using ProgressBar = Android.Widget.ProgressBar;
 
 namespace DravaRel.Android.Shared.Renderers
 {
