@@ -298,6 +298,11 @@ namespace Xamarin.Forms
         }
     }
 
+    public static class DataTemplateExtensions
+    {
+        public static void SetBinding(this DataTemplate self, BindableProperty targetProperty, string path) => self.SetBinding(targetProperty, new Binding(path));
+    }
+
     public class DataTemplate : ElementTemplate
     {
         public DataTemplate() { }

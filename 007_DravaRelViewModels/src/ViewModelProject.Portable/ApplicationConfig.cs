@@ -8,13 +8,13 @@ namespace DravaRel.ViewModels
 {
     public class ApplicationConfig : IApplicationConfig
     {
-        public ApplicationConfig(IIdentityAccessManagementConfig identityManagementConfig,
-            IPincodeConfig? pincodeConfig, IPiwikOptions piwikOptions, UserAgent userAgent,
+        public ApplicationConfig(IIdentityAccessManagementConfig identityAccessManagement,
+            IPincodeConfig? pincodes, IPiwikOptions piwikOptions, UserAgent userAgent,
             DefaultRequestHeaders defaultRequestHeaders)
         {
             IdentityAccessManagement =
-                identityManagementConfig ?? throw new ArgumentNullException(nameof(identityManagementConfig));
-            Pincode = pincodeConfig;
+                identityAccessManagement ?? throw new ArgumentNullException(nameof(identityAccessManagement));
+            Pincode = pincodes;
             PiwikOptions = piwikOptions ?? throw new ArgumentNullException(nameof(piwikOptions));
             UserAgent = userAgent ?? throw new ArgumentNullException(nameof(userAgent));
             DefaultRequestHeaders = defaultRequestHeaders ??

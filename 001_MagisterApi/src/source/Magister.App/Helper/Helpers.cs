@@ -45,7 +45,7 @@ namespace Magister.Api.Helper
 			return resultaat;
 		}
 
-		public static void ReportError(Exception exception, string key, string message)
+		public static void ReportError(this Exception exception, string key, string message)
 		{
 		}
 

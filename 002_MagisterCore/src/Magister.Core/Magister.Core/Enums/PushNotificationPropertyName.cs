@@ -10,5 +10,6 @@ namespace Magister.Core.Enums
 		Uuid,
 		PersoonType,
 		TenantId,
+		PAYLOAD,
 	}
 }

@@ -7,17 +7,17 @@ namespace DravaRel.Models.Config
     {
         [SuppressMessage("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors", Justification = "This is the intended behavior.")]
         public IdentityAccessManagementConfig(
-            string domain,
-            string authority,
+            string schoolIdentifier,
+            string issuer,
             string clientId,
             Uri redirectUri,
-            string scopes)
+            string scope)
         {
-            Domain = domain ?? throw new ArgumentNullException(nameof(domain));
-            Authority = authority ?? throw new ArgumentNullException(nameof(authority));
+            Domain = schoolIdentifier ?? throw new ArgumentNullException(nameof(schoolIdentifier));
+            Authority = issuer ?? throw new ArgumentNullException(nameof(issuer));
             ClientId = clientId ?? throw new ArgumentNullException(nameof(clientId));
             RedirectUri = redirectUri ?? throw new ArgumentNullException(nameof(redirectUri));
-            Scopes = scopes ?? throw new ArgumentNullException(nameof(scopes));
+            Scopes = scope ?? throw new ArgumentNullException(nameof(scope));
         }
 
         public string Domain { get; }
