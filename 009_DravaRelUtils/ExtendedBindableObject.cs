@@ -50,7 +50,7 @@ namespace DravaRel.Utils
         {
             foreach (var name in names)
             {
-                OnPropertyChanged(name);
+                base.OnPropertyChanged(name);
             }
         }
 

@@ -6,6 +6,7 @@ using System.Net;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
@@ -42,7 +43,6 @@ using Xamarin.Forms.Xaml;
 using Magister.Core.Extension;
 using Magister.Api.Model.Toestemmingen;
 using DravaRel.Models.Providers;
-using IProviderAccounts = Magister.Api.Interface.IProviderAccounts;
 using DravaRel.Utils.Http;
 using DravaRel.Utils.Piwik;
 using DravaRel.Utils.Services;
@@ -150,7 +150,7 @@ namespace Magister.UI
         {
             var accountsProvider = Container.Resolve<IUserAccountsProvider>();
             var compositionProvider = Container.Resolve<IAccountsCompositionProvider>();
-            var logger = Container.Resolve<Magister.Core.Interfaces.ILogger>();
+            var logger = Container.Resolve<DravaRel.Utils.Logging.ILogger>();
             var navigation = Container.Resolve<INavigationService>();
             var stateService = Container.Resolve<IThemesService>();
             await Prefs.ApplySwitchUser(account, Container.Resolve<IAppSettings>());
@@ -366,7 +366,7 @@ namespace Magister.UI
             }
             catch (Exception ex)
             {
-                ex.ReportError("NotifyUserNewFeaturesWhenUpdate", ex?.Message ?? "Onbekende fout");
+                Helpers.ReportError(ex, "NotifyUserNewFeaturesWhenUpdate", ex?.Message ?? "Onbekende fout");
             }
         }
 
@@ -586,7 +586,7 @@ namespace Magister.UI
 
         private IObservable<Unit> TrackError(Exception ex)
         {
-            Container.Resolve<Magister.Core.Interfaces.ILogger>().TrackError(ex);
+            Container.Resolve<DravaRel.Utils.Logging.ILogger>().TrackError(ex);
             return Observable.Empty<Unit>();
         }
     }

@@ -5,14 +5,9 @@ using DravaRel.ViewModels;
 using Magister.UI.Controls;
 using Magister.UI.Converter;
 using Magister.UI.Extension;
-using Magister.UI.Service;
 using Magister.UI.Views.Base;
 using Prism.Services;
-using Magister.UI.Views.Exceptions;
-using Magister.UI.Extension.Exceptions;
 using Rg.Plugins.Popup.Services;
-using Magister.Core.Exceptions;
-using Magister.UI.ViewModels.Holders;
 using Xamarin.Forms;
 
 namespace Magister.UI.Views
@@ -25,9 +20,15 @@ namespace Magister.UI.Views
 			this.Title = "Lesinformatie";
 		}
 
-		public AfspraakPage(List<Afspraak> allAfspraken, Afspraak afspraak) : base(allAfspraken, null, afspraak)
+		public AfspraakPage(List<Magister.Api.Model.Afspraak> allAfspraken, Magister.Api.Model.Afspraak afspraak) : base()
 		{
 			InitializeComponent();
+		}
+
+		public async System.Threading.Tasks.Task RefreshOnResume()
+		{
+			if (BindingContext is Magister.Core.ViewModels.AfspraakViewModel viewModel)
+				await viewModel.InitializeAsync(null);
 		}
 
 		private void InitializeComponent()

@@ -5,7 +5,7 @@ using Prism.Ioc;
 
 namespace Magister.UI.OPCompatibility
 {
-    public class ContainerRegistryAdapter : IContainerRegistry
+    public class ContainerRegistryAdapter : IContainerRegistry, IContainerProvider
     {
         private readonly IDependencyContainer container;
 
@@ -13,6 +13,8 @@ namespace Magister.UI.OPCompatibility
         {
             this.container = container;
         }
+
+        public object Resolve(Type type) => container.Resolve<object>(type, null);
 
         public bool IsRegistered(Type type)
         {

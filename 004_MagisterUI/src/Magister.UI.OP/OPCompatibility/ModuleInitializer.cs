@@ -55,7 +55,7 @@ namespace Magister.UI.OPCompatibility
                 .RegisterType<IUIServices, UIServices>();
             
             dependencyContainer
-                .RegisterType<PrismNavigationService, NavigationService>();
+                .RegisterType<PrismNavigationService, DravaRel.ViewModels.Services.NavigationService>();
             dependencyContainer.RegisterTypeSingleton<DravaRel.ViewModels.Services.IDialogService, DialogServiceLogger>();
             dependencyContainer.RegisterTypeSingleton<Prism.Services.IPageDialogService, PageDialogService>();
             dependencyContainer

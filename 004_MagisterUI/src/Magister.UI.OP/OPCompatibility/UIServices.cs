@@ -5,16 +5,16 @@ namespace Magister.UI.OPCompatibility
 {
     public class UIServices : IUIServices
     {
-        private readonly NavigationService navigationService;
+        private readonly INavigationService navigationService;
         private readonly IDialogService dialogService;
 
-        public UIServices(NavigationService navigationService, IDialogService dialogService)
+        public UIServices(INavigationService navigationService, IDialogService dialogService)
         {
             this.navigationService = navigationService;
             this.dialogService = dialogService;
         }
 
-        public NavigationService NavigationService => navigationService;
+        public INavigationService NavigationService => navigationService;
 
         public IDialogService DialogService => dialogService;
 

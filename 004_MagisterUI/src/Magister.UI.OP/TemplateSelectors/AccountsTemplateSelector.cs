@@ -1,5 +1,4 @@
 using Magister.Api.Model;
-using Magister.UI.Views.Account;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using Magister.Api.Model;
-using Magister.UI.Views.Bericht;
 using Xamarin.Forms;
 
 namespace Magister.UI.TemplateSelectors

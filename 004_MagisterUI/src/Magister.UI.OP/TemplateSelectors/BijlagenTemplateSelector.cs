@@ -1,7 +1,6 @@
 using Magister.Api.Enum;
 using Magister.Api.Model;
 using Magister.Api.Model.Base;
-using Magister.UI.Views.Helper;
 using Xamarin.Forms;
 
 namespace Magister.UI.TemplateSelectors

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Model = Magister.Api.Model;
 using Xamarin.Forms.Xaml;
 
 namespace Magister.UI.Controls

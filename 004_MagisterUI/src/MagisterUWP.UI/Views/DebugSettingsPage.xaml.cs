@@ -1,6 +1,5 @@
 using System;
 using Magister.Core;
-using DravaRel.Utils.XamarinUI;
 using DravaRel.ViewModels;
 using Xamarin.Forms;
 using Magister.UI.Views.Base;

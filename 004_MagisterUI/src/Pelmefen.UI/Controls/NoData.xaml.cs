@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace Pelmefen.UI.Controls
+namespace Magister.UI.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NoData : ContentView

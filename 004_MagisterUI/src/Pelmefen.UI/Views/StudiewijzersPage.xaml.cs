@@ -1,9 +1,9 @@
-using Pelmefen.Core;
-using Pelmefen.UI.Views.Base;
+using Magister.Core;
+using Magister.UI.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace Pelmefen.UI.Views
+namespace Magister.UI.Views
 {
 	public partial class StudiewijzersPage : BasePage
 	{

@@ -1,9 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pelmefen.UI.Common;
-using Pelmefen.UI.Extension;
+using Magister.UI.Themes;
+using Magister.UI.Extension;
 
-namespace Pelmefen.UI.Controls
+namespace Magister.UI.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConnectivityControl

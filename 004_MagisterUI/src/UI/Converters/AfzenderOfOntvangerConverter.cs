@@ -1,9 +1,9 @@
-using Pelmefen.Api.Model;
+using Magister.Api.Model;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
 	public class AfzenderOfOntvangerConverter : IValueConverter
 	{

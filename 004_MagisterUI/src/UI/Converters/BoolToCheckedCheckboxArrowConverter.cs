@@ -1,9 +1,9 @@
-using Pelmefen.UI.Extension;
+using Magister.UI.Extension;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
     public class BoolToCheckedCheckboxArrowConverter : IValueConverter
     {

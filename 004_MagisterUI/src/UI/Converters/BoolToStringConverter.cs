@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
     public class BoolToStringConverter : BindableObject, IValueConverter
     {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
     public class ByteArrayToImageSourceConverter : IValueConverter
     {

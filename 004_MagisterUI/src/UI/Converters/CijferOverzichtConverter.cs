@@ -1,11 +1,12 @@
-using Pelmefen.Api.Model;
+using Magister.Api.Model;
+using Magister.Core.Mapper;
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
     internal class CijferOverzichtConverter : IValueConverter
     {

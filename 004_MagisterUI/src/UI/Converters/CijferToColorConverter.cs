@@ -1,11 +1,11 @@
-using Pelmefen.Api.Model;
-using Pelmefen.UI.Extension;
+using Magister.Api.Model;
+using Magister.UI.Extension;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
-using static Pelmefen.UI.Themes.Styles;
+using static Magister.UI.Themes.Styles;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
     public class CijferToColorConverter : IValueConverter
     {

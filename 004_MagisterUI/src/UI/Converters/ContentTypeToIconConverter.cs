@@ -1,10 +1,10 @@
-using Pelmefen.Api.Model;
-using Pelmefen.UI.Extension;
+using Magister.Api.Model;
+using Magister.UI.Extension;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Converter
+namespace Magister.UI.Converter
 {
     public class ContentTypeToIconConverter : IValueConverter
     {
@@ -23,7 +23,7 @@ namespace Pelmefen.UI.Converter
 				}
 				else
 				{
-					return Icons.ContentTypeToIconMapper(bron.PelmefenContentType);
+					return Icons.ContentTypeToIconMapper(bron.MagisterContentType);
 				}
 			}
 			else

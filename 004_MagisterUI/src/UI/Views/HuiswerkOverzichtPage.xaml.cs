@@ -3,24 +3,22 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using Pelmefen.Api.Extension;
-using Pelmefen.Api.Helper;
-using Pelmefen.Core;
-using Pelmefen.Core.ViewModels;
-using Pelmefen.Core.ViewModels.Base;
-using Pelmefen.Core.ViewModels.Comparer;
-using Pelmefen.UI.Controls;
-using Pelmefen.UI.Controls.Base;
-using Pelmefen.UI.Extension;
-using Pelmefen.UI.Themes;
-using Pelmefen.UI.Views.Base;
+using Magister.Api.Extension;
+using Magister.Api.Helper;
+using Magister.Core;
+using Magister.Core.ViewModels;
+using Magister.Core.ViewModels.Base;
+using Magister.UI.Controls;
+using Magister.UI.Extension;
+using Magister.UI.Themes;
+using Magister.UI.Views.Base;
 using DravaRel.Utils;
 using DravaRel.Utils.Helpers;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Views
+namespace Magister.UI.Views
 {
-    public partial class HuiswerkOverzichtPage : ContentPageViewBase<HuiswerkOverzichtViewModel>, IPelmefenPage
+    public partial class HuiswerkOverzichtPage : ContentPageViewBase<HuiswerkOverzichtViewModel>, IMagisterPage
     {
         public HuiswerkOverzichtPage()
         {

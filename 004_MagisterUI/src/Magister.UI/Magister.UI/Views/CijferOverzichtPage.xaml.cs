@@ -9,9 +9,9 @@ using Magister.UI.Controls;
 using Magister.UI.Converter;
 using Magister.UI.Themes;
 using DravaRel.Views.Controls;
+using ActivityControl = Magister.UI.Controls.ActivityControl;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Magister.Api.Helper;
 
 namespace Magister.UI.Views
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Magister.Core.ViewModels.Gegevens;
-using Magister.Core.Api;
 using Magister.UI.Views.Base;
 using Magister.Core;
 

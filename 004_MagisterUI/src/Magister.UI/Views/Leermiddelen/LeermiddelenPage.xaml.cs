@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms.Xaml;
 using Magister.UI.Extension;
 using DravaRel.Models;
-using DravaRel.Controls;
-using Magister.UI.Helpers;
 using Magister.Core;
 using Magister.Core.ViewModels;
 using Magister.Core.ViewModels.Leermiddelen;

@@ -1,12 +1,12 @@
-using Pelmefen.Api.Enum;
-using Pelmefen.UI.Extension;
+using Magister.Api.Enum;
+using Magister.UI.Extension;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Themes
+namespace Magister.UI.Themes
 {
-    public class PelmefenLoLight : ResourceDictionary
+    public class MagisterLoLight : ResourceDictionary
     {
-        public PelmefenLoLight()
+        public MagisterLoLight()
         {
             Add("DictionaryType", "Theme");
             Add("CurrentTheme", Theme.Light);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Extension
+namespace Magister.UI.Extension
 {
     public static class Icons
     {

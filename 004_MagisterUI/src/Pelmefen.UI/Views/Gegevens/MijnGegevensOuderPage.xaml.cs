@@ -1,13 +1,13 @@
 using System;
 using System.Threading.Tasks;
-using Pelmefen.Core;
-using Pelmefen.UI.Converter;
-using Pelmefen.Core.ViewModels;
+using Magister.Core;
+using Magister.UI.Converter;
+using Magister.Core.ViewModels;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Views
+namespace Magister.UI.Views
 {
-	public partial class MijnGegevensOuderPage : IPelmefenPage
+	public partial class MijnGegevensOuderPage : IMagisterPage
 	{
 		public MijnGegevensOuderPage()
 		{

@@ -1,9 +1,9 @@
-using Pelmefen.UI.Controls;
-using Pelmefen.UI.Extension;
+using Magister.UI.Controls;
+using Magister.UI.Extension;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace Pelmefen.UI.Views.Ouderavonden {
+namespace Magister.UI.Views.Ouderavonden {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OuderavondSamenvattingView : StackLayout {
         public OuderavondSamenvattingView() {

@@ -1,8 +1,7 @@
 using System;
-using Pelmefen.UI.ViewModels;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Views.Ouderavonden
+namespace Magister.UI.Views.Ouderavonden
 {
     public partial class OuderavondView : ScrollView
     {

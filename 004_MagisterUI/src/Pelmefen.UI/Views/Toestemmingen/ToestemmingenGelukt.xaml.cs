@@ -1,8 +1,8 @@
-using Pelmefen.Core;
+using Magister.Core;
 using DravaRel.Views;
 using Xamarin.Forms;
 
-namespace Pelmefen.UI.Views.Toestemmingen
+namespace Magister.UI.Views.Toestemmingen
 {
 	public partial class ToestemmingenGeluktPage : ContentPage
 	{

@@ -27,5 +27,11 @@ namespace Magister.UI.Themes
         {
             return (Color) Application.Current.Resources[colorString];
         }
+
+        internal static Color NoConnectionLabelTextColor => GetThemeColorFromString(nameof(NoConnectionLabelTextColor));
+
+        internal static Color DefaultConnectivityLabelTextColor => GetThemeColorFromString(nameof(DefaultConnectivityLabelTextColor));
+
+        internal static Color DefaultLinkColor => GetThemeColorFromString(nameof(DefaultLinkColor));
     }
 }

@@ -1,12 +1,12 @@
-using Pelmefen.Core;
+using Magister.Core;
 using DravaRel.Views.Controls;
-using Pelmefen.Core.ViewModels;
-using Pelmefen.UI.Controls;
-using Pelmefen.UI.Views.Base;
+using Magister.Core.ViewModels;
+using Magister.UI.Controls;
+using Magister.UI.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace Pelmefen.UI.Views
+namespace Magister.UI.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LaatsteCijfersPage : BasePage

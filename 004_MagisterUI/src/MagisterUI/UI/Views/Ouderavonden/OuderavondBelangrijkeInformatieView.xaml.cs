@@ -1,6 +1,4 @@
 using Magister.Core;
-using Magister.UI.Tools.Business;
-using Magister.UI.Tools.Helpers;
 using Magister.UI.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

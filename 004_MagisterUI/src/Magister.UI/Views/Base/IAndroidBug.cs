@@ -1,0 +1,7 @@
+namespace Magister.UI.Views.Base
+{
+    public interface IAndroidBug
+    {
+        void FireOnAppearingBugAndroid();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Magister.UI.Views
+{
+    public interface IMagisterPage
+    {
+        Task RefreshOnResume();
+    }
+}
