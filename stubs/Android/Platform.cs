@@ -13,10 +13,7 @@ namespace Xamarin.Forms
         public Type Handler { get; }
         public Type Target { get; }
     }
-}
 
-namespace Xamarin.Forms.Platform.Android
-{
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }
@@ -32,7 +29,10 @@ namespace Xamarin.Forms.Platform.Android
             IsInitialized = true;
         }
     }
+}
 
+namespace Xamarin.Forms.Platform.Android
+{
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
         private Application application;
@@ -87,6 +87,9 @@ namespace Xamarin.Forms.Platform.Android
 
     public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
     {
+        protected static readonly BindableProperty BackgroundColorProperty = VisualElement.BackgroundColorProperty;
+        protected static readonly BindableProperty IsEnabledProperty = VisualElement.IsEnabledProperty;
+
         protected VisualElementRenderer(Context context) : base(context) { }
 
         public TElement Element { get; private set; }
