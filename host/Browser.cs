@@ -35,7 +35,7 @@ namespace Magister.Host
 
         public string Screen()
         {
-            var lines = new List<string> { "[browser] " + page, title, text };
+            var lines = new List<string> { "[browser] " + page.GetLeftPart(UriPartial.Path), title, text };
             lines.AddRange(fields.Where(f => !f.Hidden).Select(f => f.Label + ": " + (f.Value == "" ? "[" + f.Label + "]" : f.Secret ? new string('*', f.Value.Length) : f.Value)));
             lines.AddRange(buttons.Select(b => "[" + b.Text + "]"));
             return string.Join(Environment.NewLine, lines.Where(l => !string.IsNullOrWhiteSpace(l)));

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 
 namespace Xamarin.Forms.Internals
@@ -108,6 +109,8 @@ namespace Xamarin.Forms.Internals
                         DrawContentPage(fp.Flyout, canvas, new List<Page> { fp.Flyout }, false);
                         canvas.Lines.Add("----");
                     }
+                    else if (fp.Flyout != null)
+                        canvas.Add("[menu]", fp, () => fp.IsPresented = true);
                     if (fp.Detail != null) DrawPage(fp.Detail, canvas, chain);
                     return;
             }
@@ -306,6 +309,7 @@ namespace Xamarin.Forms.Internals
                 Action tapRow = r.IsGroupHeader || !enabled ? null : (Action)(() => list.SendItemTapped(r.Item));
                 if (r.Cell is ViewCell vc && vc.View != null) DrawElement(vc.View, canvas, null, tapRow, enabled && r.Cell.IsEnabled);
                 else if (r.Cell == null && r.Item != null) canvas.Add(Clean(r.Item.ToString()) ?? "", list, tapRow);
+                else if (r.Cell != null && CellText(r.Cell) is string cellText) canvas.Add(cellText, list, tapRow);
                 if (canvas.Lines.Count == start) continue;
                 canvas.Lines[start] = (r.IsGroupHeader ? "# " : "- ") + canvas.Lines[start];
                 for (int i = start + 1; i < canvas.Lines.Count; i++) canvas.Lines[i] = "  " + canvas.Lines[i];
@@ -317,6 +321,18 @@ namespace Xamarin.Forms.Internals
                         canvas.Items.Add(new Item { Text = Clean(m.Text), Element = m, Activate = m.Activate });
                     }
             }
+        }
+
+        // A cell that its platform renderer draws (no View): its own text properties, in declaration order.
+        static string CellText(Cell cell)
+        {
+            var texts = cell.GetType().GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)
+                .Select(f => f.GetValue(null) as BindableProperty)
+                .Where(p => p != null && p.ReturnType == typeof(string))
+                .Select(p => Clean(cell.GetValue(p) as string))
+                .Where(t => !string.IsNullOrWhiteSpace(t));
+            var line = string.Join("  ", texts);
+            return line.Length == 0 ? null : line;
         }
 
         static bool ParseBool(string s, bool current)

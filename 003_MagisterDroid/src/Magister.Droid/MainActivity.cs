@@ -29,6 +29,7 @@ using Magister.Droid.Notifications;
 using Plugin.DeviceInfo.Abstractions;
 using Xamarin.Essentials;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Prism.Ioc;
 
 namespace Magister.Droid
 {
@@ -108,6 +109,9 @@ namespace Magister.Droid
 
             if (!String.IsNullOrEmpty(intent.DataString))
             {
+                if (DravaRel.Utils.Auth.ExternalAuthenticationBrowser.OnRedirect(intent.DataString))
+                    return;
+
                 App.HandleAppLinks(intent.DataString);
             }
         }

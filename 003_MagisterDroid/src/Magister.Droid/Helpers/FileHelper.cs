@@ -5,6 +5,7 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Magister.Droid.Helpers.FileHelper))]
 namespace Magister.Droid.Helpers
 {
     public class FileHelper : IFileHelper
@@ -94,7 +95,7 @@ namespace Magister.Droid.Helpers
         {
             if (!string.IsNullOrWhiteSpace(filename))
             {
-                return System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "M6Cache" + filename);
+                return System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "M6Cache" + filename);
             }
             else
             {

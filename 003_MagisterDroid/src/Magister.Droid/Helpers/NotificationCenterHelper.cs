@@ -4,6 +4,7 @@ using Android.Media;
 using Magister.Core.Interfaces;
 using Plugin.CurrentActivity;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Magister.Droid.Helpers.NotificationCenterHelper))]
 namespace Magister.Droid.Helpers
 {
     /// <summary>

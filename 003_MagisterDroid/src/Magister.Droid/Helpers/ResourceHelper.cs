@@ -1,5 +1,6 @@
 using Magister.Core.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Magister.Droid.Helpers.ResourceHelper))]
 namespace Magister.Droid.Helpers
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Android.Views;
 using Magister.UI.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using View = Android.Views.View;
 
 namespace Magister.Droid.Renderers
 {
