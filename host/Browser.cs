@@ -13,19 +13,23 @@ using System.Threading.Tasks;
 
 namespace Magister.Host
 {
-    public class Browser
+    public class Browser : IDisposable
     {
         private readonly HttpMessageInvoker http;
         private readonly List<(string Name, string Value, string Label, bool Hidden, bool Secret)> fields = new List<(string, string, string, bool, bool)>();
         private readonly List<(string Name, string Value, string Text)> buttons = new List<(string, string, string)>();
+        private readonly EventHandler<string> onUrlOpened;
         private Uri page, formAction;
         private string title, text;
 
         public Browser(string proxy)
         {
             http = new HttpMessageInvoker(new DeviceHandler(proxy) { AllowAutoRedirect = false, UseCookies = true });
-            Plugins.PhoneState.UrlOpened += (sender, url) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Open(url));
+            onUrlOpened = (sender, url) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Open(url));
+            Plugins.PhoneState.UrlOpened += onUrlOpened;
         }
+
+        public void Dispose() => Plugins.PhoneState.UrlOpened -= onUrlOpened;
 
         public event Action<string> Redirected;
 

@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Android.Content;
+using Magister.Host;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace Magister.Tests
+{
+    // The app as the host starts it: MainActivity on the stand-in device (fresh data folder), its lifecycle,
+    // the main thread pumped by the test, the host's browser for the sign-in page; the test taps and types.
+    public sealed class AppOnPhone : IDisposable
+    {
+        public readonly Magister.Droid.MainActivity Activity;
+        public readonly Magister.Host.Browser Browser;
+
+        public AppOnPhone()
+        {
+            var data = Directory.CreateTempSubdirectory("magister-app").FullName;
+            Plugins.PhoneState.AppDataDirectory = data;
+            Context.DataDirectory = data;
+            var mainThread = new MainThreadSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(mainThread);
+            ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(mainThread);
+            Device.SetMainThread();
+            Browser = new Magister.Host.Browser(Java.Lang.JavaSystem.GetProperty("http.proxyHost") + ":" + Java.Lang.JavaSystem.GetProperty("http.proxyPort"));
+            Activity = new Magister.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+            Browser.Redirected += url => Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
+            Activity.PerformCreate(null);
+            Activity.PerformStart();
+            Activity.PerformResume();
+        }
+
+        public string Screen => Browser.IsOpen ? Browser.Screen() : ScreenText.RenderText(Application.Current)
+            + (Acr.UserDialogs.UserDialogs.Current is object dialog ? Environment.NewLine + "[dialog] " + dialog : "");
+
+        // Pumps the main thread until the screen shows `text` (a test fails with the screen it saw).
+        public AppOnPhone WaitFor(string text, int seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!Screen.Contains(text))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "\"" + text + "\" did not appear; the screen shows:\n" + Screen);
+                Device.PumpMainThread();
+                Device.WaitForMainThreadWork(TimeSpan.FromMilliseconds(50));
+            }
+            return this;
+        }
+
+        public AppOnPhone Tap(string text)
+        {
+            Assert.Null(Browser.IsOpen ? Browser.Tap(text) : ScreenText.Tap(Application.Current, text));
+            Device.PumpMainThread();
+            return this;
+        }
+
+        public AppOnPhone Type(string field, string text)
+        {
+            Assert.Null(Browser.IsOpen ? Browser.Type(field, text) : ScreenText.Type(Application.Current, field, text));
+            return this;
+        }
+
+        // Adds the account of `user` (password = user name) from the welcome page and waits for the main menu.
+        public AppOnPhone SignIn(string user)
+        {
+            WaitFor("Door naar Magister").Tap("Door naar Magister").WaitFor("Wachtwoord");
+            Type("Gebruikersnaam", user).Type("Wachtwoord", user).Tap("Inloggen");
+            return WaitFor("[menu]");
+        }
+
+        public AppOnPhone Open(string menuItem) => Tap("menu").WaitFor(menuItem).Tap(menuItem);
+
+        public void Dispose()
+        {
+            Activity.PerformPause();
+            Activity.PerformStop();
+            Device.PumpMainThread();
+            Browser.Dispose();
+        }
+    }
+}

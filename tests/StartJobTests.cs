@@ -1,0 +1,15 @@
+using Xunit;
+
+namespace Magister.Tests
+{
+    [Collection("phone")]
+    public class StartJobTests
+    {
+        [Fact]
+        public void Pupil_starts_on_the_welcome_page_signs_in_and_reaches_the_main_menu()
+        {
+            using var app = new AppOnPhone();
+            app.SignIn("leerling").Tap("menu").WaitFor("Sanne de Vries").WaitFor("Cijfers").WaitFor("Uitloggen");
+        }
+    }
+}
