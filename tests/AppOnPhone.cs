@@ -16,6 +16,8 @@ namespace Magister.Tests
     {
         public readonly Magister.Droid.MainActivity Activity;
         public readonly Magister.Host.Browser Browser;
+        private readonly SynchronizationContext previousContext = SynchronizationContext.Current;
+        private readonly System.Reactive.Concurrency.IScheduler previousScheduler = ReactiveUI.RxApp.MainThreadScheduler;
 
         public AppOnPhone()
         {
@@ -79,6 +81,8 @@ namespace Magister.Tests
             Activity.PerformStop();
             Device.PumpMainThread();
             Browser.Dispose();
+            ReactiveUI.RxApp.MainThreadScheduler = previousScheduler;
+            SynchronizationContext.SetSynchronizationContext(previousContext);
         }
     }
 }
