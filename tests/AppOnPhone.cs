@@ -19,9 +19,14 @@ namespace Magister.Tests
         private readonly SynchronizationContext previousContext = SynchronizationContext.Current;
         private readonly System.Reactive.Concurrency.IScheduler previousScheduler = ReactiveUI.RxApp.MainThreadScheduler;
 
-        public AppOnPhone()
+        public readonly string Data;
+
+        public AppOnPhone() : this(null, null) { }
+
+        // The app started by `start` (default: the launcher) on the phone whose app data is `data` (default: a fresh phone).
+        public AppOnPhone(Intent start, string data)
         {
-            var data = Directory.CreateTempSubdirectory("magister-app").FullName;
+            Data = data ??= Directory.CreateTempSubdirectory("magister-app").FullName;
             Plugins.PhoneState.AppDataDirectory = data;
             Context.DataDirectory = data;
             var mainThread = new MainThreadSynchronizationContext();
@@ -29,7 +34,7 @@ namespace Magister.Tests
             ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(mainThread);
             Device.SetMainThread();
             Browser = new Magister.Host.Browser(Java.Lang.JavaSystem.GetProperty("http.proxyHost") + ":" + Java.Lang.JavaSystem.GetProperty("http.proxyPort"));
-            Activity = new Magister.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+            Activity = new Magister.Droid.MainActivity { Intent = start ?? new Intent("android.intent.action.MAIN") };
             Browser.Redirected += url => Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
             Activity.PerformCreate(null);
             Activity.PerformStart();

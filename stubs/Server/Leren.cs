@@ -22,6 +22,10 @@ namespace Magister.StubServer
             int soort = I(b["BronSoort"]);
             string contents = soort == 3 ? S(b["Referentie"]) : soort == 0 ? self : "/api/bijlagen/" + I(b["Id"]);
             if (Bestanden.TryGetValue(I(b["Id"]), out var f)) o["Grootte"] = f.Inhoud.Length;
+            // Referentie is a number on the wire (BronDto/StudiewijzerBijlageDto); a link's URL travels in its Contents link
+            if (!(b["Referentie"] is JsonValue r && r.TryGetValue<int>(out _))) o["Referentie"] = 0;
+            // Zichtbaar is the date it becomes visible on the wire (DateTime?); the data's visibility flag stays here
+            if (o["Zichtbaar"] is JsonValue z && z.GetValueKind() != System.Text.Json.JsonValueKind.String) o["Zichtbaar"] = null;
             o["Links"] = new JsonArray(Link("Self", self), Link("Contents", contents));
             return o;
         }

@@ -256,7 +256,10 @@ namespace Magister.StubServer
             api.MapGet("/api/personen/{pid:int}/afspraken/{aid:int}", (HttpContext c, int pid, int aid) =>
             {
                 if (Toegang(c, pid, "Afspraken") is IResult e) return e;
-                var a = All("afspraken").FirstOrDefault(x => I(x["Id"]) == aid && I(x["_pid"]) == pid);
+                var a = All("afspraken").FirstOrDefault(x => I(x["Id"]) == aid && I(x["_pid"]) == pid)
+                    // an enrolled keuzewerktijd keuze is the afspraak of its slot: the app fetches it by the keuze's id after enrolling
+                    ?? All("keuzewerktijd").Where(k => I(k["_pid"]) == pid && ((JsonArray)k["Keuzes"]).Any(x => I(x["Id"]) == aid && I(x["Status"]) > 0))
+                        .Select(k => Find("afspraken", I(k["_afspraakId"]))).FirstOrDefault();
                 return a == null ? NotFound("Afspraak bestaat niet") : Ok(AfspraakOut(a));
             });
 
@@ -421,7 +424,7 @@ namespace Magister.StubServer
                 res.Add(new JsonObject
                 {
                     ["kolom"] = GemKolomId(grp.Key.Item1, grp.Key.Item2), ["periode"] = grp.Key.Item1, ["vak"] = grp.Key.Item2,
-                    ["naam"] = "GEM", ["kop"] = "Gem", ["omschrijving"] = "Gemiddelde", ["cijfer"] = Cijfer(Math.Round(avg, 1)), ["weging"] = 0,
+                    ["naam"] = "GEM", ["kop"] = "Gem", ["omschrijving"] = "Gemiddelde", ["cijfer"] = Cijfer(Math.Round(avg, 1)), ["weging"] = 0d,
                     ["op"] = tel.Max(x => S(x["op"])), ["docent"] = I(tel[0]["docent"]), ["soort"] = 2, ["pta"] = false, ["herkansing"] = false,
                     ["teltMee"] = false, ["inhalen"] = false, ["vrijstelling"] = false,
                     ["onderliggend"] = new JsonArray(grp.Select(x => (JsonNode)I(x["kolom"])).ToArray())

@@ -205,17 +205,25 @@ namespace Xamarin.Forms
                 if (mode == BindingMode.OneWay || mode == BindingMode.OneTime) { slot.Binding.Unapply(); slot.Binding = null; }
             }
             slot.DynamicKey = null;
-            SetLayerValue(property, LocalLayer, value, true);
-            if (slot.Binding != null && (slot.Binding.Mode == BindingMode.TwoWay || slot.Binding.Mode == BindingMode.OneWayToSource))
-                slot.Binding.OnTargetChanged();
+            SetLocalValuePushingSource(property, value);
         }
 
         // A change made by the user on screen: keeps bindings, pushes to the source of a TwoWay/OneWayToSource binding.
-        internal void SetValueFromUser(BindableProperty property, object value)
+        internal void SetValueFromUser(BindableProperty property, object value) => SetLocalValuePushingSource(property, value);
+
+        // As Xamarin.Forms does: a TwoWay/OneWayToSource source gets the new value before the property's
+        // propertyChanged callback and PropertyChanged run (a Switch's Toggled handler reads the updated source).
+        void SetLocalValuePushingSource(BindableProperty property, object value)
         {
-            SetLayerValue(property, LocalLayer, value, true);
             var binding = GetSlot(property, true).Binding;
-            if (binding != null && (binding.Mode == BindingMode.TwoWay || binding.Mode == BindingMode.OneWayToSource)) binding.OnTargetChanged();
+            if (binding == null || !(binding.Mode == BindingMode.TwoWay || binding.Mode == BindingMode.OneWayToSource))
+            {
+                SetLayerValue(property, LocalLayer, value, true);
+                return;
+            }
+            bool pushed = false;
+            SetLayerValue(property, LocalLayer, value, true, () => { pushed = true; binding.OnTargetChanged(); });
+            if (!pushed) binding.OnTargetChanged();
         }
 
         public void ClearValue(BindableProperty property)
@@ -234,7 +242,7 @@ namespace Xamarin.Forms
             SetLayerValue(property, layer, value, false);
         }
 
-        internal void SetLayerValue(BindableProperty property, int layer, object value, bool throwOnBadType)
+        internal void SetLayerValue(BindableProperty property, int layer, object value, bool throwOnBadType, Action beforeChanged = null)
         {
             if (!TypeConversion.TryConvert(value, property.ReturnType, out var converted))
             {
@@ -264,6 +272,7 @@ namespace Xamarin.Forms
             slot.Values[layer] = value;
             slot.Set[layer] = true;
             slot.Effective = value;
+            beforeChanged?.Invoke();
             property.Changed?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
         }

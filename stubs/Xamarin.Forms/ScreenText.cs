@@ -144,12 +144,17 @@ namespace Xamarin.Forms.Internals
                 bool modal = page.Parent is Application app && app.ModalStack.Contains(page);
                 bool canGoBack = modal || chain.OfType<NavigationPage>().Any(n => n.Stack.Count > 1);
                 canvas.Lines.Add("== " + (canGoBack ? "< " : "") + (title ?? "") + " ==");
+                // the navigation bar's back arrow pops its navigation page (it does not ask the page, as the back key does)
+                var pushed = chain.OfType<NavigationPage>().LastOrDefault(n => n.Stack.Count > 1);
+                if (pushed != null) canvas.Items.Add(new Item { Text = "<", Element = pushed, Activate = () => pushed.PopAsync() });
                 if (titleView != null) DrawElement(titleView, canvas, null, null, true);
-                var toolbar = chain.SelectMany(p => p.ToolbarItems).Where(t => Clean(t.Text) != null).ToList();
+                // an icon-only toolbar item is shown by its AutomationId
+                string ToolbarText(ToolbarItem t) => Clean(t.Text) ?? (t.IconImageSource != null ? Clean(t.AutomationId) : null);
+                var toolbar = chain.SelectMany(p => p.ToolbarItems).Where(t => ToolbarText(t) != null).ToList();
                 if (toolbar.Count > 0)
                 {
-                    canvas.Lines.Add("Toolbar: " + string.Join(" | ", toolbar.Select(t => "[" + Clean(t.Text) + "]")));
-                    foreach (var t in toolbar) canvas.Items.Add(new Item { Text = Clean(t.Text), Element = t, Activate = t.Activate });
+                    canvas.Lines.Add("Toolbar: " + string.Join(" | ", toolbar.Select(t => "[" + ToolbarText(t) + "]")));
+                    foreach (var t in toolbar) canvas.Items.Add(new Item { Text = ToolbarText(t), Element = t, Activate = t.Activate });
                 }
                 if (chain.Any(p => p.IsBusy)) canvas.Lines.Add("(busy)");
             }
@@ -192,6 +197,8 @@ namespace Xamarin.Forms.Internals
                         }
                         var text = Clean(formatted != null ? formatted.ToString() : label.Text);
                         if (text != null) { canvas.Add(text, label, act); canvas.LastLabel = text; }
+                        // a tappable icon (glyph only): shown by its AutomationId, as images are
+                        else if (tap != null && label.AutomationId != null && !string.IsNullOrWhiteSpace(label.Text)) canvas.Add("(" + label.AutomationId + ")", label, act);
                         return;
                     }
                 case Button button:
@@ -294,7 +301,7 @@ namespace Xamarin.Forms.Internals
             }
 
             int before = canvas.Items.Count;
-            foreach (var child in element.VisualChildren.ToList()) DrawElement(child, canvas, tap, row, enabled);
+            foreach (var child in element.VisualChildren.ToList()) DrawElement(child, canvas, (element is Grid grid ? CoveringTap(grid, child) : null) ?? tap, row, enabled);
             if (canvas.Items.Count == before && act != null && tap != null && element.AutomationId != null && element is View)
                 canvas.Add("(" + element.AutomationId + ")", element, act);
         }
@@ -321,6 +328,22 @@ namespace Xamarin.Forms.Internals
                         canvas.Items.Add(new Item { Text = Clean(m.Text), Element = m, Activate = m.Activate });
                     }
             }
+        }
+
+        // A touch lands on the topmost view: an empty grid child with a tap gesture declared later over the same cell
+        // (a transparent tap area) takes the taps on what it covers.
+        static Action CoveringTap(Grid grid, Element child)
+        {
+            var children = ((IList<View>)grid.Children).ToList();
+            int r = Grid.GetRow(child), c = Grid.GetColumn(child);
+            foreach (var o in children.Skip(children.IndexOf(child as View) + 1).Reverse())
+            {
+                var taps = o.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                if (taps.Count == 0 || o.VisualChildren.Any() || !o.IsVisible || !o.IsEnabled) continue;
+                if (r >= Grid.GetRow(o) && r < Grid.GetRow(o) + Grid.GetRowSpan(o) && c >= Grid.GetColumn(o) && c < Grid.GetColumn(o) + Grid.GetColumnSpan(o))
+                    return () => { foreach (var t in taps) t.SendTapped(o); };
+            }
+            return null;
         }
 
         // A cell that its platform renderer draws (no View): its own text properties, in declaration order.

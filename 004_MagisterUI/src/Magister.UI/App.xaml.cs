@@ -131,6 +131,7 @@ namespace Magister.UI
                 registerDependencies);
 
             Container.Resolve<IThemesService>().Init();
+            Container.Resolve<IThemesService>().SetupThemeChangedAction();
             LogInvalidTokenState ();
 
             if ( notificationData != null && notificationData.Any () && notificationData.ContainsKey (PushNotificationPropertyName.PAYLOAD.ToString ()) )

@@ -38,6 +38,7 @@ namespace Magister.UI
             { Pages.WebAppPageOP, (typeof(WebAppPage), typeof(DravaRel.ViewModels.WebAppViewModel)) },
             { Pages.Agenda, (typeof(AgendaPage), null) },
             { Pages.Afspraak, (typeof(AfspraakPage), typeof(AfspraakViewModel)) },
+            { Pages.EditAfspraak, (typeof(Views.EditAfspraakPage), null) },
             { Pages.Huiswerk, (typeof(Views.HuiswerkPage), null) },
             { Pages.HuiswerkOverzicht, (typeof(HuiswerkOverzichtPage), null) },
             { Pages.Keuzewerktijd, (typeof(KeuzewerktijdKeuzePage), null) },

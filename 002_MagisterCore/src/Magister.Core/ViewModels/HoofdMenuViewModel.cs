@@ -135,13 +135,13 @@ namespace Magister.Core.ViewModels
             {
                 Item("Agenda", Pages.Agenda, PrivilegeName.Afspraken),
                 Item("Huiswerk", Pages.HuiswerkOverzicht, PrivilegeName.Afspraken),
-                Item("Berichten", Pages.BerichtMappen, PrivilegeName.Berichten),
+                Item("Berichten", Pages.BerichtMappenOP, PrivilegeName.Berichten),
                 Item("Cijfers", Pages.LaatsteCijferOverzicht, PrivilegeName.Cijfers),
                 Item("Afwezigheid", Pages.Afwezigheid, PrivilegeName.Absenties),
                 Item("Opdrachten", Pages.Opdrachten, PrivilegeName.EloOpdracht),
                 Item("Studiewijzers", Pages.Studiewijzers, PrivilegeName.Studiewijzers),
                 Item("Leermiddelen", Pages.Leermiddelen, PrivilegeName.DigitaalLesmateriaal),
-                Item("Bronnen", Pages.Bronnen, PrivilegeName.Bronnen),
+                Item("Bronnen", Pages.Bronnen, PrivilegeName.Bronnen, ((Bron) null, "Bronnen")),
                 ouder ? Item("Ouderavonden", Pages.Ouderavonden, PrivilegeName.Unknown) : null,
                 ouder ? Item("Mijn gegevens", Pages.MijnGegevensOuder, PrivilegeName.Unknown) : Item("Mijn gegevens", Pages.MijnGegevensLeerling, PrivilegeName.Unknown),
                 ouder ? Item($"Gegevens {UserAccount.Kind?.Roepnaam}".TrimEnd(), Pages.MijnKindGegevens, PrivilegeName.Unknown) : null,
@@ -158,9 +158,9 @@ namespace Magister.Core.ViewModels
             }
         }
 
-        private static HoofdMenuDetailViewModel Item(string omschrijving, Pages target, PrivilegeName privilege)
+        private static HoofdMenuDetailViewModel Item(string omschrijving, Pages target, PrivilegeName privilege, object parameter = null)
         {
-            return new HoofdMenuDetailViewModel { Omschrijving = omschrijving, Target = target, Privilege = privilege };
+            return new HoofdMenuDetailViewModel { Omschrijving = omschrijving, Target = target, Privilege = privilege, TargetParameter = parameter };
         }
 
         private async Task OpenMenuItem(HoofdMenuDetailViewModel item)

@@ -48,7 +48,7 @@ namespace Magister.Core.ViewModels
             this.themesService = themesService ?? throw new ArgumentNullException(nameof(themesService));
             DeviceSupportsTheming = this.themesService.DeviceSupportsTheming;
 
-            Themas = System.Enum.GetValues(typeof(Theme)).Cast<Theme>().Select(item => new ThemaViewModel(item)).ToList();
+            Themas = System.Enum.GetValues(typeof(Theme)).Cast<Theme>().Distinct().Select(item => new ThemaViewModel(item)).ToList();
         }
 
         public override void Initialize(object parameter)

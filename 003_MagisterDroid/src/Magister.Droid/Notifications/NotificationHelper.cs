@@ -15,7 +15,13 @@ namespace Magister.Droid.Notifications
             if (extras == null || !extras.KeySet().Any())
                 return null;
 
-            return extras.KeySet().ToDictionary(key => key, key => extras.Get(key)?.ToString());
+            var data = extras.KeySet().ToDictionary(key => key, key => extras.Get(key)?.ToString());
+
+            // a push message's data (it names its type): the App knows it by the PAYLOAD key (on a cold start it switches to the message's user)
+            if (data.ContainsKey(PushNotificationPropertyName.Type.ToString()))
+                data[PushNotificationPropertyName.PAYLOAD.ToString()] = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+
+            return data;
         }
 
         public static void CreateNotificationChannels()

@@ -40,9 +40,9 @@ namespace DravaRel.Views.CustomBehaviors
         private void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             var last = listView?.ItemsSource?.Cast<object>().LastOrDefault();
-            if (last != null && Equals(e.Item, last) && LoadMoreCommand?.CanExecute(null) == true)
+            if (last != null && Equals(e.Item, last) && LoadMoreCommand?.CanExecute(true) == true)
             {
-                LoadMoreCommand.Execute(null);
+                LoadMoreCommand.Execute(true);
             }
         }
     }

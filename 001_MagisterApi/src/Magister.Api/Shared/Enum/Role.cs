@@ -5,6 +5,6 @@ namespace Magister.Api.Enum
         None = 0,
         Leerling = 1,
         Ouder = 2,
-        Student = 1
+        Student = 2 // AfwezigheidViewModel: who may report the pupil sick ("Wilt u {kind} ziek melden"): the parent
     }
 }

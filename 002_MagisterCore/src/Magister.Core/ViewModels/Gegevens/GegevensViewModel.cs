@@ -102,7 +102,7 @@ namespace Magister.Core.ViewModels.Gegevens
         {
             this.gegevensAccount = account;
             this.OpleidingGegevens = await this.opleidingenProvider.GetOpleidingsGegevensAsync(Source.Webservice, personId);
-            await this.toestemmingenProvider.GetToestemmingen(account, true);
+            await this.toestemmingenProvider.GetToestemmingVragen(account, true);
             this.LoadToestemmingenFromCache();
         }
 

@@ -100,29 +100,21 @@ namespace DravaRel.Models.Entities.Accounts
         MailboxenAanmaken,
         [EnumMember(Value = "Opdracht")]
         Opdracht,
-        [EnumMember(Value = "OuderEersteStapRegistratieVerzorging")]
-        OuderEersteStapRegistratieVerzorging,
-        [EnumMember(Value = "OuderLesdagShopperForm")]
-        OuderLesdagShopperForm,
-        [EnumMember(Value = "OverPersoonLeerlingPersoonslijstEmail")]
-        OverPersoonLeerlingPersoonslijstEmail,
-        [EnumMember(Value = "OverPersoonLeerlingPersoonslijstEmailPrive")]
-        OverPersoonLeerlingPersoonslijstEmailPrive,
-        [EnumMember(Value = "OverPersoonLeerlingPersoonslijstMobiel")]
-        OverPersoonLeerlingPersoonslijstMobiel,
-        [EnumMember(Value = "OverPersoonLeerlingSchermlijstPersoonslijstActief")]
-        OverPersoonLeerlingSchermlijstPersoonslijstActief,
-        [EnumMember(Value = "PersoonlijkeInfo29")]
-        PersoonlijkeInfo29,
-        [EnumMember(Value = "PersoonlijkeInfo30")]
-        PersoonlijkeInfo30,
-        [EnumMember(Value = "PersoonlijkeInfo31")]
-        PersoonlijkeInfo31,
-        [EnumMember(Value = "PersoonlijkeInfo32")]
-        PersoonlijkeInfo32,
         [EnumMember(Value = "Rooster")]
         Rooster,
         [EnumMember(Value = "Ouderavonden")]
-        Ouderavonden
+        Ouderavonden,
+
+        // The names the gegevens checks use for the wire privileges above (same value, same privilege)
+        OuderEersteStapRegistratieVerzorging = EmailAdres,
+        OuderLesdagShopperForm = MobielAdres,
+        PersoonlijkeInfo29 = EmailAdres,
+        PersoonlijkeInfo30 = PrivateEmail,
+        PersoonlijkeInfo31 = MobielAdres,
+        OverPersoonLeerlingPersoonslijstEmail = ProfielEmail,
+        OverPersoonLeerlingPersoonslijstEmailPrive = ProfielPriveEmail,
+        OverPersoonLeerlingPersoonslijstMobiel = ProfielMobiel,
+        OverPersoonLeerlingSchermlijstPersoonslijstActief = LeerlingAutorisatie,
+        PersoonlijkeInfo32 = LeerlingAutorisatie
     }
 }

@@ -1,0 +1,157 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Android.Content;
+using Magister.StubServer;
+using Xunit;
+
+namespace Magister.Tests
+{
+    // The parent's jobs (jobs.md 3.A-C): Petra (ouder/ouder) with her children Sanne (1001, 18+) and Daan (1002).
+    [Collection("phone")]
+    public class ParentJobTests
+    {
+        private const string PetraUuid = "a1d4c0de-2001-4a5b-8c7d-000000002001";
+
+        // Daan's consents on the server: these questions answered, the others open.
+        private static void DaanHeeftGeantwoord(params int[] vragen)
+        {
+            var antwoorden = Db.A("toestemmingAntwoorden");
+            foreach (var a in Db.All("toestemmingAntwoorden").Where(a => Db.I(a["_pid"]) == 1002).ToList()) antwoorden.Remove(a);
+            foreach (var v in vragen) antwoorden.Add(new JsonObject { ["_pid"] = 1002, ["vraagId"] = v, ["Toestemming"] = true, ["DatumAangepast"] = "2020-01-01T00:00:00Z" });
+        }
+
+        private static bool? DaanAntwoord(int vraag) =>
+            Db.All("toestemmingAntwoorden").FirstOrDefault(a => Db.I(a["_pid"]) == 1002 && Db.I(a["vraagId"]) == vraag)?["Toestemming"]?.GetValue<bool>();
+
+        private static AppOnPhone ParentSignedIn(AppOnPhone app)
+        {
+            app.WaitFor("Door naar Magister").Tap("Door naar Magister").WaitFor("Wachtwoord");
+            return app.Type("Gebruikersnaam", "ouder").Type("Wachtwoord", "ouder").Tap("Inloggen").WaitFor("Daan");
+        }
+
+        // with Daan's consents all answered (no nagger)
+        private static AppOnPhone ParentOfDaan(AppOnPhone app)
+        {
+            DaanHeeftGeantwoord(1, 2, 3);
+            return ParentSignedIn(app).Tap("Daan").WaitFor("[menu]");
+        }
+
+        [Fact]
+        public void B1_parent_adds_her_account_and_sees_her_children()
+        {
+            using var app = new AppOnPhone();
+            ParentSignedIn(app).WaitFor("Petra de Vries").WaitFor("Sanne");
+        }
+
+        [Fact]
+        public void B3_parent_switches_child_only_when_visible_and_switches_to_a_second_account()
+        {
+            var sanne = Db.Persoon(1001);
+            sanne["_oudersMogenGegevensZien"] = false;
+            try
+            {
+                using var app = new AppOnPhone();
+                ParentSignedIn(app).Tap("Sanne").WaitFor("[dialog]").WaitFor("Sanne");
+                Acr.UserDialogs.UserDialogs.Answer("Ok");
+                DaanHeeftGeantwoord(1, 2, 3);
+                app.Tap("Daan").Tap("menu").WaitFor("Ouder van Daan de Vries").Tap("OpenAccountsButton").WaitFor("AddAccountButton").Tap("AddAccountButton");
+                app.WaitFor("Wachtwoord").Type("Gebruikersnaam", "leerling").Type("Wachtwoord", "leerling").Tap("Inloggen").WaitFor("[menu]");
+                app.Tap("menu").WaitFor("Het Voorbeeld College").Tap("OpenAccountsButton").WaitFor("Sanne de Vries").Tap("Petra de Vries").WaitFor("Daan");
+            }
+            finally { sanne["_oudersMogenGegevensZien"] = true; }
+        }
+
+        [Fact]
+        public void B2_logged_out_account_signs_in_again()
+        {
+            using var app = new AppOnPhone();
+            ParentOfDaan(app).Open("Uitloggen").WaitFor("[dialog]");
+            Acr.UserDialogs.UserDialogs.Answer("Uitloggen");
+            app.WaitFor("uitgelogd").Tap("Petra de Vries").WaitFor("Wachtwoord").Type("Wachtwoord", "ouder").Tap("Inloggen").WaitFor("Daan");
+            Assert.DoesNotContain("uitgelogd", app.Screen);
+        }
+
+        [Fact]
+        public void B4_deleting_the_account_removes_it_from_the_phone()
+        {
+            using var app = new AppOnPhone();
+            ParentOfDaan(app).Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Verwijder").Tap("Verwijder");
+            app.WaitFor("Door naar Magister");
+        }
+
+        [Fact]
+        public void A2_C13_consent_nagger_at_start_leads_through_the_wizard()
+        {
+            DaanHeeftGeantwoord(1);
+            using var app = new AppOnPhone();
+            ParentSignedIn(app).Tap("Daan").WaitFor("Uw toestemming").WaitFor("Er zijn nog toestemmingsvragen").Tap("Doorgaan");
+            app.WaitFor("Naam in de schoolkrant").Tap("NotApproved").Tap("NotDeclined").Tap("Klaar").WaitFor("Het is gelukt!");
+            Assert.True(DaanAntwoord(2));
+            Assert.False(DaanAntwoord(3));
+        }
+
+        [Fact]
+        public void C14_C18_parent_sees_child_details_and_changes_one_consent()
+        {
+            using var app = new AppOnPhone();
+            ParentOfDaan(app).Open("Gegevens Daan").WaitFor("Daan de Vries").WaitFor("20241002").Tap("Toestemmingen");
+            app.WaitFor("Foto's op sociale media").Tap("NotDeclined").Tap("Opslaan").WaitFor("Stamnummer");
+            Assert.False(DaanAntwoord(1));
+            Assert.True(DaanAntwoord(2));
+        }
+
+        [Fact]
+        public void C12_parent_reports_her_child_sick_for_today()
+        {
+            using var app = new AppOnPhone();
+            ParentOfDaan(app).Open("Afwezigheid").WaitFor("Tandarts").Tap("Melden").WaitFor("Wanneer");
+            app.Type("Opmerking", "koorts").Tap("Melden").WaitFor("Wilt u Daan ziek melden voor vandaag?");
+            Acr.UserDialogs.UserDialogs.Answer("Akkoord");
+            app.WaitFor("Ziek (koorts)");
+            Assert.Contains(Db.All("absenties"), a => Db.I(a["_pid"]) == 1002 && Db.S(a["Omschrijving"]) == "Ziek (koorts)");
+        }
+
+        [Fact]
+        public void C17_parent_views_and_edits_her_own_details()
+        {
+            using var app = new AppOnPhone();
+            ParentOfDaan(app).Open("Mijn gegevens").WaitFor("06-87654321").Tap("Wijzig").WaitFor("Bewerken");
+            app.Type("EmailEntry", "petra@nieuw.example").Tap("Opslaan").WaitFor("petra@nieuw.example");
+            Assert.Equal("petra@nieuw.example", Db.S(Db.Persoon(2001)["_profiel"]["EmailAdres"]));
+        }
+
+        [Fact]
+        public void C23_A5_parent_evening_from_an_app_link_cancel_then_register()
+        {
+            using var app = new AppOnPhone();
+            ParentOfDaan(app).Activity.PerformNewIntent(new Intent(Intent.ActionView)
+                { DataString = "https://magister.school-portal.example/applink?location=Ouderavond&ouderavondid=1&uitnodigingid=21&externeid=" + PetraUuid });
+            app.WaitFor("Ouderavond voorjaar").WaitFor("Je bent uitgenodigd").Tap("Afmelden").WaitFor("[dialog]");
+            Acr.UserDialogs.UserDialogs.Answer("Ok");
+            app.WaitFor("Je bent afgemeld").Tap("Kies uw beschikbaarheid").WaitFor("Wanneer bent u beschikbaar?").Tap("donderdag").Tap("<");
+            app.WaitFor("Daan Pieter").Tap("Daan Pieter").WaitFor("L. Mulder");
+            Assert.Null(Xamarin.Forms.Internals.ScreenText.Select(Xamarin.Forms.Application.Current, "L. Mulder"));
+            app.Tap("<").WaitFor("1 gesprek").Tap("Versturen").WaitFor("De gesprekken zijn ingeroosterd").WaitFor("B04");
+            Assert.Contains(Db.All("ouderavondInschrijvingen"), i => Db.I(i["IdPersoon"]) == 2001);
+        }
+
+        [Fact]
+        public void A4_grade_push_opens_the_childs_latest_grades_also_on_a_cold_start()
+        {
+            DaanHeeftGeantwoord(1, 2, 3);
+            var push = new Intent("com.google.firebase.MESSAGING_EVENT");
+            foreach (var (k, v) in new[] { ("Type", "Cijfer"), ("PersoonType", "Ouder"), ("PersoonId", "1001"), ("Uuid", PetraUuid), ("TenantId", Db.S(Db.School["tenantId"])) })
+                push.PutExtra(k, v);
+            string data;
+            using (var app = new AppOnPhone())
+            {
+                ParentOfDaan(app).Activity.PerformNewIntent(push);
+                app.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
+                app.Tap("Gegevens Sanne").WaitFor("Stamnummer").Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Petra de Vries").Tap("Petra de Vries").Tap("Daan").WaitFor("Gegevens Daan");
+                data = app.Data;
+            }
+            using var cold = new AppOnPhone(push, data);
+            cold.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
+        }
+    }
+}
