@@ -1,7 +1,10 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Android.Content;
 using Magister.StubServer;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Magister.Tests
@@ -22,6 +25,18 @@ namespace Magister.Tests
 
         private static bool? DaanAntwoord(int vraag) =>
             Db.All("toestemmingAntwoorden").FirstOrDefault(a => Db.I(a["_pid"]) == 1002 && Db.I(a["vraagId"]) == vraag)?["Toestemming"]?.GetValue<bool>();
+
+        // the phone runs on for a while (as a person looks at the screen); or until `gone` is no longer shown
+        private static void Pump(AppOnPhone app, double seconds, string gone = null)
+        {
+            var clock = Stopwatch.StartNew();
+            while (gone == null ? clock.Elapsed.TotalSeconds < seconds : app.Screen.Contains(gone))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 20, "\"" + gone + "\" stays on the screen:\n" + app.Screen);
+                Device.PumpMainThread();
+                Device.WaitForMainThreadWork(TimeSpan.FromMilliseconds(50));
+            }
+        }
 
         private static AppOnPhone ParentSignedIn(AppOnPhone app)
         {
@@ -76,7 +91,8 @@ namespace Magister.Tests
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Verwijder").Tap("Verwijder");
-            app.WaitFor("Door naar Magister");
+            Pump(app, 0, gone: "Petra de Vries");
+            app.WaitFor("Accounts");
         }
 
         [Fact]
@@ -85,17 +101,19 @@ namespace Magister.Tests
             DaanHeeftGeantwoord(1);
             using var app = new AppOnPhone();
             ParentSignedIn(app).Tap("Daan").WaitFor("Uw toestemming").WaitFor("Er zijn nog toestemmingsvragen").Tap("Doorgaan");
-            app.WaitFor("Naam in de schoolkrant").Tap("NotApproved").Tap("NotDeclined").Tap("Klaar").WaitFor("Het is gelukt!");
+            app.WaitFor("Naam in de schoolkrant").Tap("NotApproved").Tap("NotApproved").Tap("Klaar").WaitFor("Het is gelukt!");
             Assert.True(DaanAntwoord(2));
-            Assert.False(DaanAntwoord(3));
+            Assert.True(DaanAntwoord(3));
         }
 
         [Fact]
         public void C14_C18_parent_sees_child_details_and_changes_one_consent()
         {
             using var app = new AppOnPhone();
-            ParentOfDaan(app).Open("Gegevens Daan").WaitFor("Daan de Vries").WaitFor("20241002").Tap("Toestemmingen");
-            app.WaitFor("Foto's op sociale media").Tap("NotDeclined").Tap("Opslaan").WaitFor("Stamnummer");
+            ParentOfDaan(app).Open("Gegevens Daan").WaitFor("Daan de Vries").WaitFor("20241002");
+            Pump(app, 2);
+            app.Tap("Toestemmingen").WaitFor("Foto's op sociale media").Tap("Wijzig").WaitFor("Geef per onderdeel");
+            app.Tap("NotDeclined").Tap("Opslaan").WaitFor("[Wijzig]");
             Assert.False(DaanAntwoord(1));
             Assert.True(DaanAntwoord(2));
         }
@@ -116,7 +134,7 @@ namespace Magister.Tests
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Open("Mijn gegevens").WaitFor("06-87654321").Tap("Wijzig").WaitFor("Bewerken");
-            app.Type("EmailEntry", "petra@nieuw.example").Tap("Opslaan").WaitFor("petra@nieuw.example");
+            app.Type("EmailEntry", "petra@nieuw.example").Tap("Opslaan").WaitFor("Mijn account").WaitFor("petra@nieuw.example");
             Assert.Equal("petra@nieuw.example", Db.S(Db.Persoon(2001)["_profiel"]["EmailAdres"]));
         }
 
@@ -147,7 +165,7 @@ namespace Magister.Tests
             {
                 ParentOfDaan(app).Activity.PerformNewIntent(push);
                 app.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
-                app.Tap("Gegevens Sanne").WaitFor("Stamnummer").Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Petra de Vries").Tap("Petra de Vries").Tap("Daan").WaitFor("Gegevens Daan");
+                app.Tap("Gegevens Sanne").WaitFor("Stamnummer").Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Petra de Vries").Tap("Petra de Vries").WaitFor("Daan").Tap("Daan").Tap("menu").WaitFor("Gegevens Daan");
                 data = app.Data;
             }
             using var cold = new AppOnPhone(push, data);

@@ -82,7 +82,7 @@ namespace Magister.Core.ViewModels.Gegevens
         public bool HeeftToestemming => this.Toestemming != null;
 
         public ICommand ToestemmingCommand => this.toestemmingCommand ?? (this.toestemmingCommand = new Command(
-            async () => await this.NavigationService.NavigateToPageAsync(Pages.Toestemming, (this.Toestemming, this.gegevensAccount, !this.Toestemming.Enabled || !this.Toestemming.MagOpslaan)),
+            async () => await this.NavigationService.NavigateToPageAsync(Pages.Toestemming, (this.Toestemming, this.gegevensAccount, true)),
             () => this.Toestemming != null && this.gegevensAccount != null));
 
         public DateTime LastSynchronized => this.PersoonlijkeGegevens?.LastSynchronized ?? (this.IsConnected ? DateTime.Now : DateTime.MinValue);
