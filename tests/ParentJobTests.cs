@@ -26,7 +26,7 @@ namespace Magister.Tests
         private static bool? DaanAntwoord(int vraag) =>
             Db.All("toestemmingAntwoorden").FirstOrDefault(a => Db.I(a["_pid"]) == 1002 && Db.I(a["vraagId"]) == vraag)?["Toestemming"]?.GetValue<bool>();
 
-        // the phone runs on for a while (as a person looks at the screen); or until `gone` is no longer shown
+        // the phone runs on for a while, or until `gone` is no longer shown
         private static void Pump(AppOnPhone app, double seconds, string gone = null)
         {
             var clock = Stopwatch.StartNew();
@@ -154,22 +154,21 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A4_grade_push_opens_the_childs_latest_grades_also_on_a_cold_start()
+        public void A4_grade_push_opens_the_childs_latest_grades_on_a_cold_start_and_while_running()
         {
-            DaanHeeftGeantwoord(1, 2, 3);
-            var push = new Intent("com.google.firebase.MESSAGING_EVENT");
-            foreach (var (k, v) in new[] { ("Type", "Cijfer"), ("PersoonType", "Ouder"), ("PersoonId", "1001"), ("Uuid", PetraUuid), ("TenantId", Db.S(Db.School["tenantId"])) })
-                push.PutExtra(k, v);
-            string data;
-            using (var app = new AppOnPhone())
+            Intent Push(string kind)
             {
-                ParentOfDaan(app).Activity.PerformNewIntent(push);
-                app.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
-                app.Tap("Gegevens Sanne").WaitFor("Stamnummer").Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Petra de Vries").Tap("Petra de Vries").WaitFor("Daan").Tap("Daan").Tap("menu").WaitFor("Gegevens Daan");
-                data = app.Data;
+                var push = new Intent("com.google.firebase.MESSAGING_EVENT");
+                foreach (var (k, v) in new[] { ("Type", "Cijfer"), ("PersoonType", "Ouder"), ("PersoonId", kind), ("Uuid", PetraUuid), ("TenantId", Db.S(Db.School["tenantId"])) })
+                    push.PutExtra(k, v);
+                return push;
             }
-            using var cold = new AppOnPhone(push, data);
+            string data;
+            using (var app = new AppOnPhone()) data = ParentOfDaan(app).Data;
+            using var cold = new AppOnPhone(Push("1001"), data);
             cold.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
+            cold.Activity.PerformNewIntent(Push("1002"));
+            cold.WaitFor("Toets de cel").Tap("menu").WaitFor("Gegevens Daan");
         }
     }
 }

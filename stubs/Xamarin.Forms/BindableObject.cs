@@ -205,14 +205,17 @@ namespace Xamarin.Forms
                 if (mode == BindingMode.OneWay || mode == BindingMode.OneTime) { slot.Binding.Unapply(); slot.Binding = null; }
             }
             slot.DynamicKey = null;
-            SetLocalValuePushingSource(property, value);
+            SetLayerValue(property, LocalLayer, value, true);
+            if (slot.Binding != null && (slot.Binding.Mode == BindingMode.TwoWay || slot.Binding.Mode == BindingMode.OneWayToSource))
+                slot.Binding.OnTargetChanged();
         }
 
         // A change made by the user on screen: keeps bindings, pushes to the source of a TwoWay/OneWayToSource binding.
         internal void SetValueFromUser(BindableProperty property, object value) => SetLocalValuePushingSource(property, value);
 
-        // As Xamarin.Forms does: a TwoWay/OneWayToSource source gets the new value before the property's
+        // As on the device: the source of a TwoWay/OneWayToSource binding has the user's value before the property's
         // propertyChanged callback and PropertyChanged run (a Switch's Toggled handler reads the updated source).
+        // (Only for the user's changes; sets from code keep pushing afterwards.)
         void SetLocalValuePushingSource(BindableProperty property, object value)
         {
             var binding = GetSlot(property, true).Binding;

@@ -19,7 +19,7 @@ namespace Magister.Droid.Notifications
 
             // a push message's data (it names its type): the App knows it by the PAYLOAD key (on a cold start it switches to the message's user)
             if (data.ContainsKey(PushNotificationPropertyName.Type.ToString()))
-                var unused_ = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+                data[PushNotificationPropertyName.PAYLOAD.ToString()] = Newtonsoft.Json.JsonConvert.SerializeObject(data);
 
             return data;
         }
