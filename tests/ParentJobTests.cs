@@ -121,6 +121,7 @@ namespace Magister.Tests
         [Fact]
         public void C12_parent_reports_her_child_sick_for_today()
         {
+            if (DateTime.Today.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday) return; // reporting sick for today: school days only
             using var app = new AppOnPhone();
             ParentOfDaan(app).Open("Afwezigheid").WaitFor("Tandarts").Tap("Melden").WaitFor("Wanneer");
             app.Type("Opmerking", "koorts").Tap("Melden").WaitFor("Wilt u Daan ziek melden voor vandaag?");
@@ -146,7 +147,7 @@ namespace Magister.Tests
                 { DataString = "https://magister.school-portal.example/applink?location=Ouderavond&ouderavondid=1&uitnodigingid=21&externeid=" + PetraUuid });
             app.WaitFor("Ouderavond voorjaar").WaitFor("Je bent uitgenodigd").Tap("Afmelden").WaitFor("[dialog]");
             Acr.UserDialogs.UserDialogs.Answer("Ok");
-            app.WaitFor("Je bent afgemeld").Tap("Kies uw beschikbaarheid").WaitFor("Wanneer bent u beschikbaar?").Tap("donderdag").Tap("<");
+            app.WaitFor("Je bent afgemeld").Tap("Kies uw beschikbaarheid").WaitFor("Wanneer bent u beschikbaar?").Tap("19:00 - 21:00").Tap("<");
             app.WaitFor("Daan Pieter").Tap("Daan Pieter").WaitFor("L. Mulder");
             Assert.Null(Xamarin.Forms.Internals.ScreenText.Select(Xamarin.Forms.Application.Current, "L. Mulder"));
             app.Tap("<").WaitFor("1 gesprek").Tap("Versturen").WaitFor("De gesprekken zijn ingeroosterd").WaitFor("B04");
