@@ -10,7 +10,7 @@ namespace Magister.Tests
     [Collection("phone")]
     public class AgendaJobTests
     {
-        static JsonObject Les(string inhoud) => Db.All("afspraken").First(a => a["_pid"]?.GetValue<int>() == 1001 && (Db.S(a["Inhoud"]) ?? "").Contains(inhoud));
+        static JsonObject Les(string inhoud) => Phone.All("afspraken").First(a => a["_pid"]?.GetValue<int>() == 1001 && (Db.S(a["Inhoud"]) ?? "").Contains(inhoud));
 
         // Lets the app run until `done` holds (or the seconds have passed).
         static void Until(AppOnPhone app, System.Func<bool> done, int seconds = 10)
@@ -44,8 +44,8 @@ namespace Magister.Tests
             using var app = new AppOnPhone();
             app.SignIn("leerling").WaitFor("Bijgewerkt").Tap("Nieuw").WaitFor("Onderwerp")
                 .Type("Onderwerp", "Bijles wiskunde").Type("Locatie", "Thuis").Tap("Opslaan").WaitFor("[menu]");
-            Until(app, () => Db.All("afspraken").Any(a => Db.S(a["Omschrijving"]) == "Bijles wiskunde"));
-            var nieuw = Db.All("afspraken").Single(a => Db.S(a["Omschrijving"]) == "Bijles wiskunde");
+            Until(app, () => Phone.All("afspraken").Any(a => Db.S(a["Omschrijving"]) == "Bijles wiskunde"));
+            var nieuw = Phone.All("afspraken").Single(a => Db.S(a["Omschrijving"]) == "Bijles wiskunde");
             Assert.Equal(1001, Db.I(nieuw["_pid"]));
             Assert.Equal("Thuis", Db.S(nieuw["Lokatie"]));
         }
@@ -71,7 +71,7 @@ namespace Magister.Tests
             app.SignIn("leerling").Tap("VolgendeWeekButton").Tap("do").WaitFor("Keuzewerktijd  14:20").Tap("Keuzewerktijd  14:20")
                 .WaitFor("Inschrijven").Tap("Inschrijven").WaitFor("Huiswerkbegeleiding").Tap("VinkjeIcon");
             app.Tap("<").WaitFor("KWT - Huiswerkbegeleiding");
-            var keuzes = Db.All("keuzewerktijd").Single(k => Db.I(k["_afspraakId"]) == 903)["Keuzes"].AsArray();
+            var keuzes = Phone.All("keuzewerktijd").Single(k => Db.I(k["_afspraakId"]) == 903)["Keuzes"].AsArray();
             Assert.Equal(1, Db.I(keuzes.Single(k => Db.S(k["Omschrijving"]) == "Huiswerkbegeleiding")["Status"]));
         }
 

@@ -19,12 +19,12 @@ namespace Magister.Tests
         private static void DaanHeeftGeantwoord(params int[] vragen)
         {
             var antwoorden = Db.A("toestemmingAntwoorden");
-            foreach (var a in Db.All("toestemmingAntwoorden").Where(a => Db.I(a["_pid"]) == 1002).ToList()) antwoorden.Remove(a);
+            foreach (var a in Phone.All("toestemmingAntwoorden").Where(a => Db.I(a["_pid"]) == 1002).ToList()) antwoorden.Remove(a);
             foreach (var v in vragen) antwoorden.Add(new JsonObject { ["_pid"] = 1002, ["vraagId"] = v, ["Toestemming"] = true, ["DatumAangepast"] = "2020-01-01T00:00:00Z" });
         }
 
         private static bool? DaanAntwoord(int vraag) =>
-            Db.All("toestemmingAntwoorden").FirstOrDefault(a => Db.I(a["_pid"]) == 1002 && Db.I(a["vraagId"]) == vraag)?["Toestemming"]?.GetValue<bool>();
+            Phone.All("toestemmingAntwoorden").FirstOrDefault(a => Db.I(a["_pid"]) == 1002 && Db.I(a["vraagId"]) == vraag)?["Toestemming"]?.GetValue<bool>();
 
         // the phone runs on for a while, or until `gone` is no longer shown
         private static void Pump(AppOnPhone app, double seconds, string gone = null)
@@ -127,7 +127,7 @@ namespace Magister.Tests
             app.Type("Opmerking", "koorts").Tap("Melden").WaitFor("Wilt u Daan ziek melden voor vandaag?");
             Acr.UserDialogs.UserDialogs.Answer("Akkoord");
             app.WaitFor("Ziek (koorts)");
-            Assert.Contains(Db.All("absenties"), a => Db.I(a["_pid"]) == 1002 && Db.S(a["Omschrijving"]) == "Ziek (koorts)");
+            Assert.Contains(Phone.All("absenties"), a => Db.I(a["_pid"]) == 1002 && Db.S(a["Omschrijving"]) == "Ziek (koorts)");
         }
 
         [Fact]
@@ -151,7 +151,7 @@ namespace Magister.Tests
             app.WaitFor("Daan Pieter").Tap("Daan Pieter").WaitFor("L. Mulder");
             Assert.Null(Xamarin.Forms.Internals.ScreenText.Select(Xamarin.Forms.Application.Current, "L. Mulder"));
             app.Tap("<").WaitFor("1 gesprek").Tap("Versturen").WaitFor("De gesprekken zijn ingeroosterd").WaitFor("B04");
-            Assert.Contains(Db.All("ouderavondInschrijvingen"), i => Db.I(i["IdPersoon"]) == 2001);
+            Assert.Contains(Phone.All("ouderavondInschrijvingen"), i => Db.I(i["IdPersoon"]) == 2001);
         }
 
         [Fact]

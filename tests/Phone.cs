@@ -30,6 +30,14 @@ namespace Magister.Tests
         }
 
         public void Dispose() => server.StopAsync().GetAwaiter().GetResult();
+
+        // The server's records of a kind, read between two requests (the server changes them while it answers).
+        public static System.Collections.Generic.List<System.Text.Json.Nodes.JsonObject> All(string name)
+        {
+            Magister.StubServer.Program.Gate.Wait();
+            try { return Magister.StubServer.Db.All(name).ToList(); }
+            finally { Magister.StubServer.Program.Gate.Release(); }
+        }
     }
 
     [CollectionDefinition("phone")]

@@ -11,7 +11,7 @@ namespace Magister.Tests
     [Collection("phone")]
     public class PupilJobTests
     {
-        static System.Text.Json.Nodes.JsonObject Bericht(string onderwerp) => Db.All("berichten").First(b => Db.I(b["_pid"]) == 1001 && Db.S(b["Onderwerp"]) == onderwerp);
+        static System.Text.Json.Nodes.JsonObject Bericht(string onderwerp) => Phone.All("berichten").First(b => Db.I(b["_pid"]) == 1001 && Db.S(b["Onderwerp"]) == onderwerp);
 
         static void Until(System.Func<bool> done, int seconds = 10)
         {
@@ -62,7 +62,7 @@ namespace Magister.Tests
             using var app = new AppOnPhone();
             Idle(app.SignIn("leerling").Open("Berichten").WaitFor("Leeslijst")).Tap("ActionButton").WaitFor("Nieuw bericht")
                 .Type("Aan", "Jans").WaitFor("Mirjam Jansen").Tap("Mirjam Jansen").Type("Onderwerp", "Vraag over het inhaalmoment").Tap("Verzend");
-            Until(() => Db.All("berichten").Any(b => Db.S(b["Onderwerp"]) == "Vraag over het inhaalmoment"));
+            Until(() => Phone.All("berichten").Any(b => Db.S(b["Onderwerp"]) == "Vraag over het inhaalmoment"));
             var verzonden = Bericht("Vraag over het inhaalmoment");
             Assert.Equal(2, Db.I(verzonden["MapId"]));
             Assert.Equal(3002, Db.I(((System.Text.Json.Nodes.JsonArray)verzonden["_aan"])[0]));

@@ -20,6 +20,9 @@ namespace Magister.StubServer
     {
         public static int AccessTokenSeconds = 3600;
 
+        // One request at a time: requests read and change the in-memory data.
+        public static readonly SemaphoreSlim Gate = new SemaphoreSlim(1, 1);
+
         public static void Main(string[] args)
         {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
@@ -45,12 +48,11 @@ namespace Magister.StubServer
         /// <summary>Maps every host's endpoints on the app (also used by tests hosting it in-process).</summary>
         public static void Build(WebApplication app)
         {
-            var gate = new SemaphoreSlim(1, 1);
             app.Use(async (ctx, next) =>
             {
-                await gate.WaitAsync();
+                await Gate.WaitAsync();
                 try { await next(); }
-                finally { gate.Release(); }
+                finally { Gate.Release(); }
             });
 
             var school = Db.School;
