@@ -90,6 +90,10 @@ namespace Magister.UI
             { Pages.ToestemmingenGelukt, (typeof(ToestemmingenGeluktPage), null) },
             { Pages.Toestemming, (typeof(ToestemmingPage), null) },
             { Pages.Themas, (typeof(ThemasPage), null) },
+            { Pages.AfspraakStudiewijzer, (typeof(AfspraakStudiewijzersPage), typeof(AfspraakStudiewijzersViewModel)) },
+            { Pages.Bijlagen, (typeof(BijlagenPage), typeof(BijlagenViewModel)) },
+            { Pages.BijlagenPage, (typeof(BijlagenPage), typeof(BijlagenViewModel)) },
+            { Pages.OuderavondInschrijvingSamenvatting, (typeof(OuderavondSamenvattingPage), typeof(Magister.Core.ViewModels.Ouderavonden.OuderavondSamenvattingViewModel)) },
         };
 
         public Pages CurrentPage { get; private set; }

@@ -1,0 +1,19 @@
+using Xunit;
+
+namespace Magister.Tests
+{
+    // Pages that existing code navigates to: a lesson's study guides (C3 -> C20), attachments and their folders (C24).
+    [Collection("phone")]
+    public class NavigationJobTests
+    {
+        [Fact]
+        public void C3_C20_C24_lesson_study_guide_part_attachments_and_a_folder_of_attachments()
+        {
+            using var app = new AppOnPhone();
+            app.SignIn("leerling").Tap("di").WaitFor("wi - JAN - 4v2 (B03)").Tap("wi - JAN - 4v2 (B03)").WaitFor("Wiskunde B 4vwo")
+                .Tap("Studiewijzers").WaitFor("== < Studiewijzers ==").Tap("Wiskunde B 4vwo").WaitFor("Hoofdstuk 4: Goniometrie")
+                .Tap("Hoofdstuk 4: Goniometrie").WaitFor("Paragraaf 4.1 t/m 4.4.").Tap("Bijlagen").WaitFor("== < Bijlagen ==")
+                .WaitFor("Oefentoetsen").Tap("Oefentoetsen").WaitFor("== < Oefentoetsen ==").WaitFor("Oefentoets 4.1.pdf");
+        }
+    }
+}
