@@ -145,7 +145,7 @@ namespace Magister.Tests
             using var app = new AppOnPhone();
             ParentOfDaan(app).Activity.PerformNewIntent(new Intent(Intent.ActionView)
                 { DataString = "https://magister.school-portal.example/applink?location=Ouderavond&ouderavondid=1&uitnodigingid=21&externeid=" + PetraUuid });
-            app.WaitFor("Ouderavond voorjaar").WaitFor("Je bent uitgenodigd").Tap("Afmelden").WaitFor("[dialog]");
+            app.WaitFor("Ouderavond voorjaar").WaitFor("vanaf 19:00 uur").WaitFor("Je bent uitgenodigd").Tap("Afmelden").WaitFor("[dialog]");
             Acr.UserDialogs.UserDialogs.Answer("Ok");
             app.WaitFor("Je bent afgemeld").Tap("Kies uw beschikbaarheid").WaitFor("Wanneer bent u beschikbaar?").Tap("19:00 - 21:00").Tap("<");
             app.WaitFor("Daan Pieter").Tap("Daan Pieter").WaitFor("L. Mulder");

@@ -94,7 +94,7 @@ namespace Magister.Tests
         public void C12_absences_are_listed()
         {
             using var app = new AppOnPhone();
-            app.SignIn("leerling").Open("Afwezigheid").WaitFor("Huiswerk vergeten").WaitFor("Te laat");
+            app.SignIn("leerling").Open("Afwezigheid").WaitFor("Huiswerk vergeten").WaitFor("Te laat").WaitFor("gs - SMI - 4v2 (B07)");
         }
 
         [Fact]

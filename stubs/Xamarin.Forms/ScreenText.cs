@@ -139,8 +139,11 @@ namespace Xamarin.Forms.Internals
         {
             if (header)
             {
-                var titleView = NavigationPage.GetTitleView(page);
-                var title = Clean(page.Title);
+                // the navigation bar shows the page its navigation page holds (a tabbed/carousel page, not its current child)
+                var nav = chain.OfType<NavigationPage>().LastOrDefault();
+                var bar = nav != null && chain.IndexOf(nav) + 1 < chain.Count ? chain[chain.IndexOf(nav) + 1] : page;
+                var titleView = NavigationPage.GetTitleView(bar) ?? NavigationPage.GetTitleView(page);
+                var title = Clean(bar.Title) ?? Clean(page.Title);
                 bool modal = page.Parent is Application app && app.ModalStack.Contains(page);
                 bool canGoBack = modal || chain.OfType<NavigationPage>().Any(n => n.Stack.Count > 1);
                 canvas.Lines.Add("== " + (canGoBack ? "< " : "") + (title ?? "") + " ==");
