@@ -61,11 +61,12 @@ namespace Magister.Tests
         {
             using var app = new AppOnPhone();
             Idle(app.SignIn("leerling").Open("Berichten").WaitFor("Leeslijst")).Tap("ActionButton").WaitFor("Nieuw bericht")
-                .Type("Aan", "Jans").WaitFor("Mirjam Jansen").Tap("Mirjam Jansen").Type("Onderwerp", "Vraag over het inhaalmoment").Tap("Verzend");
+                .Type("Aan", "Jans").WaitFor("Mirjam Jansen").Tap("Mirjam Jansen").Type("Onderwerp", "Vraag over het inhaalmoment").Type("NieuwBerichtEditor", "Wanneer is het inhaalmoment?").Tap("Verzend");
             Until(() => Phone.All("berichten").Any(b => Db.S(b["Onderwerp"]) == "Vraag over het inhaalmoment"));
             var verzonden = Bericht("Vraag over het inhaalmoment");
             Assert.Equal(2, Db.I(verzonden["MapId"]));
             Assert.Equal(3002, Db.I(((System.Text.Json.Nodes.JsonArray)verzonden["_aan"])[0]));
+            Assert.Contains("Wanneer is het inhaalmoment?", Db.S(verzonden["Inhoud"]));
         }
 
         [Fact]

@@ -281,8 +281,19 @@ namespace Xamarin.Forms.Internals
                     canvas.Lines.Add("Progress: " + Math.Round(pb.Progress * 100) + "%");
                     return;
                 case WebView web:
-                    canvas.Add("Web: " + (web.CurrentUrl ?? web.Source?.ToString() ?? "(empty)"), web, act);
-                    return;
+                    {
+                        // A web view that edits text (a two-way Text property, as an HTML editor control has) takes typing.
+                        var textProperty = web.GetType().GetField("TextProperty", BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as BindableProperty;
+                        if (textProperty != null && textProperty.ReturnType == typeof(string) && textProperty.DefaultBindingMode == BindingMode.TwoWay)
+                        {
+                            var target = new InputTarget { Element = web, Label = canvas.LastLabel, Set = s => web.SetValueFromUser(textProperty, s) };
+                            canvas.Inputs.Add(target);
+                            canvas.Add("Editor: " + (Clean(web.GetValue(textProperty) as string) ?? "[" + (Clean(web.AutomationId) ?? "") + "]"), web, act, input: target);
+                            return;
+                        }
+                        canvas.Add("Web: " + (web.CurrentUrl ?? web.Source?.ToString() ?? "(empty)"), web, act);
+                        return;
+                    }
                 case ListView list:
                     DrawList(list, canvas, enabled);
                     return;
