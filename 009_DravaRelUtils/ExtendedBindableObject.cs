@@ -60,6 +60,8 @@ namespace DravaRel.Utils
             this.OnPropertyChanged(name);
         }
 
+        protected void OnPropertyChanged<T>(Expression<Func<T>> property) => RaisePropertyChanged(property);
+
         protected void CopyProperties<T>(T destination, bool copyPrivateProperties) where T : ExtendedBindableObject
         {
             if (destination == null)

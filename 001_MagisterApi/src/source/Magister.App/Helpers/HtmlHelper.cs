@@ -66,7 +66,7 @@ namespace Magister.Api.Helpers
 			return input;
 		}
 
-		public static string EntersToHtmlBR(string input)
+		public static string EntersToHtmlBR(this string input)
 		{
 			if (string.IsNullOrEmpty(input))
 			{

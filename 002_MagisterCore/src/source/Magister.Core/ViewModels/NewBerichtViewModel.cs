@@ -151,7 +151,7 @@ namespace Magister.Core.ViewModels
       bericht.HeeftBijlagen = false;
       bericht.Soort = Api.Enum.Soort.Mail;
       bericht.Begin = DateTime.Now;
-      bericht.Inhoud = $"{HtmlHelper.EntersToHtmlBR(bericht.NieuweInhoud)}<br/>{bericht.Inhoud}";
+      bericht.Inhoud = $"{bericht.NieuweInhoud.EntersToHtmlBR()}<br/>{bericht.Inhoud}";
       
 
       ApiErrorResult apiErrorResult = await TryApiCall(async () =>

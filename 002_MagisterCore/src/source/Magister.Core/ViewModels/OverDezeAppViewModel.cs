@@ -34,7 +34,7 @@ namespace Magister.Core.ViewModels
       {
         if(string.Equals(applicatie, value, StringComparison.Ordinal)) return;
         applicatie = value;
-        RaisePropertyChanged(() => Applicatie);
+        OnPropertyChanged(() => Applicatie);
       }
     }
 
@@ -46,7 +46,7 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(uitgever, value, StringComparison.Ordinal)) return;
         uitgever = value;
-        RaisePropertyChanged(() => Uitgever);
+        OnPropertyChanged(() => Uitgever);
       }
     }
 
@@ -58,8 +58,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(versie, value, StringComparison.Ordinal)) return;
         versie = value;
-        RaisePropertyChanged(() => OpenFeedbackMailCommand);
-        RaisePropertyChanged(() => Versie);
+        OnPropertyChanged(() => OpenFeedbackMailCommand);
+        OnPropertyChanged(() => Versie);
       }
     }
 
@@ -71,8 +71,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(deviceType, value, StringComparison.Ordinal)) return;
         deviceType = value;
-        RaisePropertyChanged(() => OpenFeedbackMailCommand);
-        RaisePropertyChanged(() => DeviceType);
+        OnPropertyChanged(() => OpenFeedbackMailCommand);
+        OnPropertyChanged(() => DeviceType);
 
       }
     }
@@ -85,8 +85,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(platform, value, StringComparison.Ordinal)) return;
         platform = value;
-        RaisePropertyChanged(() => OpenFeedbackMailCommand);
-        RaisePropertyChanged(() => Platform);
+        OnPropertyChanged(() => OpenFeedbackMailCommand);
+        OnPropertyChanged(() => Platform);
 
       }
     }
@@ -99,8 +99,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(oSVersie, value, StringComparison.Ordinal)) return;
         oSVersie = value;
-        RaisePropertyChanged(() => OpenFeedbackMailCommand);
-        RaisePropertyChanged(() => OSVersie);
+        OnPropertyChanged(() => OpenFeedbackMailCommand);
+        OnPropertyChanged(() => OSVersie);
       }
     }
 
@@ -112,8 +112,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(privacyverklaring, value, StringComparison.Ordinal)) return;
         privacyverklaring = value;
-        RaisePropertyChanged(() => OpenPrivacyverklaringCommand);
-        RaisePropertyChanged(() => Privacyverklaring);
+        OnPropertyChanged(() => OpenPrivacyverklaringCommand);
+        OnPropertyChanged(() => Privacyverklaring);
       }
     }
 
@@ -125,8 +125,8 @@ namespace Magister.Core.ViewModels
       {
         if (string.Equals(responsibleDisclosure, value, StringComparison.Ordinal)) return;
         responsibleDisclosure = value;
-        RaisePropertyChanged(() => OpenResponsibleDisclosureCommand);
-        RaisePropertyChanged(() => ResponsibleDisclosure);
+        OnPropertyChanged(() => OpenResponsibleDisclosureCommand);
+        OnPropertyChanged(() => ResponsibleDisclosure);
       }
     }
 
@@ -169,7 +169,7 @@ namespace Magister.Core.ViewModels
       }
       catch (Exception ex)
       {
-        Helpers.ReportError(ex, "OpenUrl", ex.Message);
+        ex.ReportError("OpenUrl", ex.Message);
         return null;
       }
     }
