@@ -57,6 +57,15 @@ namespace Magister.Tests
             return this;
         }
 
+        // Pumps until the app has had nothing to do for a moment (its fetches have come back).
+        public AppOnPhone Settle()
+        {
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < 10 && Device.WaitForMainThreadWork(TimeSpan.FromMilliseconds(300)))
+                Device.PumpMainThread();
+            return this;
+        }
+
         public AppOnPhone Tap(string text)
         {
             Assert.Null(Browser.IsOpen ? Browser.Tap(text) : ScreenText.Tap(Application.Current, text));
