@@ -4,59 +4,47 @@ using Xamarin.Forms.Xaml;
 
 namespace Magister.UI.Extension
 {
-    public class AppThemeColorExtension : IMarkupExtension<Color>
+    public abstract class AppThemeExtension<T> : IMarkupExtension<T>
     {
-        public Color Light { get; set; }
+        public T Light { get; set; }
 
-        public Color Dark { get; set; }
+        public T Dark { get; set; }
 
-        public Color ProvideValue(IServiceProvider serviceProvider) =>
+        public T ProvideValue(IServiceProvider serviceProvider) =>
             Application.Current?.RequestedTheme == OSAppTheme.Dark ? Dark : Light;
 
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }
 
-    public class AppThemeStyleExtension : IMarkupExtension<Style>
+    public class AppThemeColorExtension : AppThemeExtension<Color>
     {
-        public Style Light { get; set; }
-
-        public Style Dark { get; set; }
-
-        public Style ProvideValue(IServiceProvider serviceProvider) =>
-            Application.Current?.RequestedTheme == OSAppTheme.Dark ? Dark : Light;
-
-        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }
 
-    public class OnPlatformDoubleExtension : IMarkupExtension<double>
+    public class AppThemeStyleExtension : AppThemeExtension<Style>
     {
-        public double Default { get; set; }
+    }
 
-        private double? ios, android;
+    public abstract class OnPlatformExtension<T> : IMarkupExtension<T> where T : struct
+    {
+        public T Default { get; set; }
 
-        public double iOS { get => ios ?? Default; set => ios = value; }
+        private T? ios, android;
 
-        public double Android { get => android ?? Default; set => android = value; }
+        public T iOS { get => ios ?? Default; set => ios = value; }
 
-        public double ProvideValue(IServiceProvider serviceProvider) =>
+        public T Android { get => android ?? Default; set => android = value; }
+
+        public T ProvideValue(IServiceProvider serviceProvider) =>
             Device.RuntimePlatform == Device.iOS ? iOS : Device.RuntimePlatform == Device.Android ? Android : Default;
 
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }
 
-    public class OnPlatformThicknessExtension : IMarkupExtension<Thickness>
+    public class OnPlatformDoubleExtension : OnPlatformExtension<double>
     {
-        public Thickness Default { get; set; }
+    }
 
-        private Thickness? ios, android;
-
-        public Thickness iOS { get => ios ?? Default; set => ios = value; }
-
-        public Thickness Android { get => android ?? Default; set => android = value; }
-
-        public Thickness ProvideValue(IServiceProvider serviceProvider) =>
-            Device.RuntimePlatform == Device.iOS ? iOS : Device.RuntimePlatform == Device.Android ? Android : Default;
-
-        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
+    public class OnPlatformThicknessExtension : OnPlatformExtension<Thickness>
+    {
     }
 }
