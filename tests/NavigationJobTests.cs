@@ -11,7 +11,7 @@ namespace Magister.Tests
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("di").WaitFor("wi - JAN - 4v2 (B03)").Tap("wi - JAN - 4v2 (B03)").WaitFor("Wiskunde B 4vwo")
-                .Tap("Studiewijzers").WaitFor("== < Studiewijzers ==").Tap("Wiskunde B 4vwo").WaitFor("Hoofdstuk 4: Goniometrie").Settle()
+                .Tap("Studiewijzers").WaitFor("== < Studiewijzers ==").WaitFor("Bijgewerkt op").Settle().Tap("Wiskunde B 4vwo").WaitFor("Hoofdstuk 4: Goniometrie").Settle()
                 .Tap("Hoofdstuk 4: Goniometrie").WaitFor("Paragraaf 4.1 t/m 4.4.").Tap("Bijlagen").WaitFor("== < Bijlagen ==")
                 .WaitFor("Oefentoetsen").Tap("Oefentoetsen").WaitFor("== < Oefentoetsen ==").WaitFor("Oefentoets 4.1.pdf");
         }
