@@ -43,7 +43,8 @@ namespace Magister.Tests
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").WaitFor("Bijgewerkt").Tap("Nieuw").WaitFor("Onderwerp")
-                .Type("Onderwerp", "Bijles wiskunde").Type("Locatie", "Thuis").Tap("Opslaan").WaitFor("[menu]");
+                .Type("Onderwerp", "Bijles wiskunde").Type("Locatie", "Thuis")
+                .Type("Van", "16:00").Type("Tot", "17:00").Tap("Opslaan").WaitFor("[menu]");
             Until(app, () => Phone.All("afspraken").Any(a => Db.S(a["Omschrijving"]) == "Bijles wiskunde"));
             var nieuw = Phone.All("afspraken").Single(a => Db.S(a["Omschrijving"]) == "Bijles wiskunde");
             Assert.Equal(1001, Db.I(nieuw["_pid"]));
