@@ -36,5 +36,17 @@ namespace Magister.Tests
             Assert.NotEqual(access, (string)after["IAMAccessToken"]);
             Assert.True(DateTime.Parse((string)after["IAMAccessTokenExpiryDate"]).ToUniversalTime() > DateTime.UtcNow.AddMinutes(30));
         }
+
+        [Fact]
+        public void Whats_new_shows_once_when_the_app_starts_on_an_account_after_its_version_changed()
+        {
+            string data;
+            using (var app = new AppOnPhone()) data = app.SignIn("leerling").Data;
+            using (var updated = new AppOnPhone(null, data))
+                updated.WaitFor("Herstelcodes voor twee - factor authenticatie").Tap("Gelezen").WaitFor("[menu]").Settle();
+            using var again = new AppOnPhone(null, data);
+            again.WaitFor("[menu]").Settle();
+            Assert.DoesNotContain("Herstelcodes", again.Screen);
+        }
     }
 }

@@ -66,7 +66,7 @@ namespace Magister.Tests
             try
             {
                 using var app = new AppOnPhone();
-                ParentSignedIn(app).Tap("Sanne").WaitFor("[dialog]").WaitFor("Sanne");
+                ParentSignedIn(app).Tap("Sanne").WaitFor("Het kind Sanne is ouder dan 18 jaar.");
                 Acr.UserDialogs.UserDialogs.Answer("Ok");
                 DaanHeeftGeantwoord(1, 2, 3);
                 app.Tap("Daan").Tap("menu").WaitFor("Ouder van Daan de Vries").Tap("OpenAccountsButton").WaitFor("AddAccountButton").Tap("AddAccountButton");
@@ -74,6 +74,20 @@ namespace Magister.Tests
                 app.Tap("menu").WaitFor("Het Voorbeeld College").Tap("OpenAccountsButton").WaitFor("Sanne de Vries").Tap("Petra de Vries").WaitFor("Daan");
             }
             finally { sanne["_oudersMogenGegevensZien"] = true; }
+        }
+
+        [Fact]
+        public void A5_a_second_lesson_link_after_one_that_switched_account_opens_the_second_lesson()
+        {
+            using var app = new AppOnPhone();
+            app.SignIn("leerling").Tap("menu").WaitFor("Het Voorbeeld College").Tap("OpenAccountsButton").WaitFor("AddAccountButton").Tap("AddAccountButton");
+            DaanHeeftGeantwoord(1, 2, 3);
+            app.WaitFor("Wachtwoord").Type("Gebruikersnaam", "ouder").Type("Wachtwoord", "ouder").Tap("Inloggen").WaitFor("Daan").Tap("Daan").WaitFor("Bijgewerkt");
+            const string link = "m6loapp://app?location=Huiswerk&userid=a1d4c0de-1001-4a5b-8c7d-000000001001&idagendaitem=";
+            app.Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = link + "901" });
+            app.WaitFor("Tandartspraktijk Centrum");
+            app.Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = link + "902" });
+            app.WaitFor("Studiedag: geen lessen");
         }
 
         [Fact]
@@ -167,7 +181,7 @@ namespace Magister.Tests
             string data;
             using (var app = new AppOnPhone()) data = ParentOfDaan(app).Data;
             using var cold = new AppOnPhone(Push("1001"), data);
-            cold.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
+            cold.WaitFor("Gelezen").Tap("Gelezen").WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
             cold.Activity.PerformNewIntent(Push("1002"));
             cold.WaitFor("Toets de cel").Tap("menu").WaitFor("Gegevens Daan");
         }

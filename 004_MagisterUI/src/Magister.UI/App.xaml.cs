@@ -282,6 +282,7 @@ namespace Magister.UI
             IsAppInForeground = true;
 
             await SetMainPage ();
+            NotifyUserNewFeaturesWhenUpdate ();
 
             await HandleToestemmingenNagger();
 

@@ -112,6 +112,7 @@ namespace Magister.UI
             var huidige = navigation.CurrentPage;
             if (!alwaysNewPage && huidige?.GetType() == Paginas[page].page)
             {
+                Initialize(huidige, parameter);
                 await InitializeAsync(huidige, parameter);
                 return;
             }
@@ -270,6 +271,12 @@ namespace Magister.UI
                 pagina.BindingContext = DependencyContainer.Instance.Resolve(registratie.viewModel);
 
             CurrentPage = page;
+            Initialize(pagina, parameter);
+            return pagina;
+        }
+
+        private static void Initialize(Page pagina, object parameter)
+        {
             switch (pagina.BindingContext)
             {
                 case IInitializable initializable:
@@ -282,7 +289,6 @@ namespace Magister.UI
                     prismViewModel.Initialize(parameter as INavigationParameters ?? new NavigationParameters());
                     break;
             }
-            return pagina;
         }
 
         private static async Task InitializeAsync(Page pagina, object parameter)

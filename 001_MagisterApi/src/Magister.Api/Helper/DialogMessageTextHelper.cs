@@ -12,7 +12,7 @@ namespace Magister.Api.Helper
                 return ProviderResources.MELDING_KIND_OUDER_DAN_18;
             }
             var name = naam.TrimStart().TrimEnd();
-            return name + ProviderResources.MELDING_KIND_OUDER_DAN_18_NAAM;
+            return string.Format(ProviderResources.MELDING_KIND_OUDER_DAN_18_NAAM, name);
         }
 
         public static string GetKindAccountVerwijderenText()

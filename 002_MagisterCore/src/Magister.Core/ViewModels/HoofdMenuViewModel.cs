@@ -147,6 +147,9 @@ namespace Magister.Core.ViewModels
                 ouder ? Item($"Gegevens {UserAccount.Kind?.Roepnaam}".TrimEnd(), Pages.MijnKindGegevens, PrivilegeName.Unknown) : null,
                 Item("Thema's", Pages.Themas, PrivilegeName.Unknown),
                 Item("Over deze app", Pages.OverDezeApp, PrivilegeName.Unknown),
+#if DEBUG
+                Item("Debug", Pages.DebugSettings, PrivilegeName.Unknown),
+#endif
                 new HoofdMenuDetailViewModel { Omschrijving = "Uitloggen", Action = ACTION_UITLOGGEN }
             };
 

@@ -53,7 +53,7 @@ namespace Magister.Api.Helpers
 				return string.Empty;
 			}
 			input = Regex.Replace(input, @"</p>", "\r\n");
-			input = Regex.Replace(input, "<.*?>|&.*?;", " ").Replace("  ", string.Empty).TrimStart();
+			input = Regex.Replace(input, "<.*?>|&.*?;", " ").Replace("  ", " ").TrimStart();
 			return StripRTF(input);
 		}
 

@@ -151,6 +151,7 @@ namespace Magister.Core.ViewModels
             LogTitle = "Cijfers";
             vakId = tup.vakId;
             periode = tup.periode;
+            RaisePropertyChanged(nameof(PeriodeNaam));
 
             FillCollection(cijferProvider.GetCijfersByVakEnPeriodeFromCache(tup.vakId, tup.periode.Naam));
 
