@@ -15,7 +15,7 @@ namespace Magister.Host
 {
     public static class Program
     {
-        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | back | answer <button or text> | link <url> | push <json> | quit";
+        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | back | answer <button or text> | link <url> | push <json> | receive <json> | quit";
 
         public static int Main(string[] args)
         {
@@ -37,6 +37,7 @@ namespace Magister.Host
             browser.Redirected += url => activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
 
             Run(() => { activity.PerformCreate(null); activity.PerformStart(); activity.PerformResume(); });
+            Run(() => Firebase.Messaging.FirebaseMessagingService.HandOutToken());
             Console.WriteLine(Help);
 
             var input = new BlockingCollection<string>();
@@ -78,6 +79,7 @@ namespace Magister.Host
                     shown = null;
                     return null;
                 case "tap":
+                    if (Plugin.Toasts.ToastNotification.Answer(Plugin.Toasts.NotificationAction.Clicked, n => n.Title == rest || n.Description == rest)) return null;
                     if (browser.IsOpen) return browser.Tap(rest);
                     if (dialog != null) return Acr.UserDialogs.UserDialogs.Answer(rest) ? null : "the dialog has no button \"" + rest + "\"";
                     return ScreenText.Tap(app, rest);
@@ -105,6 +107,9 @@ namespace Magister.Host
                         intent.PutExtra(pair.Name, pair.Value.ToString());
                     activity.PerformNewIntent(intent);
                     return null;
+                case "receive":
+                    var message = Newtonsoft.Json.Linq.JObject.Parse(rest).Properties().ToDictionary(p => p.Name, p => p.Value.ToString());
+                    return Firebase.Messaging.FirebaseMessagingService.Deliver(message) ? null : "the app has no messaging service";
                 default:
                     return Help;
             }
@@ -113,6 +118,7 @@ namespace Magister.Host
         private static string Screen()
         {
             var lines = Application.Current == null ? new[] { "(no application)" } : ScreenText.Render(Application.Current).ToArray();
+            lines = lines.Concat(Plugin.Toasts.ToastNotification.Delivered.Select(n => "[notification] " + n.Title + ": " + n.Description)).ToArray();
             var dialog = Acr.UserDialogs.UserDialogs.Current;
             return string.Join(Environment.NewLine, dialog == null ? lines : lines.Append("[dialog] " + dialog));
         }

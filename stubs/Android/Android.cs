@@ -216,6 +216,22 @@ namespace Android.App
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
 
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ServiceAttribute : Attribute
+    {
+        public bool Exported { get; set; }
+    }
+
+    // The intents a class (activity or service) is declared for in the app's manifest.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+        public string[] Actions { get; }
+    }
+
+    public class Service : Android.Content.Context { }
+
     public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4 }
 
     public class NotificationChannel

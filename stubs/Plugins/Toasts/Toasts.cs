@@ -69,16 +69,17 @@ namespace Plugin.Toasts
         {
         }
 
-        // Answers the oldest delivered notification (Clicked when tapped, Dismissed when swiped away).
-        public static bool Answer(NotificationAction action)
+        // Answers the oldest delivered notification (or the oldest that `which` picks): Clicked when tapped, Dismissed when swiped away.
+        public static bool Answer(NotificationAction action, Func<INotificationOptions, bool> which = null)
         {
             TaskCompletionSource<INotificationResult> result;
             lock (Gate)
             {
-                if (delivered.Count == 0)
+                var i = delivered.FindIndex(d => which == null || which(d.Options));
+                if (i < 0)
                     return false;
-                result = delivered[0].Result;
-                delivered.RemoveAt(0);
+                result = delivered[i].Result;
+                delivered.RemoveAt(i);
             }
             result.TrySetResult(new NotificationResult { Action = action });
             return true;
