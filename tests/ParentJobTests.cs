@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Android.Content;
+using Firebase.Messaging;
 using Magister.StubServer;
+using Plugin.Toasts;
 using Xamarin.Forms;
 using Xunit;
 
@@ -170,6 +173,36 @@ namespace Magister.Tests
             cold.WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
             cold.Activity.PerformNewIntent(Push("1002"));
             cold.WaitFor("Toets de cel").Tap("menu").WaitFor("Gegevens Daan");
+        }
+
+        [Fact]
+        public void A3_A4_the_phone_is_registered_for_push_and_a_grade_message_in_front_opens_the_other_childs_grades()
+        {
+            bool Installed(string handle) => Phone.All("installaties").Any(i => Db.I(i["_pid"]) == 2001 && Db.S(i["handle"]) == handle && Db.S(i["platform"]) == "fcm");
+            void Until(AppOnPhone app, Func<bool> done)
+            {
+                var clock = Stopwatch.StartNew();
+                while (!done())
+                {
+                    Assert.True(clock.Elapsed.TotalSeconds < 20, "still waiting; the screen shows:\n" + app.Screen);
+                    Device.PumpMainThread();
+                    Device.WaitForMainThreadWork(TimeSpan.FromMilliseconds(50));
+                }
+            }
+            using var app = new AppOnPhone();
+            var token = FirebaseMessagingService.HandOutToken();
+            Until(ParentOfDaan(app), () => Installed(token));
+
+            FirebaseMessagingService.Deliver(new Dictionary<string, string> { ["Type"] = "Algemeen", ["Title"] = "Schoolnieuws", ["Message"] = "Morgen geen lessen" });
+            app.WaitFor("Morgen geen lessen");
+            Acr.UserDialogs.UserDialogs.Answer("Ok");
+            FirebaseMessagingService.Deliver(new Dictionary<string, string> { ["Type"] = "Cijfer", ["PersoonType"] = "Ouder", ["PersoonId"] = "1001", ["Uuid"] = PetraUuid, ["TenantId"] = Db.S(Db.School["tenantId"]), ["Title"] = "Nieuw cijfer", ["Message"] = "Sanne heeft een cijfer" });
+            Until(app, () => ToastNotification.Delivered.Any(n => n.Title == "Nieuw cijfer"));
+            Assert.DoesNotContain("Laatste cijfers", app.Screen);
+            ToastNotification.Answer(NotificationAction.Clicked);
+            app.WaitFor("Werkstuk Gouden Eeuw").Open("Uitloggen").WaitFor("[dialog]");
+            Acr.UserDialogs.UserDialogs.Answer("Uitloggen");
+            Until(app.WaitFor("uitgelogd"), () => !Installed(token));
         }
     }
 }
