@@ -1,4 +1,4 @@
-// The device's browser, as the host plays it: a page the app opens (Browser.OpenAsync, e.g. the sign-in page)
+// The device's browser, as the host plays it: a page the app opens (Browser.OpenAsync, e.g. the sign-in page, or Device.OpenUri)
 // is fetched through the device's proxy and shown as text; `type` fills its form fields, `tap` presses a
 // button and posts the form. A redirect to a scheme other than http(s) (m6loapp://oauth2redirect/...) goes
 // back to the app as Android would: a new intent for MainActivity.
@@ -19,6 +19,7 @@ namespace Magister.Host
         private readonly List<(string Name, string Value, string Label, bool Hidden, bool Secret)> fields = new List<(string, string, string, bool, bool)>();
         private readonly List<(string Name, string Value, string Text)> buttons = new List<(string, string, string)>();
         private readonly EventHandler<string> onUrlOpened;
+        private readonly EventHandler<Uri> onUriOpened;
         private Uri page, formAction;
         private string title, text;
 
@@ -27,9 +28,15 @@ namespace Magister.Host
             http = new HttpMessageInvoker(new DeviceHandler(proxy) { AllowAutoRedirect = false, UseCookies = true });
             onUrlOpened = (sender, url) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Open(url));
             Plugins.PhoneState.UrlOpened += onUrlOpened;
+            onUriOpened = (sender, uri) => onUrlOpened(sender, uri.AbsoluteUri);
+            Xamarin.Forms.Device.UriOpened += onUriOpened;
         }
 
-        public void Dispose() => Plugins.PhoneState.UrlOpened -= onUrlOpened;
+        public void Dispose()
+        {
+            Plugins.PhoneState.UrlOpened -= onUrlOpened;
+            Xamarin.Forms.Device.UriOpened -= onUriOpened;
+        }
 
         public event Action<string> Redirected;
 
@@ -87,7 +94,7 @@ namespace Magister.Host
                 if (location == null)
                 {
                     var html = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                    Show(request.RequestUri, Tag(html, "h1") ?? Tag(html, "title"), html);
+                    Show(request.RequestUri, Tag(html, "h1") ?? Tag(html, "title") ?? (response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase), html);
                     return;
                 }
                 var next = location.IsAbsoluteUri ? location : new Uri(request.RequestUri, location);

@@ -35,6 +35,7 @@ namespace Magister.Host
             var browser = new Browser(server);
             var activity = new Magister.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
             browser.Redirected += url => activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
+            OtherApps.Show(Console.WriteLine);
 
             Run(() => { activity.PerformCreate(null); activity.PerformStart(); activity.PerformResume(); });
             Console.WriteLine(Help);

@@ -140,7 +140,8 @@ namespace Android.Content
         public virtual string PackageName => "nl.magister.app";
         public virtual Java.IO.File CacheDir => new Java.IO.File(Path.Combine(DataDirectory, "cache"));
         public virtual Context ApplicationContext => Android.App.Application.Context;
-        public virtual void StartActivity(Intent intent) => StartedActivities.Add(intent);
+        public static event EventHandler<Intent> ActivityStarted;
+        public virtual void StartActivity(Intent intent) { StartedActivities.Add(intent); ActivityStarted?.Invoke(this, intent); }
 
         public virtual object GetSystemService(string name)
         {
