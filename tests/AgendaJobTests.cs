@@ -66,14 +66,15 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C6_pupil_enrols_for_next_weeks_keuzewerktijd()
+        public void C6_pupil_enrols_for_the_second_choice_of_next_weeks_keuzewerktijd()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("VolgendeWeekButton").Tap("do").WaitFor("Keuzewerktijd  14:20").Tap("Keuzewerktijd  14:20")
-                .WaitFor("Inschrijven").Tap("Inschrijven").WaitFor("Huiswerkbegeleiding").Tap("VinkjeIcon");
-            app.Tap("<").WaitFor("KWT - Huiswerkbegeleiding");
+                .WaitFor("Inschrijven").Tap("Inschrijven").WaitFor("Biologie practicum").Tap("VinkjeIcon 2");
+            app.Tap("<").WaitFor("KWT - Biologie practicum");
             var keuzes = Phone.All("keuzewerktijd").Single(k => Db.I(k["_afspraakId"]) == 903)["Keuzes"].AsArray();
-            Assert.Equal(1, Db.I(keuzes.Single(k => Db.S(k["Omschrijving"]) == "Huiswerkbegeleiding")["Status"]));
+            Assert.Equal(1, Db.I(keuzes.Single(k => Db.S(k["Omschrijving"]) == "Biologie practicum")["Status"]));
+            Assert.Equal(0, Db.I(keuzes.Single(k => Db.S(k["Omschrijving"]) == "Huiswerkbegeleiding")["Status"]));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Xamarin.Forms.Internals
 {
@@ -395,8 +396,14 @@ namespace Xamarin.Forms.Internals
             var t = text.Trim();
             var list = items.Where(i => i.Text != null).ToList();
             string Bare(string s) => s.Trim().TrimStart('-', '#', ' ').Trim('[', ']', ' ').Replace(" (disabled)", "");
-            return list.FirstOrDefault(i => string.Equals(Bare(i.Text), t, StringComparison.OrdinalIgnoreCase) && i.Activate != null)
-                ?? list.FirstOrDefault(i => string.Equals(Bare(i.Text), t, StringComparison.OrdinalIgnoreCase))
+            bool Same(Item i, string s) => string.Equals(Bare(i.Text), s, StringComparison.OrdinalIgnoreCase);
+            // "<text> <n>": the n-th of the controls showing that same text (an icon by its name), top to bottom
+            var nth = Regex.Match(t, @"^(.+?)\s+(\d+)$");
+            var same = nth.Success ? list.Where(i => Same(i, nth.Groups[1].Value) || Same(i, "(" + nth.Groups[1].Value + ")")).ToList() : new List<Item>();
+            int n = nth.Success && int.TryParse(nth.Groups[2].Value, out var k) ? k : 0;
+            return list.FirstOrDefault(i => Same(i, t) && i.Activate != null)
+                ?? list.FirstOrDefault(i => Same(i, t))
+                ?? (n >= 1 && n <= same.Count ? same[n - 1] : null)
                 ?? list.FirstOrDefault(i => i.Text.IndexOf(t, StringComparison.OrdinalIgnoreCase) >= 0 && i.Activate != null)
                 ?? list.FirstOrDefault(i => i.Text.IndexOf(t, StringComparison.OrdinalIgnoreCase) >= 0);
         }
