@@ -15,7 +15,7 @@ namespace Magister.Host
 {
     public static class Program
     {
-        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | back | answer <button or text> | link <url> | push <json> | quit";
+        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | swipe <row> | swipe left | swipe right | refresh | back | answer <button or text> | link <url> | push <json> | quit";
 
         public static int Main(string[] args)
         {
@@ -92,6 +92,10 @@ namespace Magister.Host
                     return ScreenText.Type(app, field, text);
                 case "select":
                     return ScreenText.Select(app, rest);
+                case "swipe":
+                    return Gestures.Swipe(app, rest);
+                case "refresh":
+                    return Gestures.Refresh(app);
                 case "back":
                     if (browser.IsOpen) { browser.Close(); return null; }
                     if (dialog != null) { Acr.UserDialogs.UserDialogs.Dismiss(); return null; }

@@ -79,6 +79,22 @@ namespace Magister.Tests
             return this;
         }
 
+        // A swipe over a list row (opens its context menu) or to the left/right (the next/previous page), as the host's swipe.
+        public AppOnPhone Swipe(string where)
+        {
+            Assert.Null(Gestures.Swipe(Application.Current, where));
+            Device.PumpMainThread();
+            return this;
+        }
+
+        // A pull on the list on screen (its pull-to-refresh), as the host's refresh.
+        public AppOnPhone Refresh()
+        {
+            Assert.Null(Gestures.Refresh(Application.Current));
+            Device.PumpMainThread();
+            return this;
+        }
+
         // Adds the account of `user` (password = user name) from the welcome page and waits for the main menu.
         public AppOnPhone SignIn(string user)
         {

@@ -30,14 +30,6 @@ namespace Magister.Tests
             return app;
         }
 
-        // A swipe over a message row: opens its side context menu.
-        static void Swipe(string onderwerp)
-        {
-            var list = ScreenText.CurrentPage(Application.Current).FindByName<ListView>("listview");
-            var row = list.RealizedRows.First(r => ((DravaRel.Models.Entities.Berichten.Bericht)r.Item).Onderwerp == onderwerp);
-            ((ContextMenu.Views.SideContextMenuView)((ViewCell)row.Cell).View).Open();
-        }
-
         [Fact]
         public void C8_messages_open_on_the_inbox_a_message_is_read_deleted_and_the_folders_shown()
         {
@@ -48,8 +40,7 @@ namespace Magister.Tests
             Assert.True(Db.B(Bericht("Inhaalmoment proefwerk")["IsGelezen"]));
 
             Idle(app.Tap("<").WaitFor("Excursie Rijksmuseum"));
-            Swipe("Excursie Rijksmuseum");
-            app.Tap("Verwijderen");
+            app.Swipe("Excursie Rijksmuseum").Tap("Verwijderen");
             Until(() => Db.I(Bericht("Excursie Rijksmuseum")["MapId"]) == 3);
             Assert.Equal(3, Db.I(Bericht("Excursie Rijksmuseum")["MapId"]));
 
@@ -81,6 +72,7 @@ namespace Magister.Tests
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Cijfers").WaitFor("Alle cijfers").Tap("Alle cijfers").WaitFor("Periode P1").WaitFor("7,3");
+            app.Swipe("left").WaitFor("Periode P2").WaitFor("Leesvaardigheid");
         }
 
         [Fact]

@@ -296,12 +296,14 @@ namespace Xamarin.Forms
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(group, item, index));
         }
 
+        // Whether the command may run is asked before the list shows it refreshes (a command that refuses while
+        // refreshing still runs).
         public void BeginRefresh()
         {
-            if (!IsPullToRefreshEnabled && RefreshCommand == null) return;
-            IsRefreshing = true;
             var command = RefreshCommand;
-            if (command != null && command.CanExecute(null)) command.Execute(null);
+            if (!IsPullToRefreshEnabled && command == null || command != null && !command.CanExecute(null)) return;
+            IsRefreshing = true;
+            command?.Execute(null);
             Refreshing?.Invoke(this, EventArgs.Empty);
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms (not served): the renderer. Draws the visible page as lines of text and lets the
-// host act on it (tap visible text, type into a field, select a list item, press back).
+// host act on it (tap visible text, type into a field, select a list item, press back, find where a swipe or a pull lands).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -331,7 +331,7 @@ namespace Xamarin.Forms.Internals
                 Action tapRow = r.IsGroupHeader || !enabled ? null : (Action)(() => list.SendItemTapped(r.Item));
                 if (r.Cell is ViewCell vc && vc.View != null) DrawElement(vc.View, canvas, null, tapRow, enabled && r.Cell.IsEnabled);
                 else if (r.Cell == null && r.Item != null) canvas.Add(Clean(r.Item.ToString()) ?? "", list, tapRow);
-                else if (r.Cell != null && CellText(r.Cell) is string cellText) canvas.Add(cellText, list, tapRow);
+                else if (r.Cell != null && CellText(r.Cell) is string cellText) canvas.Add(cellText, r.Cell, tapRow);
                 if (canvas.Lines.Count == start) continue;
                 canvas.Lines[start] = (r.IsGroupHeader ? "# " : "- ") + canvas.Lines[start];
                 for (int i = start + 1; i < canvas.Lines.Count; i++) canvas.Lines[i] = "  " + canvas.Lines[i];
@@ -417,6 +417,17 @@ namespace Xamarin.Forms.Internals
             if (item.Activate == null) return "\"" + item.Text + "\" cannot be tapped";
             item.Activate();
             return null;
+        }
+
+        // What the host's gestures land on: the element of the list row that shows text (null: no row shows it), and the
+        // elements on the current page that are not hidden, top to bottom.
+        public static Element Row(Application app, string text) => Find(Draw(app).Items.Where(i => i.IsRow), text)?.Element;
+
+        public static IEnumerable<Element> Visible(Application app)
+        {
+            var page = CurrentPage(app);
+            bool Shown(Element e) { for (; e != null && e != page; e = e.Parent) if (e is VisualElement v && !v.IsVisible) return false; return true; }
+            return page == null ? Enumerable.Empty<Element>() : page.Descendants().Where(Shown).ToList();
         }
 
         // Taps a list row (selects the item) whose text contains text.
