@@ -15,7 +15,7 @@ namespace Magister.Host
 {
     public static class Program
     {
-        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | back | answer <button or text> | link <url> | push <json> | receive <json> | quit";
+        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | swipe <row> | swipe left | swipe right | refresh | back | answer <button or text> | link <url> | push <json> | receive <json> | quit";
 
         public static int Main(string[] args)
         {
@@ -35,6 +35,7 @@ namespace Magister.Host
             var browser = new Browser(server);
             var activity = new Magister.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
             browser.Redirected += url => activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
+            OtherApps.Show(Console.WriteLine);
 
             Run(() => { activity.PerformCreate(null); activity.PerformStart(); activity.PerformResume(); });
             Run(() => Firebase.Messaging.FirebaseMessagingService.HandOutToken());
@@ -93,6 +94,10 @@ namespace Magister.Host
                     return ScreenText.Type(app, field, text);
                 case "select":
                     return ScreenText.Select(app, rest);
+                case "swipe":
+                    return Gestures.Swipe(app, rest);
+                case "refresh":
+                    return Gestures.Refresh(app);
                 case "back":
                     if (browser.IsOpen) { browser.Close(); return null; }
                     if (dialog != null) { Acr.UserDialogs.UserDialogs.Dismiss(); return null; }

@@ -1,11 +1,12 @@
 // Stand-in for Xamarin.Forms (not served): the renderer. Draws the visible page as lines of text and lets the
-// host act on it (tap visible text, type into a field, select a list item, press back).
+// host act on it (tap visible text, type into a field, select a list item, press back, find where a swipe or a pull lands).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Xamarin.Forms.Internals
 {
@@ -330,7 +331,7 @@ namespace Xamarin.Forms.Internals
                 Action tapRow = r.IsGroupHeader || !enabled ? null : (Action)(() => list.SendItemTapped(r.Item));
                 if (r.Cell is ViewCell vc && vc.View != null) DrawElement(vc.View, canvas, null, tapRow, enabled && r.Cell.IsEnabled);
                 else if (r.Cell == null && r.Item != null) canvas.Add(Clean(r.Item.ToString()) ?? "", list, tapRow);
-                else if (r.Cell != null && CellText(r.Cell) is string cellText) canvas.Add(cellText, list, tapRow);
+                else if (r.Cell != null && CellText(r.Cell) is string cellText) canvas.Add(cellText, r.Cell, tapRow);
                 if (canvas.Lines.Count == start) continue;
                 canvas.Lines[start] = (r.IsGroupHeader ? "# " : "- ") + canvas.Lines[start];
                 for (int i = start + 1; i < canvas.Lines.Count; i++) canvas.Lines[i] = "  " + canvas.Lines[i];
@@ -395,8 +396,14 @@ namespace Xamarin.Forms.Internals
             var t = text.Trim();
             var list = items.Where(i => i.Text != null).ToList();
             string Bare(string s) => s.Trim().TrimStart('-', '#', ' ').Trim('[', ']', ' ').Replace(" (disabled)", "");
-            return list.FirstOrDefault(i => string.Equals(Bare(i.Text), t, StringComparison.OrdinalIgnoreCase) && i.Activate != null)
-                ?? list.FirstOrDefault(i => string.Equals(Bare(i.Text), t, StringComparison.OrdinalIgnoreCase))
+            bool Same(Item i, string s) => string.Equals(Bare(i.Text), s, StringComparison.OrdinalIgnoreCase);
+            // "<text> <n>": the n-th of the controls showing that same text (an icon by its name), top to bottom
+            var nth = Regex.Match(t, @"^(.+?)\s+(\d+)$");
+            var same = nth.Success ? list.Where(i => Same(i, nth.Groups[1].Value) || Same(i, "(" + nth.Groups[1].Value + ")")).ToList() : new List<Item>();
+            int n = nth.Success && int.TryParse(nth.Groups[2].Value, out var k) ? k : 0;
+            return list.FirstOrDefault(i => Same(i, t) && i.Activate != null)
+                ?? list.FirstOrDefault(i => Same(i, t))
+                ?? (n >= 1 && n <= same.Count ? same[n - 1] : null)
                 ?? list.FirstOrDefault(i => i.Text.IndexOf(t, StringComparison.OrdinalIgnoreCase) >= 0 && i.Activate != null)
                 ?? list.FirstOrDefault(i => i.Text.IndexOf(t, StringComparison.OrdinalIgnoreCase) >= 0);
         }
@@ -410,6 +417,17 @@ namespace Xamarin.Forms.Internals
             if (item.Activate == null) return "\"" + item.Text + "\" cannot be tapped";
             item.Activate();
             return null;
+        }
+
+        // What the host's gestures land on: the element of the list row that shows text (null: no row shows it), and the
+        // elements on the current page that are not hidden, top to bottom.
+        public static Element Row(Application app, string text) => Find(Draw(app).Items.Where(i => i.IsRow), text)?.Element;
+
+        public static IEnumerable<Element> Visible(Application app)
+        {
+            var page = CurrentPage(app);
+            bool Shown(Element e) { for (; e != null && e != page; e = e.Parent) if (e is VisualElement v && !v.IsVisible) return false; return true; }
+            return page == null ? Enumerable.Empty<Element>() : page.Descendants().Where(Shown).ToList();
         }
 
         // Taps a list row (selects the item) whose text contains text.
