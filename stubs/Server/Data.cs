@@ -112,7 +112,7 @@ namespace Magister.StubServer
                         var dag = Maandag.AddDays(w * 7 + I(les["dag"]));
                         var a = new JsonObject
                         {
-                            ["_pid"] = pid, ["_week"] = w, ["_dag"] = I(les["dag"]),
+                            ["_pid"] = pid, ["_week"] = w, ["_dag"] = I(les["dag"]), ["_klas"] = S(r["klas"]),
                             ["Id"] = ++id, ["Type"] = 13, ["Subtype"] = 1, ["Status"] = 1, ["InfoType"] = 0, ["WeergaveType"] = 1,
                             ["Start"] = Iso(Local(dag, S(uur["van"]))), ["Einde"] = Iso(Local(dag, S(uur["tot"]))),
                             ["LesuurVan"] = I(uur["uur"]), ["LesuurTotMet"] = I(uur["uur"]),
@@ -131,6 +131,7 @@ namespace Magister.StubServer
                 var les = All("afspraken").FirstOrDefault(a => a["_week"] != null && I(a["_pid"]) == I(wz["_pid"]) && I(a["_week"]) == I(wz["week"])
                                                               && I(a["_dag"]) == I(wz["dag"]) && I(a["LesuurVan"]) == I(wz["uur"]));
                 if (les == null) continue;
+                les["_oud"] ??= Out(les); // the lesson as the timetable had it (a teacher's schedule changes compare with it)
                 foreach (var kv in wz)
                 {
                     if (kv.Key is "_pid" or "week" or "dag" or "uur") continue;

@@ -77,6 +77,7 @@ namespace Magister.StubServer
                 : Auth.Json(new JsonObject { ["IsMagisterToDoEnabled"] = Db.B(school["toDo"]) }));
 
             SchoolApi.Map(app, Db.S(school["host"]));
+            Docent.Map(app, Db.S(school["host"]));
 
             app.MapFallback((HttpContext ctx) => Auth.Json(new JsonObject
             {

@@ -62,13 +62,13 @@ namespace Magister.StubServer
             public Task ExecuteAsync(HttpContext c) { c.Response.Headers.Location = loc; return Auth.Json(n, 201).ExecuteAsync(c); }
         }
 
-        /// <summary>null when the signed-in person may see person pid (self, or own visible child) and has the privilege; else 403/404.</summary>
+        /// <summary>null when the signed-in person may see person pid (self, own visible child, or a pupil the teacher teaches) and has the privilege; else 403/404.</summary>
         public static IResult Toegang(HttpContext c, int pid, string priv = null, string access = "Read")
         {
             var me = Me(c);
             var p = Persoon(pid);
             if (p == null) return NotFound($"Persoon {pid} bestaat niet");
-            if (pid != I(me["Id"]))
+            if (pid != I(me["Id"]) && !Docent.Leerlingen(I(me["Id"])).Contains(pid))
             {
                 if (!Kinderen(me).Contains(pid)) return Forbidden("Geen toegang tot de gegevens van deze persoon");
                 if (!ZichtbaarVoorOuder(p)) return Forbidden("De leerling heeft ouders geen toegang tot zijn of haar gegevens gegeven");
@@ -147,13 +147,7 @@ namespace Magister.StubServer
             open.MapGet("/api/versie", () => Ok(Out(Root["versie"])));
             open.MapGet("/api/schools", (HttpContext c) => Scholen(c));
 
-            var api = open.MapGroup("").AddEndpointFilter(async (ctx, next) =>
-            {
-                var u = Auth.User(ctx.HttpContext);
-                if (u == null) return Unauthorized(ctx.HttpContext);
-                ctx.HttpContext.Items["user"] = u;
-                return await next(ctx);
-            });
+            var api = open.MapGroup("").AddEndpointFilter(Aangemeld);
             MapAccount(api);
             MapAgenda(api);
             MapCijfers(api);
@@ -166,6 +160,15 @@ namespace Magister.StubServer
             MapToestemmingen(api);
         }
 
+        /// <summary>Lets a request through only with a valid access token; its person becomes Me.</summary>
+        public static async ValueTask<object> Aangemeld(EndpointFilterInvocationContext ctx, EndpointFilterDelegate next)
+        {
+            var u = Auth.User(ctx.HttpContext);
+            if (u == null) return Unauthorized(ctx.HttpContext);
+            ctx.HttpContext.Items["user"] = u;
+            return await next(ctx);
+        }
+
         // ---------- 3.1 account, bootstrap, push ----------
         static void MapAccount(RouteGroupBuilder api)
         {
@@ -173,11 +176,15 @@ namespace Magister.StubServer
             {
                 var me = Me(c);
                 var privs = (JsonArray)Out(Root["groepPrivileges"][S(me["_rol"])]);
+                var groepen = new JsonArray(new JsonObject { ["Naam"] = S(me["_rol"]), ["Privileges"] = privs });
+                // a teacher's rights over his pupils come in a second group, named after them
+                if (Root["groepPrivileges"][S(me["_rol"]) + "Leerling"] is JsonArray leerlingPrivs)
+                    groepen.Add(new JsonObject { ["Naam"] = "Leerling", ["Privileges"] = Out(leerlingPrivs) });
                 return Ok(new JsonObject
                 {
                     ["UuId"] = S(me["UuId"]),
                     ["Persoon"] = PersoonOut(me),
-                    ["Groep"] = new JsonArray(new JsonObject { ["Naam"] = S(me["_rol"]), ["Privileges"] = privs })
+                    ["Groep"] = groepen
                 });
             });
 
