@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
 
 namespace Magister.Host
 {
@@ -33,7 +34,9 @@ namespace Magister.Host
             ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(mainThread);
             Device.SetMainThread();
             var browser = new Browser(server);
-            var activity = new Magister.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+            // --app docent: the teacher app (DravaRel) instead of the Magister app
+            var activity = Option(args, "--app") == "docent" ? new DravaRel.Droid.MainActivity() : (FormsAppCompatActivity)new Magister.Droid.MainActivity();
+            activity.Intent = new Intent("android.intent.action.MAIN");
             browser.Redirected += url => activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
 
             Run(() => { activity.PerformCreate(null); activity.PerformStart(); activity.PerformResume(); });
@@ -68,7 +71,7 @@ namespace Magister.Host
             return 0;
         }
 
-        private static string Execute(Magister.Droid.MainActivity activity, Browser browser, string verb, string rest, ref string shown)
+        private static string Execute(FormsAppCompatActivity activity, Browser browser, string verb, string rest, ref string shown)
         {
             var app = Application.Current;
             var dialog = Acr.UserDialogs.UserDialogs.Current;

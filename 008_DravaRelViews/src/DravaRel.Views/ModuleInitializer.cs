@@ -10,6 +10,7 @@ namespace DravaRel.Views
     {
         public static void RegisterDependencies(IContainerRegistry containerRegistry)
         {
+            RegisterForNavigation<LoginPage>(containerRegistry);
             RegisterForNavigation<MainPage>(containerRegistry);
             RegisterForNavigation<StartPage>(containerRegistry);
             RegisterForNavigation<AfsprakenPage>(containerRegistry);
