@@ -17,6 +17,8 @@ namespace DravaRel.Utils
 
         public bool IsMultiDay => LastMoment.Date != Begin.Date;
 
+        public bool IsWholeDay => End > Begin && Begin == Begin.Date && (End == End.Date || End == End.EndOfDay());
+
         private DateTime LastMoment => End > Begin ? End.AddTicks(-1) : End;
 
         public bool IsInThePast => End < AppDateTime.Now;

@@ -1,5 +1,6 @@
 using System;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
@@ -23,6 +24,7 @@ namespace DravaRel.ViewModels
     public class LoginViewModel : ViewModelBase
     {
         private readonly IIdentityAccessManagement identityAccessManagement;
+        private readonly IDisposable loginWhenConnected;
 
         public LoginViewModel(IModel model, IServices services, IIdentityAccessManagement identityAccessManagement)
             : base(model, services)
@@ -31,10 +33,11 @@ namespace DravaRel.ViewModels
 
             this.SetupAndDisposeConnectivity(vm => vm.IsConnected);
 
-            this.WhenValueChanged(_ => IsConnected)
-                .Where(isConnected => isConnected)
+            loginWhenConnected = this.WhenValueChanged(_ => IsConnected)
+                .Where(isConnected => isConnected && Model.Accounts.ActiveUserAccount == null) // a stored account signs in through Initialize
                 .SelectMany(_ => ShowLoginRecursive())
-                .Subscribe();
+                .Subscribe()
+                .DisposeWith(Subscriptions);
         }
 
         public bool IsBusy { get; internal set; }
@@ -48,6 +51,8 @@ namespace DravaRel.ViewModels
 
             if (loginOptions != null || done != null)
             {
+                loginWhenConnected.Dispose(); // this sign-in takes the place of the one started on connecting
+
                 if (done?.EnteredNewPincode ?? false)
                 {
                     done.UserAccount.SetPincode(done.NewPincode);

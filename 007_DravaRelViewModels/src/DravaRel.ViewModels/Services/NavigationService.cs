@@ -23,6 +23,9 @@ namespace DravaRel.ViewModels.Services
         private readonly IContainerProvider container;
         private readonly ILogger logger;
 
+        // De pagina van het viewmodel dat deze service gebruikt: daarvandaan wordt genavigeerd (zoals in Prism).
+        private Page pagina;
+
         public NavigationService(IContainerProvider container, ILogger logger)
         {
             this.container = container ?? throw new ArgumentNullException(nameof(container));
@@ -90,7 +93,11 @@ namespace DravaRel.ViewModels.Services
                 }
                 else
                 {
-                    var navigatiePagina = vorige.OfType<NavigationPage>().LastOrDefault();
+                    var navigatiePagina = pagina?.Parent as NavigationPage ?? vorige.OfType<NavigationPage>().LastOrDefault();
+                    if (navigatiePagina != null && !vorige.Contains(navigatiePagina))
+                    {
+                        vorige = Zichtbaar(navigatiePagina).ToList(); // b.v. een tab die niet zichtbaar is
+                    }
 
                     if (useModalNavigation ?? navigatiePagina == null)
                         await app.MainPage.Navigation.PushModalAsync(nieuw, animated);
@@ -249,6 +256,11 @@ namespace DravaRel.ViewModels.Services
                 if (p.BindingContext == null && vmType != null)
                 {
                     p.BindingContext = container.Resolve(vmType);
+
+                    if (p.BindingContext is SimpleViewModelBase viewModel && viewModel.Services?.UI?.NavigationService is NavigationService eigen)
+                    {
+                        eigen.pagina = p;
+                    }
                 }
             }
 

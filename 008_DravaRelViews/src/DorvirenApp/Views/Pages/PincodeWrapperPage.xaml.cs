@@ -20,6 +20,7 @@ namespace DravaRel.Views.Pages
 				.Take(1)
 				.Select(pinVm => pinVm.WhenValueChanged(vm => vm.PincodeViewModel))
 				.Switch()
+				.Where(pinViewModel => pinViewModel != null) // set by Initialize, after the page got its view model
 				.Take(1)
 				.Subscribe(pinViewModel =>
 				{
