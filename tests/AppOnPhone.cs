@@ -12,9 +12,9 @@ namespace Magister.Tests
 {
     // The app as the host starts it: MainActivity on the stand-in device (fresh data folder), its lifecycle,
     // the main thread pumped by the test, the host's browser for the sign-in page; the test taps and types.
-    public sealed class AppOnPhone : IDisposable
+    public class AppOnPhone : IDisposable
     {
-        public readonly Magister.Droid.MainActivity Activity;
+        public readonly Xamarin.Forms.Platform.Android.FormsAppCompatActivity Activity;
         public readonly Magister.Host.Browser Browser;
         private readonly SynchronizationContext previousContext = SynchronizationContext.Current;
         private readonly System.Reactive.Concurrency.IScheduler previousScheduler = ReactiveUI.RxApp.MainThreadScheduler;
@@ -24,7 +24,10 @@ namespace Magister.Tests
         public AppOnPhone() : this(null, null) { }
 
         // The app started by `start` (default: the launcher) on the phone whose app data is `data` (default: a fresh phone).
-        public AppOnPhone(Intent start, string data)
+        public AppOnPhone(Intent start, string data) : this(() => new Magister.Droid.MainActivity(), start, data) { }
+
+        // The app of `activity` (its Android activity, e.g. the teacher app's) started as above.
+        protected AppOnPhone(Func<Xamarin.Forms.Platform.Android.FormsAppCompatActivity> activity, Intent start, string data)
         {
             Data = data ??= Directory.CreateTempSubdirectory("magister-app").FullName;
             Plugins.PhoneState.AppDataDirectory = data;
@@ -34,7 +37,8 @@ namespace Magister.Tests
             ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(mainThread);
             Device.SetMainThread();
             Browser = new Magister.Host.Browser(Java.Lang.JavaSystem.GetProperty("http.proxyHost") + ":" + Java.Lang.JavaSystem.GetProperty("http.proxyPort"));
-            Activity = new Magister.Droid.MainActivity { Intent = start ?? new Intent("android.intent.action.MAIN") };
+            Activity = activity();
+            Activity.Intent = start ?? new Intent("android.intent.action.MAIN");
             Browser.Redirected += url => Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
             Activity.PerformCreate(null);
             Activity.PerformStart();
@@ -89,7 +93,7 @@ namespace Magister.Tests
 
         public AppOnPhone Open(string menuItem) => Tap("menu").WaitFor(menuItem).Tap(menuItem);
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Activity.PerformPause();
             Activity.PerformStop();
