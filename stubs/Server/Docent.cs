@@ -16,7 +16,7 @@ namespace Magister.StubServer
 {
     public static class Docent
     {
-        static bool IsDocent(HttpContext c) => S(Me(c)["_rol"]) == "Docent";
+        internal static bool IsDocent(HttpContext c) => S(Me(c)["_rol"]) == "Docent";
 
         /// <summary>null when the signed-in person is the teacher mid; else 403.</summary>
         static IResult Zelf(HttpContext c, int mid) =>
@@ -35,21 +35,21 @@ namespace Magister.StubServer
             .Where(a => a["_klas"] != null && ((JsonArray)a["Docenten"]).Any(d => I(d["Id"]) == mid))
             .GroupBy(a => (S(a["_klas"]), S((a["_oud"] ?? a)["Start"]))).Select(g => g.First());
 
-        static bool InPeriode(JsonObject a, HttpContext c)
+        internal static bool InPeriode(JsonObject a, HttpContext c)
         {
             var van = Tijd(c.Request.Query["begin"]) ?? DateTime.MinValue;
             var tot = Tijd(c.Request.Query["einde"])?.AddDays(1) ?? DateTime.MaxValue;
             return D(a["Start"]) < tot && D(a["Einde"]) > van;
         }
 
-        static bool Vervallen(JsonObject a) => I(a["Status"]) == 5;
+        internal static bool Vervallen(JsonObject a) => I(a["Status"]) == 5;
 
         static bool Gewijzigd(JsonObject a) => a["_oud"] is JsonObject oud
             && (I(a["Status"]) != I(oud["Status"]) || S(a["Start"]) != S(oud["Start"]) || S(a["Lokatie"]) != S(oud["Lokatie"]));
 
         static JsonObject Groep(string klas) => All("groepen").FirstOrDefault(g => string.Equals(S(g["Omschrijving"]), klas, StringComparison.OrdinalIgnoreCase));
 
-        static JsonObject LesOut(JsonObject a, int mid)
+        internal static JsonObject LesOut(JsonObject a, int mid)
         {
             string klas = S(a["_klas"]), inhoud = S(a["Inhoud"]);
             var vak = Find("vakken", I(((JsonArray)a["Vakken"])[0]["Id"]));
@@ -89,14 +89,14 @@ namespace Magister.StubServer
 
         static readonly string[] TaakTypen = { "Onbekend", "Huiswerk", "Proefwerk", "Tentamen", "SchriftelijkeOverhoring", "MondelingeOverhoring", "Anders" };
 
-        static JsonObject TaakOut(JsonObject a, int mid) => new JsonObject
+        internal static JsonObject TaakOut(JsonObject a, int mid) => new JsonObject
         {
             ["id"] = I(a["Id"]), ["afspraakId"] = I(a["Id"]), ["type"] = TaakTypen[Math.Min(I(a["InfoType"]), TaakTypen.Length - 1)],
             ["inhoud"] = S(a["Inhoud"]), ["heeftBijlagen"] = ((JsonArray)a["Bijlagen"])?.Count > 0,
             ["links"] = new JsonObject { ["self"] = ZenLink("self", $"/api/medewerkers/{mid}/taken/{I(a["Id"])}") }
         };
 
-        static JsonObject MedewerkerOut(JsonObject m)
+        internal static JsonObject MedewerkerOut(JsonObject m)
         {
             int id = I(m["Id"]);
             var links = new JsonObject
@@ -107,6 +107,7 @@ namespace Magister.StubServer
                 ["mededelingen"] = ZenLink("mededelingen", "/api/mededelingen")
             };
             if (m["_foto"] != null) links["foto"] = ZenLink("foto", $"/api/medewerkers/{id}/foto");
+            DocentPersonen.Links(links, "medewerkers", id);
             return new JsonObject
             {
                 ["id"] = id, ["Roepnaam"] = S(m["Roepnaam"]), ["Tussenvoegsel"] = S(m["Tussenvoegsel"]), ["achternaam"] = S(m["Achternaam"]),
@@ -114,11 +115,12 @@ namespace Magister.StubServer
             };
         }
 
-        static JsonObject LeerlingOut(JsonObject p)
+        internal static JsonObject LeerlingOut(JsonObject p)
         {
             int id = I(p["Id"]);
             var links = new JsonObject { ["self"] = ZenLink("self", $"/api/leerlingen/{id}") };
             if (p["_foto"] != null) links["foto"] = ZenLink("foto", $"/api/leerlingen/{id}/foto");
+            DocentPersonen.Links(links, "leerlingen", id);
             return new JsonObject
             {
                 ["id"] = id, ["Roepnaam"] = S(p["Roepnaam"]), ["Tussenvoegsel"] = S(p["Tussenvoegsel"]), ["achternaam"] = S(p["Achternaam"]),
@@ -138,7 +140,7 @@ namespace Magister.StubServer
             return (verjaardag - vandaag).Days;
         }
 
-        static JsonObject MededelingOut(JsonObject m, int me)
+        internal static JsonObject MededelingOut(JsonObject m, int me)
         {
             var o = (JsonObject)Out(m);
             o["isGelezen"] = ((JsonArray)m["_gelezen"]).Any(x => I(x) == me);
@@ -168,7 +170,7 @@ namespace Magister.StubServer
 
             api.MapGet("/api/medewerkers/{mid:int}/afspraken", (HttpContext c, int mid) =>
             {
-                if (Zelf(c, mid) is IResult e) return e;
+                if (DocentPersonen.Collega(c, mid) is IResult e) return e;
                 bool actief = string.Equals(c.Request.Query["status"], "actief", StringComparison.OrdinalIgnoreCase);
                 var items = Lessen(mid).Where(a => InPeriode(a, c) && !(actief && Vervallen(a)))
                     .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)LesOut(a, mid)).ToList();
@@ -177,7 +179,7 @@ namespace Magister.StubServer
 
             api.MapGet("/api/medewerkers/{mid:int}/afspraken/taken", (HttpContext c, int mid) =>
             {
-                if (Zelf(c, mid) is IResult e) return e;
+                if (DocentPersonen.Collega(c, mid) is IResult e) return e;
                 var items = Lessen(mid).Where(a => InPeriode(a, c) && I(a["InfoType"]) > 0 && !string.IsNullOrEmpty(S(a["Inhoud"])))
                     .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)TaakOut(a, mid)).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
