@@ -33,6 +33,7 @@ namespace DravaRel.Views
             RegisterForNavigation<BerichtDetailPage>(containerRegistry);
             RegisterForNavigation<NewBerichtPage>(containerRegistry);
             RegisterForNavigation<BestandenPage>(containerRegistry);
+            RegisterForNavigation<MededelingenPage>(containerRegistry);
             RegisterForNavigation<MededelingDetailPage>(containerRegistry);
             RegisterForNavigation<SearchPage>(containerRegistry);
             RegisterForNavigation<PersoonDetailsDashboardPage>(containerRegistry);

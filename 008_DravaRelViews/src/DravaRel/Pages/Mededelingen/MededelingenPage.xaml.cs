@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace DravaRel.Views.Pages.Mededelingen {
+    public partial class MededelingenPage : ContentPage {
+        public MededelingenPage() {
+            InitializeComponent();
+        }
+    }
+}
