@@ -20,6 +20,15 @@ namespace Magister.Tests
             return this;
         }
 
+        // Signs in as the teacher, makes a new pincode and waits for the Start tab.
+        public TeacherOnPhone SignedIn()
+        {
+            SignInInBrowser("docent").WaitFor("Nieuwe pincode");
+            TypePincode().WaitFor("Pincode bevestigen");
+            TypePincode().WaitFor("Tabs: [*Start*]");
+            return this;
+        }
+
         // Taps the pincode's digits on the pin pad.
         public TeacherOnPhone TypePincode(string pincode = Pincode)
         {
