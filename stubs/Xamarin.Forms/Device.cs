@@ -96,9 +96,14 @@ namespace Xamarin.Forms
         // Blocks until main-thread work is queued or the timeout passes; true when there is work.
         public static bool WaitForMainThreadWork(TimeSpan timeout)
         {
-            if (!queue.IsEmpty) return true;
-            if (signal.Wait(timeout)) { signal.Release(); return true; }
-            return !queue.IsEmpty;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (queue.IsEmpty)
+            {
+                var left = timeout - clock.Elapsed;
+                if (left <= TimeSpan.Zero || !signal.Wait(left)) return !queue.IsEmpty;
+                if (!queue.IsEmpty) signal.Release(); // else the count of work that ran before it was counted: used up here
+            }
+            return true;
         }
 
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
