@@ -16,6 +16,7 @@ namespace Magister.Api.Model
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         void IReactiveObject.RaisePropertyChanging(System.ComponentModel.PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
         void IReactiveObject.RaisePropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
+        public Bericht() => this.SubscribePropertyChangedEvents();
 
         private int _id;
         private int _mapId;

@@ -22,7 +22,7 @@ namespace Magister.Api.Enum
         REPLACE = 4,
         AppointmentReplaced = 4,
         Merge = 5,
-        MapGeselecteerd = 6,
-        MessageDropped = 7
+        MapGeselecteerd = 3,
+        MessageDropped = 3
     }
 }
