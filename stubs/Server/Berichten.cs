@@ -48,7 +48,7 @@ namespace Magister.StubServer
                 ["Afzender"] = ContactDto(I(b["_afzender"])), ["IngekortBericht"] = Kort(S(b["Inhoud"])), ["VerstuurdOp"] = S(b["VerstuurdOp"]),
                 ["IsGelezen"] = B(b["IsGelezen"]), ["HeeftPrioriteit"] = B(b["HeeftPrioriteit"]), ["HeeftBijlagen"] = ((JsonArray)b["Bijlagen"])?.Count > 0,
                 ["Ontvangers"] = new JsonArray(((JsonArray)b["_aan"]).Select(x => (JsonNode)ContactDto(I(x))).ToArray()),
-                ["Begin"] = S(b["Begin"]), ["Einde"] = S(b["Einde"]), ["Soort"] = b["Soort"] == null ? 1 : I(b["Soort"]),
+                ["Begin"] = S(b["Begin"] ?? b["VerstuurdOp"]), ["Einde"] = S(b["Einde"]), ["Soort"] = b["Soort"] == null ? 1 : I(b["Soort"]),
                 ["ToonOpVandaagscherm"] = B(b["ToonOpVandaagscherm"]), ["Bijlagen"] = BijlagenOut(b["Bijlagen"])
             };
             if (inhoud) o["Inhoud"] = S(b["Inhoud"]);

@@ -262,7 +262,7 @@ namespace Magister.Core.ViewModels
 
         private void HandleResult(List<BerichtMap> result)
         {
-            var maps = result.Where(map => userContextService.Rol == Role.Ouder || map.Id == (int) StandaardMap.Postvak_UIT && userContextService.Rol == Role.Leerling);
+            var maps = result.Where(map => userContextService.Rol == Role.Ouder || map.Id != (int) StandaardMap.Postvak_UIT || userContextService.Rol == Role.Leerling);
             var mappen = new List<BerichtMap>();
 
             SorteerMappenRecursive(maps.ToList(), 0, mappen);

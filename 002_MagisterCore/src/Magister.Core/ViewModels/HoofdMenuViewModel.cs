@@ -135,7 +135,7 @@ namespace Magister.Core.ViewModels
             {
                 Item("Agenda", Pages.Agenda, PrivilegeName.Afspraken),
                 Item("Huiswerk", Pages.HuiswerkOverzicht, PrivilegeName.Afspraken),
-                Item("Berichten", Pages.BerichtMappenOP, PrivilegeName.Berichten),
+                Item("Berichten", Pages.BerichtMappen, PrivilegeName.Berichten, (SelectionMode.Default, true)),
                 Item("Cijfers", Pages.LaatsteCijferOverzicht, PrivilegeName.Cijfers),
                 Item("Afwezigheid", Pages.Afwezigheid, PrivilegeName.Absenties),
                 Item("Opdrachten", Pages.Opdrachten, PrivilegeName.EloOpdracht),

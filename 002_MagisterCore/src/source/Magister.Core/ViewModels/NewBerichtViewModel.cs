@@ -125,6 +125,8 @@ namespace Magister.Core.ViewModels
       Bericht bericht = isBeantwoorden || isDoorsturen ? berichtProvider.GetBerichtFromCache(id).Clone() : new Bericht{IsNieuw = true, MapId = mapId, Afzender = new Contact(), Ontvangers = null};
       SelectedObject = bericht;
       SetOnderwerpEnInhoud(bericht);
+      RaisePropertyChanged(() => Title);
+      RaisePropertyChanged(() => Onderwerp);
     }
 
     public override void OnShow()

@@ -151,13 +151,13 @@ namespace Magister.Core.ViewModels
 
         public bool CanDeleteMessages => IsConnected && HeeftBerichtMakenRecht() && SelectedCollection.Count > 0;
 
-        public ICommand VerwijderMultiCommand => Commands.GetLogCommand<object>(async obj =>
+        public ICommand VerwijderMultiCommand => verwijderMultiCommand ?? (verwijderMultiCommand = new Command(async obj =>
         {
             if (mode == SelectionMode.Berichten)
             {
                 await MultiSelectVerwijderen();
             }
-        }, obj => CanDeleteMessages);
+        }, obj => CanDeleteMessages));
 
         public bool CanVerplaatsMessage => IsConnected && HeeftBerichtMakenRecht() && SelectedCollection.Count > 0;
         public ICommand VerplaatsCommand => verplaatsCommand ?? (verplaatsCommand = new Command(async () =>
