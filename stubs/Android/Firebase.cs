@@ -45,10 +45,11 @@ namespace Firebase.Messaging
             return service != null;
         }
 
-        // A new instance of the app's service for the messaging event, as Android starts it for each event.
+        // A new instance of the running app's service for the messaging event, as Android starts it for each event.
         private static FirebaseMessagingService Declared()
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(Types)
+            var app = Xamarin.Forms.Forms.Context?.GetType().Assembly; // the app that runs: the package of its activity
+            var type = (app == null ? new Type[0] : Types(app))
                 .FirstOrDefault(t => t.IsSubclassOf(typeof(FirebaseMessagingService)) && !t.IsAbstract
                     && t.GetCustomAttributes<Android.App.IntentFilterAttribute>(false).Any(f => f.Actions.Contains(MessagingEvent)));
             return type == null ? null : (FirebaseMessagingService)Activator.CreateInstance(type);
