@@ -114,7 +114,7 @@ namespace Magister.StubServer
             };
         }
 
-        static JsonObject LeerlingOut(JsonObject p)
+        internal static JsonObject LeerlingOut(JsonObject p)
         {
             int id = I(p["Id"]);
             var links = new JsonObject { ["self"] = ZenLink("self", $"/api/leerlingen/{id}") };
