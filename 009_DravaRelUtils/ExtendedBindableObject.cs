@@ -1,6 +1,7 @@
 namespace DravaRel.Utils
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Linq.Expressions;
@@ -81,6 +82,13 @@ namespace DravaRel.Utils
                 {
                     if (property.GetIndexParameters().Length > 0 || !property.CanRead || !property.CanWrite)
                     {
+                        // a get-only list (e.g. a Toets's vakken and groepen) gets the items of the source's list
+                        if (property.GetIndexParameters().Length == 0 && typeof(IList).IsAssignableFrom(property.PropertyType) && property.GetGetMethod(copyPrivateProperties) is MethodInfo get
+                            && get.Invoke(this, null) is IList from && get.Invoke(destination, null) is IList to && !to.IsReadOnly && from != to)
+                        {
+                            to.Clear();
+                            foreach (var item in from) to.Add(item is ICloneable cloneable ? cloneable.Clone() : item);
+                        }
                         continue;
                     }
 

@@ -21,14 +21,14 @@ namespace DravaRel.ViewModels
         public ToetsDetailResultatenViewModel(IModel model, IServices services)
             : base(model, services)
         {
-            this.WhenValueChanged(vm => vm.Toets)
+            this.WhenValueChanged(vm => vm.Toets, notifyOnInitialValue: false)
                 .Where(t => t.Volgnummer == 1 || !t.Volgnummer.HasValue)
                 .GetAantalOnvoldoendes()
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(onvoldoendes => Onvoldoendes = onvoldoendes).Subscribe()
                 .DisposeWith(Subscriptions);
 
-            this.WhenValueChanged(vm => vm.Toets)
+            this.WhenValueChanged(vm => vm.Toets, notifyOnInitialValue: false)
                 .Where(t => t.Volgnummer > 1)
                 .Select(ObserveStatistics)
                 .Switch()

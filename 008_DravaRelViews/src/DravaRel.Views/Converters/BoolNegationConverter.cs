@@ -6,7 +6,7 @@ namespace DravaRel.Views.Converters
 {
     public class BoolNegationConverter : IValueConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is bool b ? !b : value == null;
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
     }

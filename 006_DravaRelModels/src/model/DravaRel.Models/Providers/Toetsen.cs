@@ -53,7 +53,7 @@ namespace DravaRel.Models.Providers
                 .SelectMany(lesperiode =>
                         toetsenRepo.GetToetsAsync(lesperiode, toets, forceRefresh)
                             .ObserveOn(RxApp.MainThreadScheduler)
-                            .Select(updatedToets => updatedToets.CopyProperties(toets))
+                            .Select(updatedToets => updatedToets.CopyProperties(toets, false))
                 );
 
         public IObservable<Unit> ExtendToetsWithKoppelingen(Toets toets, bool forceRefresh = false) =>
@@ -167,7 +167,7 @@ namespace DravaRel.Models.Providers
 
         public IObservable<Unit> FinalizeToets(Toets toets) =>
             UpdateToets(toets, clone => clone.IsAfgerond = true)
-                .DoOnMainThread(updated => updated.CopyProperties(toets))
+                .DoOnMainThread(updated => updated.CopyProperties(toets, false))
                 .ToUnit();
 
         public IObservable<Unit> DeleteToets(Toets toets) =>
@@ -234,7 +234,7 @@ namespace DravaRel.Models.Providers
                         return toetsenRepo.UpdateToets(lesperiode, clone);
                     }
                 )
-                .DoOnMainThread(updated => updated.CopyProperties(toets));
+                .DoOnMainThread(updated => updated.CopyProperties(toets, false));
 
         private IObservable<Unit> ExtendRelatedWithDetails(Toets toets) =>
             Observable.Defer(() =>
