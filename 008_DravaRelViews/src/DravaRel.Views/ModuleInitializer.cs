@@ -27,6 +27,7 @@ namespace DravaRel.Views
             RegisterForNavigation<ToetsKoppelenStudiePage>(containerRegistry);
             RegisterForNavigation<ToetsResultatenPage>(containerRegistry);
             RegisterForNavigation<ToetsResultaatInvoerenPage>(containerRegistry);
+            RegisterForNavigation<FirstTimeHerePage>(containerRegistry);
             RegisterForNavigation<ReaderPage>(containerRegistry);
             RegisterForNavigation<MappenPage>(containerRegistry);
             RegisterForNavigation<BerichtenPage>(containerRegistry);
