@@ -60,6 +60,10 @@ namespace Magister.StubServer
 
         static JsonObject Rij(JsonObject t, int pid) => All("toetsBeoordelingen").FirstOrDefault(b => I(b["_toets"]) == I(t["Id"]) && I(b["_pid"]) == pid);
 
+        /// <summary>A date in a request body (a time without zone is the school's local time).</summary>
+        static DateTime? Datum(JsonNode n) =>
+            DateTime.TryParse(S(n), CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
+
         static double? Getal(string s) => double.TryParse((s ?? "").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : null;
 
         static string Cijfer(double d, JsonObject kolom) => d.ToString("F" + (kolom["aantalDecimalen"] == null ? 1 : I(kolom["aantalDecimalen"])), Nl);
@@ -95,7 +99,7 @@ namespace Magister.StubServer
             KoppelingVoor(t, pid)?["kolom"] is JsonNode kolom && Waarde(t, pid, soort) is JsonObject w ? CijferOut(I(kolom), pid, w) : null;
 
         /// <summary>The grades computed from pupil pid's grades after one for test t: the result of the chances for a retake, else
-        /// the weighted average of the period of t's column (null when t has no such column).</summary>
+        /// the weighted average of the period of t's column (null without such a column or grades in it).</summary>
         static JsonArray Berekend(JsonObject t, int pid)
         {
             if (Bovenliggende(t) is JsonObject resultaat)
@@ -109,7 +113,8 @@ namespace Magister.StubServer
                 .Select(x => (Kolom: KoppelingVoor(x, pid)?["kolom"] is JsonNode k ? Kolom(I(k)) : null, Waarde: Waarde(x, pid)))
                 .Where(x => x.Kolom != null && I(x.Kolom["periode"]) == I(gem["periode"]) && x.Kolom["bovenliggendeId"] == null && Telt(x.Waarde)).ToList();
             double weging = cijfers.Sum(x => Weegfactor(x.Kolom));
-            var w = weging == 0 ? null : new JsonObject
+            if (weging == 0) return null;
+            var w = new JsonObject
             {
                 ["waarde"] = Cijfer(Math.Round(cijfers.Sum(x => Getal(S(x.Waarde["waarde"])).Value * Weegfactor(x.Kolom)) / weging, 1), gem),
                 ["op"] = Iso(DateTime.UtcNow)
@@ -117,7 +122,7 @@ namespace Magister.StubServer
             return new JsonArray(CijferOut(I(gem["Id"]), pid, w));
         }
 
-        static double Weegfactor(JsonObject kolom) => kolom["weegfactor"]?.GetValue<double>() ?? 1;
+        static double Weegfactor(JsonObject kolom) => Getal(S(kolom["weegfactor"])) ?? 1;
 
         static JsonObject StudieOut(JsonObject s) => new JsonObject
         {
@@ -282,7 +287,7 @@ namespace Magister.StubServer
                 if (!IsDocent(c) || mid != MeId(c)) return Forbidden("Alleen de docent zelf kan toetsen aanmaken");
                 var body = await Body(c);
                 string titel = S(G(body, "titel"))?.Trim(), type = S(G(body, "type"));
-                var op = Tijd(S(G(body, "afnameOp")));
+                var op = Datum(G(body, "afnameOp"));
                 if (string.IsNullOrEmpty(titel) || op == null || string.IsNullOrEmpty(type)) return Bad("Een toets heeft een titel, een soort en een afnamedatum");
                 if (!All("lesperioden").Any(p => D(p["begin"]) <= op && op < D(p["einde"]).AddDays(1))) return Bad("De afnamedatum ligt buiten de lesperiode");
                 var t = new JsonObject
@@ -303,7 +308,7 @@ namespace Magister.StubServer
                 if (les == null) return Bad("Onbekende les");
                 t["_klas"] = S(les["groep"]["Code"]); t["_vak"] = I(les["vak"]["id"]);
                 var studies = Leden(t).Select(StudieVan).Where(s => s != null).Distinct();
-                t["_koppelingen"] = new JsonArray(studievakkenVan(studies, I(t["_vak"])).Select((v, i) =>
+                t["_koppelingen"] = new JsonArray(StudievakkenVan(studies, I(t["_vak"])).Select((v, i) =>
                     (JsonNode)new JsonObject { ["id"] = I(t["Id"]) * 10 + i + 1, ["studievak"] = I(v["Id"]), ["kolom"] = null }).ToArray());
                 return Ok(ToetsOut(t));
             });
@@ -406,7 +411,7 @@ namespace Magister.StubServer
             api.MapPost("/api/medewerkers/cijfers/toetsen/{id:int}/herkansingen", async (HttpContext c, int id) =>
             {
                 if (Eigen(c, id, out var t) is IResult e) return e;
-                var op = Tijd(S(G(await Body(c), "AfnameOp")));
+                var op = Datum(G(await Body(c), "AfnameOp"));
                 if (op == null) return Bad("Een herkansing heeft een afnamedatum");
                 if (!B(t["isGepubliceerd"]) || B(t["isAfgerond"])) return Bad("Alleen van een gepubliceerde, niet afgeronde toets kan een herkansing worden gemaakt");
                 var resultaat = Bovenliggende(t);
@@ -449,7 +454,7 @@ namespace Magister.StubServer
             });
         }
 
-        static IEnumerable<JsonObject> studievakkenVan(IEnumerable<JsonObject> studies, int vak) =>
+        static IEnumerable<JsonObject> StudievakkenVan(IEnumerable<JsonObject> studies, int vak) =>
             studies.SelectMany(s => ((JsonArray)s["studievakken"]).OfType<JsonObject>().Where(v => I(v["vak"]) == vak));
 
         /// <summary>The column of chance n below result column id (made when first needed).</summary>
