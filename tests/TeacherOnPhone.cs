@@ -20,6 +20,15 @@ namespace Magister.Tests
             return this;
         }
 
+        // The teacher signed in on this (fresh) phone: docent in the browser, a new pincode chosen and confirmed, the Start tab.
+        public TeacherOnPhone SignedIn()
+        {
+            SignInInBrowser("docent").WaitFor("Nieuwe pincode");
+            TypePincode().WaitFor("Pincode bevestigen");
+            TypePincode().WaitFor("Tabs: [*Start*]");
+            return this;
+        }
+
         // Taps the pincode's digits on the pin pad.
         public TeacherOnPhone TypePincode(string pincode = Pincode)
         {
