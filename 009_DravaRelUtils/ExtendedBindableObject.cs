@@ -1,6 +1,7 @@
 namespace DravaRel.Utils
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Linq.Expressions;
@@ -79,8 +80,23 @@ namespace DravaRel.Utils
             {
                 foreach (var property in type.GetProperties(flags))
                 {
-                    if (property.GetIndexParameters().Length > 0 || !property.CanRead || !property.CanWrite)
+                    if (property.GetIndexParameters().Length > 0 || !property.CanRead)
                     {
+                        continue;
+                    }
+
+                    if (!property.CanWrite)
+                    {
+                        // a get-only list (an entity's child collection) gets copies of the source's items
+                        if (property.GetValue(this) is IList from && property.GetValue(destination) is IList to && !to.IsReadOnly && !ReferenceEquals(from, to))
+                        {
+                            to.Clear();
+                            foreach (var item in from)
+                            {
+                                to.Add(item is ICloneable cloneable ? cloneable.Clone() : item);
+                            }
+                        }
+
                         continue;
                     }
 

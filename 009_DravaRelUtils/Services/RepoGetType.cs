@@ -11,6 +11,6 @@ namespace DravaRel.Utils.Services
 
         CachedOrFetch = GetOrFetch,
         CacheAndRemote = GetAndFetch,
-        GetAndFetchLatest = GetAndForceFetch
+        GetAndFetchLatest = ForceFetch
     }
 }

@@ -72,7 +72,7 @@ namespace DravaRel.Models.Providers
                 .Select(updatedAfspraak =>
                 {
                     updatedAfspraak.TakenInternal.MergeWith(afspraak.TakenInternal);
-                    return updatedAfspraak.CopyProperties(afspraak);
+                    return updatedAfspraak.CopyProperties(afspraak, false);
                 });
         
         public IObservable<Unit> ExtendAfspraakWithLeerlingenEnVerantwoordingen(Afspraak afspraak, bool forceRefresh = false)
