@@ -16,10 +16,10 @@ namespace Magister.StubServer
 {
     public static class Docent
     {
-        static bool IsDocent(HttpContext c) => S(Me(c)["_rol"]) == "Docent";
+        internal static bool IsDocent(HttpContext c) => S(Me(c)["_rol"]) == "Docent";
 
         /// <summary>null when the signed-in person is the teacher mid; else 403.</summary>
-        static IResult Zelf(HttpContext c, int mid) =>
+        internal static IResult Zelf(HttpContext c, int mid) =>
             IsDocent(c) && mid == MeId(c) ? null : Forbidden("Alleen de docent zelf heeft toegang tot deze gegevens");
 
         /// <summary>The pupils of the classes teacher mid gives lessons to (none for anyone else).</summary>
@@ -31,11 +31,11 @@ namespace Magister.StubServer
         }
 
         /// <summary>The timetable's lessons teacher mid gives, one per class and hour.</summary>
-        static IEnumerable<JsonObject> Lessen(int mid) => All("afspraken")
+        internal static IEnumerable<JsonObject> Lessen(int mid) => All("afspraken")
             .Where(a => a["_klas"] != null && ((JsonArray)a["Docenten"]).Any(d => I(d["Id"]) == mid))
             .GroupBy(a => (S(a["_klas"]), S((a["_oud"] ?? a)["Start"]))).Select(g => g.First());
 
-        static bool InPeriode(JsonObject a, HttpContext c)
+        internal static bool InPeriode(JsonObject a, HttpContext c)
         {
             var van = Tijd(c.Request.Query["begin"]) ?? DateTime.MinValue;
             var tot = Tijd(c.Request.Query["einde"])?.AddDays(1) ?? DateTime.MaxValue;
@@ -47,9 +47,9 @@ namespace Magister.StubServer
         static bool Gewijzigd(JsonObject a) => a["_oud"] is JsonObject oud
             && (I(a["Status"]) != I(oud["Status"]) || S(a["Start"]) != S(oud["Start"]) || S(a["Lokatie"]) != S(oud["Lokatie"]));
 
-        static JsonObject Groep(string klas) => All("groepen").FirstOrDefault(g => string.Equals(S(g["Omschrijving"]), klas, StringComparison.OrdinalIgnoreCase));
+        internal static JsonObject Groep(string klas) => All("groepen").FirstOrDefault(g => string.Equals(S(g["Omschrijving"]), klas, StringComparison.OrdinalIgnoreCase));
 
-        static JsonObject LesOut(JsonObject a, int mid)
+        internal static JsonObject LesOut(JsonObject a, int mid)
         {
             string klas = S(a["_klas"]), inhoud = S(a["Inhoud"]);
             var vak = Find("vakken", I(((JsonArray)a["Vakken"])[0]["Id"]));
@@ -67,7 +67,7 @@ namespace Magister.StubServer
                 ["locaties"] = new JsonArray(((JsonArray)a["Lokalen"] ?? new JsonArray()).Select(l =>
                     (JsonNode)new JsonObject { ["code"] = S(l["Naam"]), ["omschrijving"] = S(l["Naam"]), ["type"] = "Lokaal" }).ToArray()),
                 ["heeftBijlagen"] = ((JsonArray)a["Bijlagen"])?.Count > 0,
-                ["links"] = new JsonObject { ["self"] = ZenLink("self", $"/api/medewerkers/{mid}/afspraken/{I(a["Id"])}") }
+                ["links"] = DocentAgenda.LesLinks(a, mid), ["verantwoordOp"] = a["_verantwoordOp"]?.DeepClone()
             };
         }
 
@@ -89,7 +89,7 @@ namespace Magister.StubServer
 
         static readonly string[] TaakTypen = { "Onbekend", "Huiswerk", "Proefwerk", "Tentamen", "SchriftelijkeOverhoring", "MondelingeOverhoring", "Anders" };
 
-        static JsonObject TaakOut(JsonObject a, int mid) => new JsonObject
+        internal static JsonObject TaakOut(JsonObject a, int mid) => new JsonObject
         {
             ["id"] = I(a["Id"]), ["afspraakId"] = I(a["Id"]), ["type"] = TaakTypen[Math.Min(I(a["InfoType"]), TaakTypen.Length - 1)],
             ["inhoud"] = S(a["Inhoud"]), ["heeftBijlagen"] = ((JsonArray)a["Bijlagen"])?.Count > 0,
@@ -114,7 +114,7 @@ namespace Magister.StubServer
             };
         }
 
-        static JsonObject LeerlingOut(JsonObject p)
+        internal static JsonObject LeerlingOut(JsonObject p)
         {
             int id = I(p["Id"]);
             var links = new JsonObject { ["self"] = ZenLink("self", $"/api/leerlingen/{id}") };
@@ -170,8 +170,8 @@ namespace Magister.StubServer
             {
                 if (Zelf(c, mid) is IResult e) return e;
                 bool actief = string.Equals(c.Request.Query["status"], "actief", StringComparison.OrdinalIgnoreCase);
-                var items = Lessen(mid).Where(a => InPeriode(a, c) && !(actief && Vervallen(a)))
-                    .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)LesOut(a, mid)).ToList();
+                var items = Lessen(mid).Where(a => InPeriode(a, c) && !(actief && Vervallen(a))).Select(a => LesOut(a, mid))
+                    .Concat(DocentAgenda.EigenAfspraken(mid, c)).OrderBy(a => D(a["begin"])).Select(a => (JsonNode)a).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
             });
 
@@ -186,7 +186,7 @@ namespace Magister.StubServer
             api.MapGet("/api/medewerkers/{mid:int}/afspraken/wijzigingen", (HttpContext c, int mid) =>
             {
                 if (Zelf(c, mid) is IResult e) return e;
-                var items = Lessen(mid).Where(a => Gewijzigd(a) && (InPeriode(a, c) || InPeriode((JsonObject)a["_oud"], c)))
+                var items = Lessen(mid).Where(a => Gewijzigd(a) && !B(a["_wijzigingGelezen"]) && (InPeriode(a, c) || InPeriode((JsonObject)a["_oud"], c)))
                     .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)WijzigingOut(a, mid)).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
             });

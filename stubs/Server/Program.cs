@@ -78,6 +78,7 @@ namespace Magister.StubServer
 
             SchoolApi.Map(app, Db.S(school["host"]));
             Docent.Map(app, Db.S(school["host"]));
+            DocentAgenda.Map(app, Db.S(school["host"]));
 
             app.MapFallback((HttpContext ctx) => Auth.Json(new JsonObject
             {

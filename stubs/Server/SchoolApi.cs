@@ -231,7 +231,7 @@ namespace Magister.StubServer
             api.MapGet("/api/features", () => Ok(Out(Root["features"])));
             api.MapGet("/api/m6/scherminstellingen", (HttpContext c) => Ok(ZenLijst(new JsonNode[]
             {
-                new JsonObject { ["rol"] = S(Me(c)["_rol"]), ["instellingen"] = new JsonObject { ["overnemenVerantwoordingRegistraties"] = false } }
+                new JsonObject { ["rol"] = S(Me(c)["_rol"]), ["instellingen"] = Root["scherminstellingen"]?[S(Me(c)["_rol"])]?.DeepClone() ?? new JsonObject { ["overnemenVerantwoordingRegistraties"] = false } }
             }, 1, "/api/m6/scherminstellingen")));
         }
 
