@@ -14,6 +14,7 @@ namespace DravaRel.Views
             RegisterForNavigation<MainPage>(containerRegistry);
             RegisterForNavigation<StartPage>(containerRegistry);
             RegisterForNavigation<AfsprakenPage>(containerRegistry);
+            RegisterForNavigation<AfspraakDetailPage>(containerRegistry);
             RegisterForNavigation<PersoonAfsprakenPage>(containerRegistry);
             RegisterForNavigation<RoosterwijzigingenPage>(containerRegistry);
             RegisterForNavigation<NewAfspraakPage>(containerRegistry);
