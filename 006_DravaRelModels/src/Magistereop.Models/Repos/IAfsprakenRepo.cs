@@ -37,5 +37,7 @@ namespace DravaRel.Models.Repos
         IObservable<Unit> DeleteTaak(Afspraak afspraak, Entities.Agenda.Taak taak);
 
         IObservable<Afspraak> CreateAfspraak(Period period, IEnumerable<Deelname> deelnames, string inhoud, IEnumerable<string> locaties, string onderwerp);
+
+        IObservable<Unit> WijzigingGelezen(Afspraak afspraak);
     }
 }

@@ -11,6 +11,7 @@ using DravaRel.Models;
 using DravaRel.Models.Entities.Agenda;
 using DravaRel.Utils;
 using DravaRel.Utils.Services;
+using DravaRel.ViewModels.Extensions;
 using DravaRel.ViewModels.Services;
 using Prism.Common;
 using Prism.Navigation;
@@ -101,6 +102,7 @@ namespace DravaRel.ViewModels
                 };
                 await Services.UI.NavigationService.NavigateAsync(
                     GetViewName<AfspraakDetailViewModel>(), navigationParameters);
+                Model.Afspraken.WijzigingGelezen(afspraak).SubscribeDefaultOnError(Services);
             }
 
             IsBusy = false;

@@ -155,6 +155,9 @@ namespace DravaRel.Models.Providers
                 RemoveEmptyGroepen();
             });
 
+        public IObservable<Unit> WijzigingGelezen(Afspraak afspraak) =>
+            afsprakenRepo.WijzigingGelezen(afspraak);
+
         public IObservable<Unit> UpdateTaak(Afspraak afspraak, TaakType type, string inhoud)
         {
             if (type == TaakType.Onbekend)

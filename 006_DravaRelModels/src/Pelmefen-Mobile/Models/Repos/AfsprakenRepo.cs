@@ -144,6 +144,9 @@ namespace DravaRel.Models.Repos
             .SelectMany(afspraak =>
                 MergeAfspraakToCache(afspraak).Select(__ => afspraak));
 
+        public IObservable<Unit> WijzigingGelezen(Afspraak afspraak) =>
+            Observable.FromAsync(() => agenda.WijzigingGelezen(DefaultWijzigingGelezenUri(afspraak)));
+
         internal static string AfsprakenBaseUri(int persoonId) => $"/api/medewerkers/{persoonId}/afspraken";
 
         internal static string DefaultAfsprakenUri(UserAccount userAccount, DateTime begin, DateTime end) =>

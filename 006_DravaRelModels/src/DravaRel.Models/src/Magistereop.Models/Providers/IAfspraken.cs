@@ -34,5 +34,7 @@ namespace DravaRel.Models.Providers
         IObservable<Unit> UpdateTaak(Afspraak afspraak, TaakType type, string inhoud);
 
         IObservable<Afspraak> CreateAfspraak(Utils.Period period, IEnumerable<Persoon> deelnames, string inhoud, IEnumerable<string> locaties, string onderwerp);
+
+        IObservable<Unit> WijzigingGelezen(Afspraak afspraak);
     }
 }
