@@ -1,7 +1,7 @@
 // Stand-in for the school's Magister server (the school host's /api): the teacher's agenda in the teacher app.
 // A lesson of his (Docent.Lessen) with its pupils (the class's members), their registrations for it ("lesregistraties",
 // reasons from "verantwoordingTypes"), its homework (the lesson's Inhoud/InfoType, as the pupils see it), its
-// "verantwoord" mark, and his own appointments ("docentAfspraken"). A change to a lesson is made to every pupil's copy
+// "verantwoord" mark, and his own appointments ("docentAfspraken"); the school's lesson periods ("lesperioden"). A change to a lesson is made to every pupil's copy
 // of it; a schedule change he has read no longer counts as one.
 using System;
 using System.Collections.Generic;
@@ -171,8 +171,8 @@ namespace Magister.StubServer
             {
                 if (Docent.Zelf(c, mid) is IResult e) return e;
                 var les = Les(mid, id);
-                if (les == null) return NotFound("Les bestaat niet");
-                var items = I(les["InfoType"]) > 0 && !string.IsNullOrEmpty(S(les["Inhoud"])) ? new List<JsonNode> { Docent.TaakOut(les, mid) } : new List<JsonNode>();
+                if (les == null && !All("docentAfspraken").Any(a => I(a["_mid"]) == mid && I(a["Id"]) == id)) return NotFound("Afspraak bestaat niet");
+                var items = les != null && I(les["InfoType"]) > 0 && !string.IsNullOrEmpty(S(les["Inhoud"])) ? new List<JsonNode> { Docent.TaakOut(les, mid) } : new List<JsonNode>();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path));
             });
 
@@ -215,8 +215,10 @@ namespace Magister.StubServer
 
             api.MapGet("/api/medewerkers/afspraken/{id:int}/verantwoordingen", (HttpContext c, int id) =>
             {
-                if (!Docent.IsDocent(c) || Les(MeId(c), id) is not JsonObject les) return Forbidden("Geen les van deze docent");
-                var items = Registraties(id).Select(r => I(r["_pid"])).Distinct().Where(Deelnemers(les).Contains)
+                if (!Docent.IsDocent(c)) return Forbidden("Alleen voor docenten");
+                var les = Les(MeId(c), id);
+                if (les == null && !All("docentAfspraken").Any(a => I(a["_mid"]) == MeId(c) && I(a["Id"]) == id)) return Forbidden("Geen afspraak van deze docent");
+                var items = Registraties(id).Select(r => I(r["_pid"])).Distinct().Where(pid => les != null && Deelnemers(les).Contains(pid))
                     .Select(pid => (JsonNode)VerantwoordingenOut(id, pid)).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path));
             });
@@ -280,6 +282,12 @@ namespace Magister.StubServer
                 foreach (var r in Registraties(I(van["Id"])).ToList())
                     A("lesregistraties").Add(new JsonObject { ["Id"] = NewId(), ["_afspraak"] = id, ["_pid"] = I(r["_pid"]), ["_reden"] = I(r["_reden"]) });
                 return Results.NoContent();
+            });
+
+            api.MapGet("/api/lesperioden", (HttpContext c) =>
+            {
+                var items = All("lesperioden").Select(l => (JsonNode)Out(l)).ToList();
+                return Ok(ZenLijst(items, items.Count, "/api/lesperioden"));
             });
 
             api.MapDelete("/api/medewerkers/{mid:int}/afspraken/wijzigingen/{id:int}", (HttpContext c, int mid, int id) =>
