@@ -1,8 +1,8 @@
 // Stand-in for the school's Magister server (the school host's /api): the teacher's agenda in the teacher app.
 // A lesson of his (Docent.Lessen) with its pupils (the class's members), their registrations for it ("lesregistraties",
 // reasons from "verantwoordingTypes"), its homework (the lesson's Inhoud/InfoType, as the pupils see it), its
-// "verantwoord" mark, and his own appointments ("docentAfspraken"); the school's lesson periods ("lesperioden"). A change to a lesson is made to every pupil's copy
-// of it; a schedule change he has read no longer counts as one.
+// "verantwoord" mark, his own appointments ("docentAfspraken") and the school's lesson periods ("lesperioden").
+// A change to a lesson is made to every pupil's copy of it; a schedule change he has read no longer counts as one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
