@@ -72,7 +72,7 @@ namespace DravaRel.Models.Providers
                 .Select(updatedAfspraak =>
                 {
                     updatedAfspraak.TakenInternal.MergeWith(afspraak.TakenInternal);
-                    return updatedAfspraak.CopyProperties(afspraak);
+                    return updatedAfspraak.CopyProperties(afspraak, false);
                 });
         
         public IObservable<Unit> ExtendAfspraakWithLeerlingenEnVerantwoordingen(Afspraak afspraak, bool forceRefresh = false)
@@ -154,6 +154,9 @@ namespace DravaRel.Models.Providers
                 
                 RemoveEmptyGroepen();
             });
+
+        public IObservable<Unit> WijzigingGelezen(Afspraak afspraak) =>
+            afsprakenRepo.WijzigingGelezen(afspraak);
 
         public IObservable<Unit> UpdateTaak(Afspraak afspraak, TaakType type, string inhoud)
         {
