@@ -480,9 +480,12 @@ namespace Magister.StubServer
             });
             api.MapGet("/api/contacten/groepen", (HttpContext c) =>
             {
-                if (S(Me(c)["_rol"]) != "Medewerker") return Forbidden("Alleen medewerkers kunnen groepen adresseren");
-                var list = All("groepen").Select(g => (JsonNode)new JsonObject { ["id"] = I(g["Id"]), ["code"] = S(g["Omschrijving"]), ["type"] = "Klas" }).ToList();
-                return Ok(ZenLijst(list, list.Count, "/api/contacten/groepen"));
+                if (Medewerker(MeId(c)) == null) return Forbidden("Alleen medewerkers kunnen groepen adresseren");
+                string z = c.Request.Query["q"];
+                var hits = All("groepen").Where(g => string.IsNullOrEmpty(z) || S(g["Omschrijving"]).Contains(z, StringComparison.OrdinalIgnoreCase)).ToList();
+                var list = hits.Skip(Int(c.Request.Query["skip"]) ?? 0).Take(Int(c.Request.Query["top"]) ?? 20)
+                    .Select(g => (JsonNode)new JsonObject { ["id"] = I(g["Id"]), ["code"] = S(g["Omschrijving"]), ["type"] = "Klas" }).ToList();
+                return Ok(ZenLijst(list, hits.Count, $"/api/contacten/groepen{c.Request.QueryString}"));
             });
             api.MapGet("/api/contacten/personen/{id:int}/foto", (HttpContext c, int id) =>
             {
