@@ -35,6 +35,7 @@ namespace DravaRel.ViewModels
 
             loginWhenConnected = this.WhenValueChanged(_ => IsConnected)
                 .Where(isConnected => isConnected && Model.Accounts.ActiveUserAccount == null) // a stored account signs in through Initialize
+                .ObserveOn(RxApp.MainThreadScheduler) // after Initialize, whose sign-in (with its options) may take its place
                 .SelectMany(_ => ShowLoginRecursive())
                 .Subscribe()
                 .DisposeWith(Subscriptions);
