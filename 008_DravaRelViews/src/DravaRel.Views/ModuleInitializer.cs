@@ -41,6 +41,7 @@ namespace DravaRel.Views
             RegisterForNavigation<ProfielPage>(containerRegistry);
             RegisterForNavigation<InstellingenPage>(containerRegistry);
             RegisterForNavigation<OverDezeAppPage>(containerRegistry);
+            RegisterForNavigation<FeedbackPage>(containerRegistry);
             RegisterForNavigation<PincodeWrapperPage>(containerRegistry);
             RegisterForNavigation<WebAppPage>(containerRegistry);
         }

@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace DravaRel.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FeedbackPage
+    {
+        public FeedbackPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
