@@ -1,7 +1,10 @@
-// Stand-in for Plugin.Fingerprint (not served): the phone has no biometric sensor, so biometrics are never
-// available and an authentication attempt reports NotAvailable.
+// Stand-in for Plugin.Fingerprint (not served): the phone has a fingerprint sensor with an enrolled finger. An
+// authentication shows the system's fingerprint prompt as a pending dialog (the Acr.UserDialogs stand-in's, kind
+// Fingerprint) that the host or a test answers: the finger on the sensor (recognised), another finger (not
+// recognised) or the prompt's cancel button.
 using System.Threading;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Plugin.Fingerprint.Abstractions;
 
 namespace Plugin.Fingerprint.Abstractions
@@ -73,23 +76,37 @@ namespace Plugin.Fingerprint
 {
     public static class CrossFingerprint
     {
-        public static IFingerprint Current { get; } = new NoSensorFingerprint();
+        public const string FingerOnSensor = "Vinger op de sensor";
+        public const string OtherFinger = "Andere vinger";
 
-        private sealed class NoSensorFingerprint : IFingerprint
+        public static IFingerprint Current { get; } = new SensorFingerprint();
+
+        private sealed class SensorFingerprint : IFingerprint
         {
             public Task<FingerprintAvailability> GetAvailabilityAsync(bool allowAlternativeAuthentication = false) =>
-                Task.FromResult(FingerprintAvailability.NoSensor);
+                Task.FromResult(FingerprintAvailability.Available);
 
-            public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(false);
+            public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(true);
 
-            public Task<AuthenticationType> GetAuthenticationTypeAsync() => Task.FromResult(AuthenticationType.None);
+            public Task<AuthenticationType> GetAuthenticationTypeAsync() => Task.FromResult(AuthenticationType.Fingerprint);
 
-            public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig, CancellationToken cancellationToken = default) =>
-                Task.FromResult(new FingerprintAuthenticationResult
+            public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig, CancellationToken cancellationToken = default)
+            {
+                var done = new TaskCompletionSource<FingerprintAuthenticationResult>(TaskCreationOptions.RunContinuationsAsynchronously);
+                var cancel = authRequestConfig.CancelTitle ?? "Annuleren";
+                bool Finish(FingerprintAuthenticationResultStatus status, string error = null)
                 {
-                    Status = FingerprintAuthenticationResultStatus.NotAvailable,
-                    ErrorMessage = "No biometric sensor."
-                });
+                    done.TrySetResult(new FingerprintAuthenticationResult { Status = status, ErrorMessage = error });
+                    return true;
+                }
+                UserDialogs.Show(new PendingDialog(DialogKind.Fingerprint, authRequestConfig.Title, authRequestConfig.Reason,
+                    new[] { FingerOnSensor, OtherFinger, cancel }, null,
+                    answer => UserDialogs.Matches(answer, FingerOnSensor) ? Finish(FingerprintAuthenticationResultStatus.Succeeded)
+                        : UserDialogs.Matches(answer, OtherFinger) ? Finish(FingerprintAuthenticationResultStatus.Failed, "Vingerafdruk niet herkend.")
+                        : UserDialogs.Matches(answer, cancel) && Finish(FingerprintAuthenticationResultStatus.Canceled),
+                    () => Finish(FingerprintAuthenticationResultStatus.Canceled)), cancellationToken);
+                return done.Task;
+            }
         }
     }
 }

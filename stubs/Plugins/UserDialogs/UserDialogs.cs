@@ -24,7 +24,8 @@ namespace Acr.UserDialogs
         Alert,
         Confirm,
         Prompt,
-        ActionSheet
+        ActionSheet,
+        Fingerprint
     }
 
     public sealed class PendingDialog
