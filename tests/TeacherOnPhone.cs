@@ -28,6 +28,15 @@ namespace Magister.Tests
             return this;
         }
 
+        // A teacher on a fresh phone: signed in as docent, his new pincode chosen and confirmed, on the Start tab.
+        public TeacherOnPhone SignedIn()
+        {
+            SignInInBrowser("docent").WaitFor("Nieuwe pincode");
+            TypePincode().WaitFor("Pincode bevestigen");
+            TypePincode().WaitFor("Tabs: [*Start*]");
+            return this;
+        }
+
         // The app's process ends: its view models stop (their timers, a sign-in still waiting for the browser).
         public override void Dispose()
         {
