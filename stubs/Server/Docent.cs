@@ -49,6 +49,9 @@ namespace Magister.StubServer
 
         internal static JsonObject Groep(string klas) => All("groepen").FirstOrDefault(g => string.Equals(S(g["Omschrijving"]), klas, StringComparison.OrdinalIgnoreCase));
 
+        /// <summary>The pupils of class `klas`.</summary>
+        internal static IEnumerable<int> Leden(string klas) => ((JsonArray)Groep(klas)?["_leden"] ?? new JsonArray()).Select(l => I(l));
+
         internal static JsonObject LesOut(JsonObject a, int mid)
         {
             string klas = S(a["_klas"]), inhoud = S(a["Inhoud"]);
@@ -87,7 +90,7 @@ namespace Magister.StubServer
             };
         }
 
-        static readonly string[] TaakTypen = { "Onbekend", "Huiswerk", "Proefwerk", "Tentamen", "SchriftelijkeOverhoring", "MondelingeOverhoring", "Anders" };
+        internal static readonly string[] TaakTypen = { "Onbekend", "Huiswerk", "Proefwerk", "Tentamen", "SchriftelijkeOverhoring", "MondelingeOverhoring", "Anders" };
 
         internal static JsonObject TaakOut(JsonObject a, int mid) => new JsonObject
         {
@@ -95,6 +98,24 @@ namespace Magister.StubServer
             ["inhoud"] = S(a["Inhoud"]), ["heeftBijlagen"] = ((JsonArray)a["Bijlagen"])?.Count > 0,
             ["links"] = new JsonObject { ["self"] = ZenLink("self", $"/api/medewerkers/{mid}/taken/{I(a["Id"])}") }
         };
+
+        /// <summary>The lessons of `lessen` in the period asked for (status=actief: not cancelled) and `meer` (own appointments), by
+        /// their start; `docent` gives the teacher of a lesson.</summary>
+        internal static IResult AfsprakenLijst(HttpContext c, IEnumerable<JsonObject> lessen, Func<JsonObject, int> docent, IEnumerable<JsonObject> meer = null)
+        {
+            bool actief = string.Equals(c.Request.Query["status"], "actief", StringComparison.OrdinalIgnoreCase);
+            var items = lessen.Where(a => InPeriode(a, c) && !(actief && Vervallen(a))).Select(a => LesOut(a, docent(a)))
+                .Concat(meer ?? new JsonObject[0]).OrderBy(a => D(a["begin"])).Select(a => (JsonNode)a).ToList();
+            return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
+        }
+
+        /// <summary>The homework of the lessons of `lessen` in the period asked for, by their start.</summary>
+        internal static IResult TakenLijst(HttpContext c, IEnumerable<JsonObject> lessen, Func<JsonObject, int> docent)
+        {
+            var items = lessen.Where(a => InPeriode(a, c) && I(a["InfoType"]) > 0 && !string.IsNullOrEmpty(S(a["Inhoud"])))
+                .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)TaakOut(a, docent(a))).ToList();
+            return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
+        }
 
         internal static JsonObject MedewerkerOut(JsonObject m)
         {
@@ -171,18 +192,13 @@ namespace Magister.StubServer
             api.MapGet("/api/medewerkers/{mid:int}/afspraken", (HttpContext c, int mid) =>
             {
                 if (DocentPersonen.Collega(c, mid) is IResult e) return e;
-                bool actief = string.Equals(c.Request.Query["status"], "actief", StringComparison.OrdinalIgnoreCase);
-                var items = Lessen(mid).Where(a => InPeriode(a, c) && !(actief && Vervallen(a))).Select(a => LesOut(a, mid))
-                    .Concat(DocentAgenda.EigenAfspraken(mid, c)).OrderBy(a => D(a["begin"])).Select(a => (JsonNode)a).ToList();
-                return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
+                return AfsprakenLijst(c, Lessen(mid), _ => mid, DocentAgenda.EigenAfspraken(mid, c));
             });
 
             api.MapGet("/api/medewerkers/{mid:int}/afspraken/taken", (HttpContext c, int mid) =>
             {
                 if (DocentPersonen.Collega(c, mid) is IResult e) return e;
-                var items = Lessen(mid).Where(a => InPeriode(a, c) && I(a["InfoType"]) > 0 && !string.IsNullOrEmpty(S(a["Inhoud"])))
-                    .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)TaakOut(a, mid)).ToList();
-                return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
+                return TakenLijst(c, Lessen(mid), _ => mid);
             });
 
             api.MapGet("/api/medewerkers/{mid:int}/afspraken/wijzigingen", (HttpContext c, int mid) =>
@@ -197,7 +213,7 @@ namespace Magister.StubServer
             {
                 if (!IsDocent(c)) return Forbidden("Alleen voor docenten");
                 string status = c.Request.Query["gelezenStatus"];
-                int skip = int.TryParse(c.Request.Query["skip"], out var s) ? s : 0, top = int.TryParse(c.Request.Query["top"], out var t) ? t : 20;
+                int skip = Int(c.Request.Query["skip"]) ?? 0, top = Int(c.Request.Query["top"]) ?? 20;
                 var alle = All("mededelingen").Select(m => MededelingOut(m, MeId(c)))
                     .Where(m => status is not ("Gelezen" or "Ongelezen") || B(m["isGelezen"]) == (status == "Gelezen"))
                     .OrderByDescending(m => D(m["begin"])).ToList();

@@ -60,6 +60,8 @@ namespace Magister.StubServer
 
         static JsonObject Les(int mid, int id) => Docent.Lessen(mid).FirstOrDefault(a => I(a["Id"]) == id);
 
+        static JsonObject Eigen(int mid, int id) => All("docentAfspraken").FirstOrDefault(a => I(a["_mid"]) == mid && I(a["Id"]) == id);
+
         /// <summary>Every pupil's copy of lesson `les` (the same class and hour).</summary>
         static IEnumerable<JsonObject> Kopieen(JsonObject les) => All("afspraken")
             .Where(a => S(a["_klas"]) == S(les["_klas"]) && S((a["_oud"] ?? a)["Start"]) == S((les["_oud"] ?? les)["Start"]));
@@ -69,7 +71,7 @@ namespace Magister.StubServer
             foreach (var a in Kopieen(les).ToList()) a[veld] = waarde?.DeepClone();
         }
 
-        static IEnumerable<int> Deelnemers(JsonObject les) => ((JsonArray)Docent.Groep(S(les["_klas"]))?["_leden"] ?? new JsonArray()).Select(l => I(l));
+        static IEnumerable<int> Deelnemers(JsonObject les) => Docent.Leden(S(les["_klas"]));
 
         static bool InToekomst(JsonObject les) => D(les["Start"]).ToLocalTime().Date > DateTime.Today;
 
@@ -97,14 +99,12 @@ namespace Magister.StubServer
             .Where(a => S(a["_klas"]) == S(les["_klas"]) && D(a["Start"]).ToLocalTime().Date == D(les["Start"]).ToLocalTime().Date && D(a["Start"]) > D(les["Start"]))
             .OrderBy(a => D(a["Start"]));
 
-        static readonly string[] TaakTypen = { "Onbekend", "Huiswerk", "Proefwerk", "Tentamen", "SchriftelijkeOverhoring", "MondelingeOverhoring", "Anders" };
-
         /// <summary>Stores body {inhoud, type} (type by name or number) as the homework of lesson `les`; a message when it is not valid.</summary>
         static string ZetTaak(JsonObject les, JsonNode b)
         {
             string inhoud = S(G(b, "inhoud")), type = S(G(b, "type"));
-            int infoType = int.TryParse(type, out var i) ? i : Array.FindIndex(TaakTypen, t => string.Equals(t, type, StringComparison.OrdinalIgnoreCase));
-            if (infoType >= TaakTypen.Length) infoType = -1;
+            int infoType = int.TryParse(type, out var i) ? i : Array.FindIndex(Docent.TaakTypen, t => string.Equals(t, type, StringComparison.OrdinalIgnoreCase));
+            if (infoType >= Docent.TaakTypen.Length) infoType = -1;
             if (infoType < 1) return "Onbekend type huiswerk";
             if (string.IsNullOrWhiteSpace(Tekst(inhoud))) return "Huiswerk zonder inhoud";
             Zet(les, "Inhoud", inhoud);
@@ -120,7 +120,7 @@ namespace Magister.StubServer
             {
                 if (Docent.Zelf(c, mid) is IResult e) return e;
                 if (Les(mid, id) is JsonObject les) return Ok(Docent.LesOut(les, mid));
-                var eigen = All("docentAfspraken").FirstOrDefault(a => I(a["_mid"]) == mid && I(a["Id"]) == id);
+                var eigen = Eigen(mid, id);
                 return eigen == null ? NotFound("Afspraak bestaat niet") : Ok(EigenOut(eigen));
             });
 
@@ -149,7 +149,7 @@ namespace Magister.StubServer
             {
                 if (Docent.Zelf(c, mid) is IResult e) return e;
                 if (Les(mid, id) != null) return Forbidden("Een les uit het rooster kan niet worden verwijderd");
-                var eigen = All("docentAfspraken").FirstOrDefault(a => I(a["_mid"]) == mid && I(a["Id"]) == id);
+                var eigen = Eigen(mid, id);
                 if (eigen == null) return NotFound("Afspraak bestaat niet");
                 A("docentAfspraken").Remove(eigen);
                 return Results.NoContent();
@@ -171,7 +171,7 @@ namespace Magister.StubServer
             {
                 if (Docent.Zelf(c, mid) is IResult e) return e;
                 var les = Les(mid, id);
-                if (les == null && !All("docentAfspraken").Any(a => I(a["_mid"]) == mid && I(a["Id"]) == id)) return NotFound("Afspraak bestaat niet");
+                if (les == null && Eigen(mid, id) == null) return NotFound("Afspraak bestaat niet");
                 var items = les != null && I(les["InfoType"]) > 0 && !string.IsNullOrEmpty(S(les["Inhoud"])) ? new List<JsonNode> { Docent.TaakOut(les, mid) } : new List<JsonNode>();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path));
             });
@@ -217,7 +217,7 @@ namespace Magister.StubServer
             {
                 if (!Docent.IsDocent(c)) return Forbidden("Alleen voor docenten");
                 var les = Les(MeId(c), id);
-                if (les == null && !All("docentAfspraken").Any(a => I(a["_mid"]) == MeId(c) && I(a["Id"]) == id)) return Forbidden("Geen afspraak van deze docent");
+                if (les == null && Eigen(MeId(c), id) == null) return Forbidden("Geen afspraak van deze docent");
                 var items = Registraties(id).Select(r => I(r["_pid"])).Distinct().Where(pid => les != null && Deelnemers(les).Contains(pid))
                     .Select(pid => (JsonNode)VerantwoordingenOut(id, pid)).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path));

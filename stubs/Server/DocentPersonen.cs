@@ -65,7 +65,7 @@ namespace Magister.StubServer
             if (!IsDocent(c)) return Forbidden("Alleen voor docenten");
             string q = c.Request.Query["q"];
             if (string.IsNullOrWhiteSpace(q)) return Bad("Geef een zoekterm");
-            int skip = int.TryParse(c.Request.Query["skip"], out var s) ? s : 0, top = int.TryParse(c.Request.Query["top"], out var t) ? t : 20;
+            int skip = Int(c.Request.Query["skip"]) ?? 0, top = Int(c.Request.Query["top"]) ?? 20;
             var hits = personen.Where(p => Past(q, Naam(p), S(p["Docentcode"]))).OrderBy(p => S(p["Achternaam"])).ThenBy(p => S(p["Roepnaam"])).ToList();
             return Ok(ZenLijst(hits.Skip(skip).Take(top).Select(p => (JsonNode)uit(p)), hits.Count, c.Request.Path + c.Request.QueryString));
         }
@@ -124,18 +124,13 @@ namespace Magister.StubServer
             api.MapGet("/api/leerlingen/{pid:int}/afspraken", (HttpContext c, int pid) =>
             {
                 if (Persoon(c, "leerlingen", pid).fout is IResult e) return e;
-                bool actief = string.Equals(c.Request.Query["status"], "actief", StringComparison.OrdinalIgnoreCase);
-                var items = Lessen(pid).Where(a => InPeriode(a, c) && !(actief && Vervallen(a)))
-                    .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)LesOut(a, DocentVan(a))).ToList();
-                return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
+                return AfsprakenLijst(c, Lessen(pid), DocentVan);
             });
 
             api.MapGet("/api/leerlingen/{pid:int}/afspraken/taken", (HttpContext c, int pid) =>
             {
                 if (Persoon(c, "leerlingen", pid).fout is IResult e) return e;
-                var items = Lessen(pid).Where(a => InPeriode(a, c) && I(a["InfoType"]) > 0 && !string.IsNullOrEmpty(S(a["Inhoud"])))
-                    .OrderBy(a => D(a["Start"])).Select(a => (JsonNode)TaakOut(a, DocentVan(a))).ToList();
-                return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
+                return TakenLijst(c, Lessen(pid), DocentVan);
             });
 
             api.MapGet("/api/leerlingen/{pid:int}/ouders", (HttpContext c, int pid) =>

@@ -20,19 +20,15 @@ namespace Magister.StubServer
     {
         static readonly CultureInfo Nl = CultureInfo.GetCultureInfo("nl-NL");
 
-        static bool IsDocent(HttpContext c) => S(Me(c)["_rol"]) == "Docent";
-
         /// <summary>null when test id exists and is the signed-in teacher's; else 404/403.</summary>
         static IResult Eigen(HttpContext c, int id, out JsonObject t)
         {
             t = Find("toetsen", id);
             if (t == null) return NotFound("Toets bestaat niet");
-            return IsDocent(c) && I(t["_docent"]) == MeId(c) ? null : Forbidden("Alleen de docent van de toets heeft toegang");
+            return Docent.IsDocent(c) && I(t["_docent"]) == MeId(c) ? null : Forbidden("Alleen de docent van de toets heeft toegang");
         }
 
-        static JsonObject Groep(string klas) => All("groepen").FirstOrDefault(g => string.Equals(S(g["Omschrijving"]), klas, StringComparison.OrdinalIgnoreCase));
-
-        static IEnumerable<int> Leden(JsonObject t) => ((JsonArray)Groep(S(t["_klas"]))?["_leden"] ?? new JsonArray()).Select(l => I(l));
+        static IEnumerable<int> Leden(JsonObject t) => Docent.Leden(S(t["_klas"]));
 
         static JsonObject StudieVan(int pid) => All("cijferStudies").FirstOrDefault(s => ((JsonArray)s["_leerlingen"]).Any(l => I(l) == pid));
 
@@ -178,7 +174,7 @@ namespace Magister.StubServer
 
         static JsonObject ToetsOut(JsonObject t)
         {
-            var groep = Groep(S(t["_klas"]));
+            var groep = Docent.Groep(S(t["_klas"]));
             var vak = Find("vakken", I(t["_vak"]));
             var resultaat = Bovenliggende(t);
             var leden = Leden(t).ToList();
@@ -222,7 +218,7 @@ namespace Magister.StubServer
 
         /// <summary>The classes and subjects teacher mid gives lessons in (from the timetable).</summary>
         static IEnumerable<JsonObject> Lessen(int mid) => All("rooster")
-            .SelectMany(r => ((JsonArray)r["lessen"]).Where(l => I(l["docent"]) == mid).Select(l => (Groep: Groep(S(r["klas"])), Vak: Find("vakken", I(l["vak"])))))
+            .SelectMany(r => ((JsonArray)r["lessen"]).Where(l => I(l["docent"]) == mid).Select(l => (Groep: Docent.Groep(S(r["klas"])), Vak: Find("vakken", I(l["vak"])))))
             .Where(x => x.Groep != null).Distinct().Select(x => new JsonObject
             {
                 ["id"] = I(x.Groep["Id"]) * 100 + I(x.Vak["Id"]),
@@ -264,18 +260,18 @@ namespace Magister.StubServer
 
             api.MapGet("/api/medewerkers/{mid:int}/lessen", (HttpContext c, int mid) =>
             {
-                if (!IsDocent(c) || mid != MeId(c)) return Forbidden("Alleen de docent zelf heeft toegang tot deze gegevens");
+                if (Docent.Zelf(c, mid) is IResult e) return e;
                 var items = Lessen(mid).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));
             });
 
             api.MapGet("/api/medewerkers/{mid:int}/cijfers/toetsen", (HttpContext c, int mid) =>
             {
-                if (!IsDocent(c) || mid != MeId(c)) return Forbidden("Alleen de docent zelf heeft toegang tot deze gegevens");
+                if (Docent.Zelf(c, mid) is IResult e) return e;
                 var van = Tijd(c.Request.Query["begin"]) ?? DateTime.MinValue;
                 var tot = Tijd(c.Request.Query["einde"])?.AddDays(1) ?? DateTime.MaxValue;
                 string status = c.Request.Query["status"];
-                int skip = int.TryParse(c.Request.Query["skip"], out var s) ? s : 0, top = int.TryParse(c.Request.Query["top"], out var n) ? n : 50;
+                int skip = Int(c.Request.Query["skip"]) ?? 0, top = Int(c.Request.Query["top"]) ?? 50;
                 var alle = All("toetsen").Where(t => I(t["_docent"]) == mid && !B(t["_resultaat"]) && D(t["afnameOp"]) >= van && D(t["afnameOp"]) < tot
                         && (string.IsNullOrEmpty(status) || B(t["isAfgerond"]) == (status == "Afgerond")))
                     .OrderBy(t => D(t["afnameOp"])).ThenBy(t => I(t["Id"])).ToList();
@@ -284,7 +280,7 @@ namespace Magister.StubServer
 
             api.MapPost("/api/medewerkers/{mid:int}/cijfers/toetsen", async (HttpContext c, int mid) =>
             {
-                if (!IsDocent(c) || mid != MeId(c)) return Forbidden("Alleen de docent zelf kan toetsen aanmaken");
+                if (!Docent.IsDocent(c) || mid != MeId(c)) return Forbidden("Alleen de docent zelf kan toetsen aanmaken");
                 var body = await Body(c);
                 string titel = S(G(body, "titel"))?.Trim(), type = S(G(body, "type"));
                 var op = Datum(G(body, "afnameOp"));
@@ -436,7 +432,7 @@ namespace Magister.StubServer
             api.MapGet("/api/studies/{id:int}/cijfers/perioden", (HttpContext c, int id) =>
             {
                 var studie = Find("cijferStudies", id);
-                if (!IsDocent(c)) return Forbidden("Alleen voor docenten");
+                if (!Docent.IsDocent(c)) return Forbidden("Alleen voor docenten");
                 if (studie == null) return NotFound("Studie bestaat niet");
                 var items = ((JsonArray)studie["perioden"]).OfType<JsonObject>().Select(p => (JsonNode)PeriodeOut(studie, p)).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path));
@@ -445,9 +441,9 @@ namespace Magister.StubServer
             api.MapGet("/api/studievakken/{id:int}/cijfers/kolommen", (HttpContext c, int id) =>
             {
                 var (studie, vak) = Studievak(id);
-                if (!IsDocent(c)) return Forbidden("Alleen voor docenten");
+                if (!Docent.IsDocent(c)) return Forbidden("Alleen voor docenten");
                 if (vak == null) return NotFound("Studievak bestaat niet");
-                int? periode = int.TryParse(c.Request.Query["periodeId"], out var p) ? p : null;
+                int? periode = Int(c.Request.Query["periodeId"]);
                 var items = Kolommen(vak).Where(k => k["bovenliggendeId"] == null && (periode == null || I(k["periode"]) == periode))
                     .Select(k => (JsonNode)KolomOut(I(k["Id"]))).ToList();
                 return Ok(ZenLijst(items, items.Count, c.Request.Path + c.Request.QueryString));

@@ -110,7 +110,7 @@ namespace Magister.StubServer
                 return d;
             return null;
         }
-        static int? Int(string s) => int.TryParse(s, out var i) ? i : null;
+        internal static int? Int(string s) => int.TryParse(s, out var i) ? i : null;
 
         public static JsonObject BijlageOut(JsonObject b)
         {
