@@ -260,9 +260,10 @@ namespace Magister.StubServer
         }
 
         // ---------- 3.5 Zen ----------
+        // isAanOuder: addressed to the parents of this pupil; a message here goes to its recipients themselves, never to a pupil's parents
         static JsonObject ZenContact(int id) => new JsonObject
         {
-            ["id"] = id, ["weergavenaam"] = ContactNaam(id), ["type"] = IsGroep(id) ? "Groep" : "Persoon", ["isAanOuder"] = S(Persoon(id)?["_rol"]) == "Ouder",
+            ["id"] = id, ["weergavenaam"] = ContactNaam(id), ["type"] = IsGroep(id) ? "Groep" : "Persoon", ["isAanOuder"] = false,
             ["links"] = new JsonObject { ["self"] = ZenLink("self", $"/api/contacten/personen/{id}") }
         };
         static JsonObject ZenMap(int pid, JsonObject m)

@@ -187,7 +187,7 @@ namespace DravaRel.ViewModels
 			if (parameters.TryGetValue("afspraak", out Afspraak afspraak))
 			{
 				Afspraak = afspraak;
-				TaakTypes = Enum.GetValues(typeof(TaakType)).Cast<TaakType>()
+				TaakTypes = Enum.GetValues(typeof(TaakType)).Cast<TaakType>().Distinct()
 					.Where(tt => tt != TaakType.AT)
 					.ToImmutableList();
 				Toetsvorm = Afspraak?.Huiswerk?.Type ?? 0;
