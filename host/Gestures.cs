@@ -1,6 +1,7 @@
 // The host's gestures on the app's screen: a swipe over a list row opens its context menu (a SideContextMenuView
 // draws its items beside the row; a cell's context actions are drawn already), a swipe left or right turns a carousel
-// or a carousel/tabbed page to its next or previous page, a pull runs the pull-to-refresh of the list on screen.
+// or a carousel/tabbed page to its next or previous page, a pull runs the pull-to-refresh of the list on screen, a scroll
+// brings the next rows of a list into view.
 // Each returns null when done, else why not.
 using System;
 using System.Collections.Generic;
@@ -38,6 +39,13 @@ namespace Magister.Host
             if (list.RefreshCommand?.CanExecute(null) == false) return "the list does not refresh now";
             list.BeginRefresh();
             return null;
+        }
+
+        public static string Scroll(Application app)
+        {
+            foreach (var list in ScreenText.Visible(app).OfType<ListView>())
+                if (list.ScrollDown()) return null;
+            return "no list on screen has more rows below";
         }
 
         private static string Turn(Application app, int step)

@@ -16,7 +16,7 @@ namespace Magister.Host
 {
     public static class Program
     {
-        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | swipe <row> | swipe left | swipe right | refresh | back | answer <button or text> | link <url> | push <json> | receive <json> | quit";
+        private const string Help = "commands: screen | tap <text> | type <field> <text> | select <item> | swipe <row> | swipe left | swipe right | refresh | scroll | pick <path> | back | answer <button or text> | link <url> | push <json> | receive <json> | quit";
 
         public static int Main(string[] args)
         {
@@ -36,7 +36,9 @@ namespace Magister.Host
             var browser = new Browser(server);
             // --app docent: the teacher app (DravaRel) instead of the Magister app
             var activity = Option(args, "--app") == "docent" ? new DravaRel.Droid.MainActivity() : (FormsAppCompatActivity)new Magister.Droid.MainActivity();
-            activity.Intent = new Intent("android.intent.action.MAIN");
+            // --push <json>: started by tapping a push notification (the launch intent has its extras)
+            var push = Option(args, "--push");
+            activity.Intent = push != null ? PushIntent(push) : new Intent("android.intent.action.MAIN");
             browser.Redirected += url => activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
             OtherApps.Show(Console.WriteLine);
 
@@ -101,6 +103,12 @@ namespace Magister.Host
                     return Gestures.Swipe(app, rest);
                 case "refresh":
                     return Gestures.Refresh(app);
+                case "scroll":
+                    return Gestures.Scroll(app);
+                case "pick":
+                    if (!System.IO.File.Exists(rest)) return "no file \"" + rest + "\"";
+                    Plugins.PhoneState.AddFileToPick(System.IO.Path.GetFullPath(rest));
+                    return null;
                 case "back":
                     if (browser.IsOpen) { browser.Close(); return null; }
                     if (dialog != null) { Acr.UserDialogs.UserDialogs.Dismiss(); return null; }
@@ -110,10 +118,7 @@ namespace Magister.Host
                     activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = rest });
                     return null;
                 case "push":
-                    var intent = new Intent("com.google.firebase.MESSAGING_EVENT");
-                    foreach (var pair in Newtonsoft.Json.Linq.JObject.Parse(rest).Properties())
-                        intent.PutExtra(pair.Name, pair.Value.ToString());
-                    activity.PerformNewIntent(intent);
+                    activity.PerformNewIntent(PushIntent(rest));
                     return null;
                 case "receive":
                     var message = Newtonsoft.Json.Linq.JObject.Parse(rest).Properties().ToDictionary(p => p.Name, p => p.Value.ToString());
@@ -121,6 +126,15 @@ namespace Magister.Host
                 default:
                     return Help;
             }
+        }
+
+        // The intent of a tapped push notification: the message's data as its extras.
+        public static Intent PushIntent(string json)
+        {
+            var intent = new Intent("com.google.firebase.MESSAGING_EVENT");
+            foreach (var pair in Newtonsoft.Json.Linq.JObject.Parse(json).Properties())
+                intent.PutExtra(pair.Name, pair.Value.ToString());
+            return intent;
         }
 
         private static string Screen()

@@ -52,6 +52,34 @@ namespace Magister.Tests
         }
 
         [Fact]
+        public void C4_own_appointment_is_edited_and_deleted_from_its_toolbar_icons()
+        {
+            Program.Gate.Wait();
+            try
+            {
+                Db.A("afspraken").Add(new JsonObject
+                {
+                    ["_pid"] = 1001, ["Id"] = 8901, ["Type"] = 1, ["Status"] = 2, ["WeergaveType"] = 3, ["Omschrijving"] = "Fysiotherapie", ["Lokatie"] = "Praktijk",
+                    ["Start"] = Db.Iso(System.DateTime.Today.AddHours(6).ToUniversalTime()), ["Einde"] = Db.Iso(System.DateTime.Today.AddHours(6.5).ToUniversalTime()),
+                    ["Vakken"] = new JsonArray(), ["Docenten"] = new JsonArray(), ["Lokalen"] = new JsonArray(), ["Bijlagen"] = new JsonArray()
+                });
+            }
+            finally { Program.Gate.Release(); }
+            using var app = new AppOnPhone();
+            app.SignIn("leerling").WaitFor("Fysiotherapie").Tap("Fysiotherapie").WaitFor("Lesinformatie").Tap("ic_mode_edit_white_24dp").WaitFor("Bewerken")
+                .Type("Onderwerp", "Orthodontist").Type("Van", "07:00").Type("Tot", "07:45").Tap("Opslaan").WaitFor("07:00 - 07:45");
+            JsonObject Afspraak() => Phone.All("afspraken").SingleOrDefault(a => Db.I(a["Id"]) == 8901);
+            Until(app, () => Db.S(Afspraak()["Omschrijving"]) == "Orthodontist");
+            var afspraak = Afspraak();
+            Assert.Equal("Orthodontist", Db.S(afspraak["Omschrijving"]));
+            Assert.Equal(System.DateTime.Today.AddHours(7), Db.D(afspraak["Start"]).ToLocalTime());
+            app.Tap("ic_delete_white_24dp").WaitFor("[dialog]");
+            Acr.UserDialogs.UserDialogs.Answer("Ok");
+            Until(app, () => Afspraak() == null);
+            Assert.Null(Afspraak());
+        }
+
+        [Fact]
         public void C5_homework_of_a_lesson_can_be_marked_done()
         {
             using var app = new AppOnPhone();

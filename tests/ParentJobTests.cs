@@ -79,13 +79,29 @@ namespace Magister.Tests
             finally { sanne["_oudersMogenGegevensZien"] = true; }
         }
 
+        // Sanne signs in, then her mother adds her account on the same phone and picks Daan.
+        private static AppOnPhone PupilAndParent(AppOnPhone app)
+        {
+            app.SignIn("leerling").Tap("menu").WaitFor("Het Voorbeeld College").Tap("OpenAccountsButton").WaitFor("AddAccountButton").Tap("AddAccountButton");
+            DaanHeeftGeantwoord(1, 2, 3);
+            return app.WaitFor("Wachtwoord").Type("Gebruikersnaam", "ouder").Type("Wachtwoord", "ouder").Tap("Inloggen").WaitFor("Daan").Tap("Daan").WaitFor("Bijgewerkt");
+        }
+
+        [Fact]
+        public void A4_a_tapped_grade_push_for_the_pupil_starts_the_app_on_her_account_beside_her_mothers()
+        {
+            string data;
+            using (var app = new AppOnPhone()) data = PupilAndParent(app).Data;
+            var push = "{\"Type\":\"Cijfer\",\"PersoonType\":\"Leerling\",\"PersoonId\":\"1001\",\"Uuid\":\"" + Db.S(Db.Persoon(1001)["UuId"]) + "\",\"TenantId\":\"" + Db.S(Db.School["tenantId"]) + "\"}";
+            using var cold = new AppOnPhone(Magister.Host.Program.PushIntent(push), data); // as the host's --push
+            cold.WaitFor("Gelezen").Tap("Gelezen").WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Sanne de Vries");
+            Assert.DoesNotContain("Ouder van", cold.Screen);
+        }
+
         [Fact]
         public void A5_a_second_lesson_link_after_one_that_switched_account_opens_the_second_lesson()
         {
-            using var app = new AppOnPhone();
-            app.SignIn("leerling").Tap("menu").WaitFor("Het Voorbeeld College").Tap("OpenAccountsButton").WaitFor("AddAccountButton").Tap("AddAccountButton");
-            DaanHeeftGeantwoord(1, 2, 3);
-            app.WaitFor("Wachtwoord").Type("Gebruikersnaam", "ouder").Type("Wachtwoord", "ouder").Tap("Inloggen").WaitFor("Daan").Tap("Daan").WaitFor("Bijgewerkt");
+            using var app = PupilAndParent(new AppOnPhone());
             const string link = "m6loapp://app?location=Huiswerk&userid=a1d4c0de-1001-4a5b-8c7d-000000001001&idagendaitem=";
             app.Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = link + "901" });
             app.WaitFor("Tandartspraktijk Centrum");

@@ -623,7 +623,7 @@ namespace Magister.StubServer
                     ["Meldingen"] = new JsonArray(reden)
                 }, 400);
                 if (begin == DateTime.MinValue || einde == DateTime.MinValue || einde <= begin) return Weiger("begin en einde ontbreken of het einde ligt voor het begin.");
-                if (begin.ToLocalTime().Date != DateTime.Today) return Weiger("een ziekmelding kan alleen voor vandaag worden gedaan.");
+                if (begin.ToLocalTime().Date != DateTime.Today && begin.ToLocalTime().Date != DateTime.Today.AddDays(1)) return Weiger("een ziekmelding kan alleen voor vandaag of morgen worden gedaan.");
                 if (All("absenties").Any(a => I(a["_pid"]) == pid && I(a["VerantwoordingType"]) == 3 && D(a["Start"]) < einde && D(a["Eind"]) > begin))
                     return Weiger("de leerling is voor deze periode al ziek gemeld.");
                 var lessen = All("afspraken").Where(a => I(a["_pid"]) == pid && I(a["Type"]) == 13 && D(a["Start"]) < einde && D(a["Einde"]) > begin).ToList();

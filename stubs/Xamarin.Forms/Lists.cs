@@ -116,7 +116,7 @@ namespace Xamarin.Forms
                 content.BindingContext = item;
                 owner.AddLogicalChild(content);
                 result.Add((item, content, header));
-                if (!header) appeared?.Invoke(content, item, i);
+                appeared?.Invoke(content, item, i);
             }
             foreach (var r in reusable) { (r.content as Cell)?.SendDisappearing(); owner.RemoveLogicalChild(r.content); }
             rows = result;
@@ -234,13 +234,32 @@ namespace Xamarin.Forms
             return new ViewCell { View = label };
         }
 
-        // The rows on screen: (item, cell, isGroupHeader), in order.
+        // A phone shows this many rows at once, from the first one on screen (it moves when the user scrolls).
+        const int RowsOnScreen = 15;
+        int firstOnScreen;
+
+        // The rows on screen: (item, cell, isGroupHeader), in order. A row (a group header too) appears when it is in view.
         public IReadOnlyList<(object Item, Cell Cell, bool IsGroupHeader)> RealizedRows
             => Realizer.Rows(Items, Create, (c, item, i) =>
             {
                 (c as Cell)?.SendAppearing();
-                if (i < 15) ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item, i));
+                if (i >= firstOnScreen && i < firstOnScreen + RowsOnScreen) ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item, i));
             }).Select(r => (r.item, (Cell)r.content, r.header)).ToList();
+
+        // Host helper: the user scrolls down a screen; the rows that come into view appear. False: the last rows show already.
+        public bool ScrollDown()
+        {
+            var rows = RealizedRows;
+            int below = firstOnScreen + RowsOnScreen;
+            if (below >= rows.Count) return false;
+            firstOnScreen = Math.Min(below, rows.Count - RowsOnScreen);
+            for (int i = below; i < rows.Count && i < firstOnScreen + RowsOnScreen; i++)
+            {
+                rows[i].Cell?.SendAppearing();
+                ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(rows[i].Item, i));
+            }
+            return true;
+        }
 
         internal override IEnumerable<Element> VisualChildren => RealizedRows.Select(r => r.Cell);
 

@@ -152,8 +152,8 @@ namespace Xamarin.Forms.Internals
                 var pushed = chain.OfType<NavigationPage>().LastOrDefault(n => n.Stack.Count > 1);
                 if (pushed != null) canvas.Items.Add(new Item { Text = "<", Element = pushed, Activate = () => pushed.PopAsync() });
                 if (titleView != null) DrawElement(titleView, canvas, null, null, true);
-                // an icon-only toolbar item is shown by its AutomationId
-                string ToolbarText(ToolbarItem t) => Clean(t.Text) ?? (t.IconImageSource != null ? Clean(t.AutomationId) : null);
+                // an icon-only toolbar item is shown by its AutomationId, else by its icon's name
+                string ToolbarText(ToolbarItem t) => Clean(t.Text) ?? (t.IconImageSource != null ? Clean(t.AutomationId) ?? Clean((t.IconImageSource as FileImageSource)?.File) : null);
                 var toolbar = chain.SelectMany(p => p.ToolbarItems).Where(t => ToolbarText(t) != null).ToList();
                 if (toolbar.Count > 0)
                 {
