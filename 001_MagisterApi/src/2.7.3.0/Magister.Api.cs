@@ -195,7 +195,7 @@ namespace Magister.Api.Comparer
 
         public int GetHashCode(Absentie obj)
         {
-            return obj.GetHashCode();
+            return obj.Id.GetHashCode();
         }
     }
 
@@ -417,7 +417,7 @@ namespace Magister.Api.Comparer
 
         public int GetHashCode(LaatsteCijfer obj)
         {
-            return obj.GetHashCode();
+            return obj == null ? 0 : obj.KolomId.GetHashCode();
         }
     }
 
