@@ -15,7 +15,9 @@ namespace Magister.Api.Helper
             var sorted = descending ? collection.OrderByDescending(item => item, comparer).ToList() : collection.OrderBy(item => item, comparer).ToList();
             for (var i = 0; i < sorted.Count; i++)
             {
-                collection.Move(collection.IndexOf(sorted[i]), i);
+                var j = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[j], sorted[i])) j++;
+                collection.Move(j, i);
             }
         }
 
