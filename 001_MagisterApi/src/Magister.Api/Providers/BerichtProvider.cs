@@ -53,7 +53,11 @@ namespace Magister.Api.Providers
 
                         var total = mappenDtoOngelezen.TotalCount;
                         var mappen = BerichtMapper.ToModel(mappenDto.Items);
-                        mappen.Find(map => map.Id == POSTVAKIN_MAPID).OngelezenBerichten = total;
+                        var postvakIn = mappen.Find(map => map.Id == POSTVAKIN_MAPID);
+                        if (postvakIn != null)
+                        {
+                            postvakIn.OngelezenBerichten = total;
+                        }
 
                         var mappenToAdd = new List<BerichtMap>();
                         foreach (var map in mappen)
