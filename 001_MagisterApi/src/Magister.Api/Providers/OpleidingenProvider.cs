@@ -38,6 +38,11 @@ namespace Magister.Api.Providers
                     if (dataCache.Data.OpleidingGegevensLastCheckedDateTime.AddMinutes(5) < DateTime.Now)
                     {
                         var opleidingenGegevens = await ExternalGetOpleidingsGegegvensAsync(personId).ConfigureAwait(false);
+                        if (opleidingenGegevens == null)
+                        {
+                            return GetFromCache();
+                        }
+
                         dataCache.Data.OpleidingGegevens = opleidingenGegevens;
                         dataCache.Data.OpleidingGegevensLastCheckedDateTime = DateTime.Now;
                         return opleidingenGegevens;
