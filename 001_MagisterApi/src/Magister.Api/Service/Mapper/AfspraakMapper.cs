@@ -67,7 +67,7 @@ namespace Magister.Api.Service.Mapper
                 Grootte = bijlage.Grootte,
                 BronSoort = BronSoort.Bestand,
                 ModuleSoort = ModuleSoort.Bijlage,
-                Url = bijlage.Links?.Find(item => item.Rel == "Contents").Href,
+                Url = bijlage.Links?.Find(item => item.Rel == "Contents")?.Href,
             };
         }
 
