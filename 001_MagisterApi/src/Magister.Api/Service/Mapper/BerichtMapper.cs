@@ -81,7 +81,7 @@ namespace Magister.Api.Service.Mapper
                 Grootte = bijlage.Grootte,
                 BronSoort = BronSoort.Bestand,
                 ModuleSoort = ModuleSoort.Bijlage,
-                Url = bijlage.Links?.Find(item => item.Rel == "Self").Href,
+                Url = bijlage.Links?.Find(item => item.Rel == "Self")?.Href,
             };
 
             return model;
