@@ -150,9 +150,17 @@ namespace Magister.Api.Interface.Implementation
                 {
                     request.RequestUri = CreateActiveSchoolHostUri(request.RequestUri.OriginalString);
 
-                    return c.SendAsync(request, completeOption, cancellationToken);
+                    return c.SendAsync(CloneRequest(request), completeOption, cancellationToken);
                 },
                 throwOnFailedStatusCode);
+
+        private static HttpRequestMessage CloneRequest(HttpRequestMessage request)
+        {
+            var clone = new HttpRequestMessage(request.Method, request.RequestUri) { Content = request.Content, Version = request.Version };
+            foreach (var header in request.Headers)
+                clone.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            return clone;
+        }
 
         public async Task<HttpResponseMessage> GetAsync(string requestUri, bool throwOnFailedStatusCode)
         {
