@@ -205,7 +205,8 @@ namespace Magister.Api.Providers
                 var cached = currentAbsentie;
                 var serviced = serviceAbsenties.First(abs => abs.Id == currentAbsentie.Id);
 
-                currentAbsentie.IsGewijzigd = AbsentieComparerStatic.Equals(cached, serviced);
+                currentAbsentie = serviced.ZetGelezenMet(cached);
+                currentAbsentie.IsGewijzigd = !AbsentieComparerStatic.Equals(cached, serviced);
             }
 
             currentAbsentie.IsNieuw = false;
