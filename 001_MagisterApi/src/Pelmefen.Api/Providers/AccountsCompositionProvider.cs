@@ -53,7 +53,15 @@ namespace Magister.Api.Providers
 
             }
 
-            var tokensRevoked = await this.RevokeIamTokens(userAccount);
+            var tokensRevoked = false;
+            try
+            {
+                tokensRevoked = await this.RevokeIamTokens(userAccount);
+            }
+            catch
+            {
+
+            }
 
             this.userAccountsProvider.RemoveTokensFromAccounts(userAccount);
             var activeUserAccount = userAccountsProvider.GetActiveUserAccount();
@@ -77,7 +85,15 @@ namespace Magister.Api.Providers
 
             }
 
-            await this.RevokeIamTokens(userAccount);
+            try
+            {
+                await this.RevokeIamTokens(userAccount);
+            }
+            catch
+            {
+
+            }
+
             userAccountsProvider.Delete(userAccount);
             application.DeleteObjectCache(userAccount);
         }
