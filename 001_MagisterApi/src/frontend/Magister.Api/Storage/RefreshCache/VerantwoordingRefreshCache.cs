@@ -24,7 +24,7 @@ namespace Magister.Api.Storage.RefreshCache
         {
             bool needsRefresh = false;
 
-            for (DateTime d = period.Begin; d < period.End && !needsRefresh; d = d.AddMonths(1))
+            for (DateTime d = new DateTime(period.Begin.Year, period.Begin.Month, 1); d < period.End && !needsRefresh; d = d.AddMonths(1))
             {
                 needsRefresh |= GetLastSynchronizedDate(d.Month, d.Year).AddMinutes(refreshTimeout) <= DateTime.Now;
             }
@@ -34,7 +34,7 @@ namespace Magister.Api.Storage.RefreshCache
 
         public void UpdateLastSynchronizedForPeriod(Period period)
         {
-            DateTime d = period.Begin;
+            DateTime d = new DateTime(period.Begin.Year, period.Begin.Month, 1);
             while (d < period.End)
             {
                 int itemIndex = items?.FindIndex(x => x.Maand == d.Month && x.Jaar == d.Year) ?? -1;
