@@ -80,6 +80,7 @@ namespace Magister.Core.ViewModels
                 RaisePropertyChanged("OpslaanCommand");
                 RaisePropertyChanged("Onderwerp");
                 RaisePropertyChanged("KanOpslaan");
+                (opslaanCommand as Command)?.ChangeCanExecute();
             }
         }
 
@@ -123,6 +124,7 @@ namespace Magister.Core.ViewModels
                 RaisePropertyChanged("StartTijd");
 
                 IncreaseEindTijdIfNecessary(value);
+                (opslaanCommand as Command)?.ChangeCanExecute();
             }
         }
 
@@ -140,6 +142,7 @@ namespace Magister.Core.ViewModels
                 RaisePropertyChanged("EindTijd");
 
                 DecreaseStartTijdIfNecessary(value);
+                (opslaanCommand as Command)?.ChangeCanExecute();
             }
         }
 
@@ -156,6 +159,7 @@ namespace Magister.Core.ViewModels
                 RaisePropertyChanged("OpslaanCommand");
                 RaisePropertyChanged("ShowTijden");
                 RaisePropertyChanged("DuurtHeleDag");
+                (opslaanCommand as Command)?.ChangeCanExecute();
             }
         }
 
