@@ -92,7 +92,7 @@ namespace Magister.Core.ViewModels
                         // verkrijg de persoonlijke gegevens van deze persoon
                         persoonlijkeGegevens = leerlingenPersoonlijkeGegevensProvider.GetFromCache(id);
 
-                        OudersMogenMijnGegevensZien = persoonlijkeGegevens.OudersMogenGegevensZien;
+                        OudersMogenMijnGegevensZien = persoonlijkeGegevens?.OudersMogenGegevensZien ?? false;
                         Mobiel = persoonlijkeGegevens?.Communicatie.Mobiel;
                         Email = persoonlijkeGegevens?.Communicatie.Email;
                         EmailPrive = persoonlijkeGegevens?.Communicatie.EmailPrive;
