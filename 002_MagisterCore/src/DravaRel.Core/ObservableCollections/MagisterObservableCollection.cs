@@ -135,7 +135,8 @@ namespace Magister.Core.ObservableCollection
                     this.Items.Remove(item);
                 }
 
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, collection));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                OnPropertyChanged(new PropertyChangedEventArgs("Count"));
             }
         }
 
@@ -180,7 +181,9 @@ namespace Magister.Core.ObservableCollection
                         this.Items.Remove(oObject);
                     }
 
-                    OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, nObject, oObject, i));
+                    OnCollectionChanged(nObject != null
+                        ? new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, nObject, oObject, i)
+                        : new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oObject, i));
                     OnPropertyChanged(new PropertyChangedEventArgs("Count"));
                 }
             }
