@@ -544,8 +544,13 @@ namespace Magister.Core.ViewModels
             {
                 var errorResult = await TryApiCall(async () =>
                 {
+                    var oudeMapId = bericht.MapId;
                     bericht.MapId = map.Id;
-                    await berichtProvider.WijzigBerichtAsync(bericht, UserContextService.HuidigKindPersoonId);
+                    if (!await berichtProvider.WijzigBerichtAsync(bericht, UserContextService.HuidigKindPersoonId))
+                    {
+                        bericht.MapId = oudeMapId;
+                        throw new ViewModelException(ViewModelResourceStrings.ERROR_BERICHTEN_VERWIJDEREN);
+                    }
                 }, true);
 
                 await HandleApiErrorResult(errorResult);
