@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Magister.Api.Interface;
 
 namespace Magister.Core.Services
@@ -87,19 +88,29 @@ namespace Magister.Core.Services
         {
             private readonly WeakReference source;
 
+            private readonly ConditionalWeakTable<object, Action<object, object>> callbacks = new ConditionalWeakTable<object, Action<object, object>>();
+
             public Subscription(object subscriber, string key, object source, Action<object, object> callback)
             {
                 Subscriber = new WeakReference(subscriber);
                 Key = key;
                 this.source = source == null ? null : new WeakReference(source);
-                Callback = callback;
+                callbacks.Add(subscriber, callback);
             }
 
             public WeakReference Subscriber { get; }
 
             public string Key { get; }
 
-            public Action<object, object> Callback { get; }
+            public Action<object, object> Callback
+            {
+                get
+                {
+                    var target = Subscriber.Target;
+                    Action<object, object> callback;
+                    return target != null && callbacks.TryGetValue(target, out callback) ? callback : (s, a) => { };
+                }
+            }
 
             public bool Accepts(object sender) => source == null || ReferenceEquals(source.Target, sender);
         }
