@@ -157,6 +157,11 @@ namespace Magister.Core.ViewModels
 
         private bool CanContinueToAfspraakDetail(AgendaItemViewModel afspraak)
         {
+            if (afspraak == null)
+            {
+                return false;
+            }
+
             var keuzeToets = afspraak.HasKeuzewerktijd &&
                              afspraak.KeuzewerktijdStatus == "ingeschreven" &&
                              afspraak.IsVervallen;
