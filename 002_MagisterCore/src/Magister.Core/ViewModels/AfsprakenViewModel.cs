@@ -255,7 +255,7 @@ namespace Magister.Core.ViewModels
 
         public override async Task InitializeAsync(object parameter)
         {
-            var forceDataFetch = Convert.ToBoolean(parameter);
+            var forceDataFetch = !(parameter is DateTime) && Convert.ToBoolean(parameter);
 
             if (AfspraakDagViewModelCollection[SelectedDayIndex].Afspraken.Any() && forceDataFetch == false)
             {
