@@ -257,12 +257,21 @@ namespace Magister.Core.ViewModels.Base
         {
             var logTitle = string.IsNullOrEmpty(this.LogTitle) ? this.PageTitle : this.LogTitle;
             this.logger.TrackPage(logTitle, this.navigationServiceOP.GetNavigationUriPath(), null);
+            CrossConnectivity.Current.ConnectivityChanged -= CrossConnectivity_Current_ConnectivityChanged;
+            CrossConnectivity.Current.ConnectivityChanged += CrossConnectivity_Current_ConnectivityChanged;
+            var connected = CrossConnectivity.Current.IsConnected;
+            if (this.IsConnected != connected)
+            {
+                this.IsConnected = connected;
+                ConnectedChanged();
+            }
             this.IsShowing = true;
         }
 
         public virtual void OnHide()
         {
             this.NoData = false;
+            CrossConnectivity.Current.ConnectivityChanged -= CrossConnectivity_Current_ConnectivityChanged;
             this.IsShowing = false;
             this.OnUserInteractionStopped();
         }
