@@ -105,9 +105,20 @@ namespace Magister.Core.ViewModels
         public override async void OnShow()
         {
             base.OnShow();
-            await GetDataInternalAsync();
-            if (ShouldRefresh())
-                await GetDataExternalAsync();
+            try
+            {
+                await GetDataInternalAsync();
+                if (ShouldRefresh())
+                    await GetDataExternalAsync();
+            }
+            catch (ProviderException e)
+            {
+                await dialogService.ShowAlertAsync(e.Message);
+            }
+            catch (Exception)
+            {
+                await dialogService.ShowAlertAsync();
+            }
         }
 
         public override async System.Threading.Tasks.Task RefreshDataAsync()
