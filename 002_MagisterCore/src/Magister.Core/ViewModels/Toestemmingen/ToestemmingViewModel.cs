@@ -166,6 +166,7 @@ namespace Magister.Core.ViewModels.Toestemmingen
         {
             WijzigCommand.ChangeCanExecute();
             RaisePropertyChanged(() => CanOpslaan);
+            OpslaanCommand.ChangeCanExecute();
         }
 
         public async Task SendToestemmingVragen()
@@ -190,6 +191,7 @@ namespace Magister.Core.ViewModels.Toestemmingen
             }
             vraag.Toestemming = toestemming;
             RaisePropertyChanged(() => CanOpslaan);
+            OpslaanCommand.ChangeCanExecute();
             RaisePropertyChanged(() => IsSynced);
         }
         #endregion
