@@ -164,8 +164,14 @@ namespace Magister.Core.ViewModels
             var apiResult = await TryApiCall(async () =>
             {
                 externalGet = true;
-                HandleResult(await afsprakenProvider.GetAfspraakAsync(SelectedObject.AfspraakId, Source.External, UserContextService.HuidigKindPersoonId));
-                externalGet = false;
+                try
+                {
+                    HandleResult(await afsprakenProvider.GetAfspraakAsync(SelectedObject.AfspraakId, Source.External, UserContextService.HuidigKindPersoonId));
+                }
+                finally
+                {
+                    externalGet = false;
+                }
             }, false);
             await HandleApiErrorResult(apiResult);
         }
