@@ -38,7 +38,7 @@ namespace Magister.Core.ViewModels.Accounts
             });
             messengerService.Subscribe<UserAccountsProvider>(this, Magister.Api.Providers.UserAccountsProvider.MESSAGE_ACCOUNT_DELETED, sender =>
             {
-                GetAccountsFromCache();
+                FillCollectionFromCache();
             });
         }
 
