@@ -112,6 +112,11 @@ namespace Magister.Core.ViewModels
     public override void ConnectedChanged()
     {
       CanCreateMessage = HeeftBerichtMakenRecht();
+      RaisePropertyChanged(() => CanCreateMessageAndIsConnected);
+      verwijderCommand?.ChangeCanExecute();
+      beantwoordenCommand?.ChangeCanExecute();
+      doorsturenCommand?.ChangeCanExecute();
+      extraOptionsCommand?.ChangeCanExecute();
     }
 
     private bool HeeftBerichtMakenRecht()
