@@ -153,6 +153,7 @@ namespace Magister.Core.ViewModels
       bericht.HeeftBijlagen = false;
       bericht.Soort = Api.Enum.Soort.Mail;
       bericht.Begin = DateTime.Now;
+      string origineleInhoud = bericht.Inhoud;
       bericht.Inhoud = $"{bericht.NieuweInhoud.EntersToHtmlBR()}<br/>{bericht.Inhoud}";
       
 
@@ -160,6 +161,9 @@ namespace Magister.Core.ViewModels
        {
          result = await berichtProvider.VerstuurBerichtAsync(bericht, UserContextService.HuidigKindPersoonId);
        }, false);
+
+      if (!result)
+        bericht.Inhoud = origineleInhoud;
 
       await HandleApiErrorResult(apiErrorResult);
 
@@ -177,7 +181,7 @@ namespace Magister.Core.ViewModels
       }
     }
 
-    public Command<Contact> CellSelectedCommand => cellSelectedCommand ?? (cellSelectedCommand = new Command<Contact>(null));
+    public Command<Contact> CellSelectedCommand => cellSelectedCommand ?? (cellSelectedCommand = new Command<Contact>(c => { }));
 
     public void AddContact(Contact contact)
     {
