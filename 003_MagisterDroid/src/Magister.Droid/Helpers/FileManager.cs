@@ -51,6 +51,7 @@ namespace Magister.Droid.Helpers
                 httpClient.DefaultRequestHeaders.Range = new System.Net.Http.Headers.RangeHeaderValue(fileSizeInBytes, (long?)null);
                 using (var response = await httpClient.GetAsync(url + urlQueryStringParameter, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false))
                 {
+                    response.EnsureSuccessStatusCode();
                     if (response.Headers?.AcceptRanges?.Any() != true)
                     {
                         fileMode = FileMode.CreateNew;
