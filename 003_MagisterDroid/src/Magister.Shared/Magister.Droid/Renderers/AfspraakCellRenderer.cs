@@ -221,7 +221,7 @@ namespace Magister.Droid.Renderers
                 keuzewerktijdStatusTextView.SetTextColor(afspraakCell.MainTextColor.ToAndroid());
 
                 float radius = DpToPixels(keuzewerktijdStatusTextView.Context, Convert.ToSingle(12));
-                switch (afspraakCell.KeuzewerktijdStatus.ToLower())
+                switch (afspraakCell.KeuzewerktijdStatus?.ToLower())
                 {
                     case "ingeschreven":
                         keuzewerktijdStatusTextView.SetBackground(GetRoundedBorderWithColor(afspraakCell.BadgeBackgroundColorSuccess, afspraakCell.BadgeBorderColorSuccess, radius));
