@@ -14,21 +14,18 @@ namespace Magister.Droid.Renderers
 
         public override void Draw(Canvas canvas)
         {
-            using (canvas)
+            using (var paintFill = new Paint())
             {
-                using (var paintFill = new Paint())
-                {
-                    paintFill.Color = Element.BackgroundColor.ToAndroid();
-                    paintFill.SetStyle(Paint.Style.Fill);
+                paintFill.Color = Element.BackgroundColor.ToAndroid();
+                paintFill.SetStyle(Paint.Style.Fill);
 
-                    paintFill.Color = Element.BorderColor.ToAndroid();
-                    paintFill.SetStyle(Paint.Style.Stroke);
+                paintFill.Color = Element.BorderColor.ToAndroid();
+                paintFill.SetStyle(Paint.Style.Stroke);
 
-                    canvas.DrawRoundRect(new RectF(0, 0, canvas.Width, canvas.Height), 5, 5, paintFill);
-                }
-
-                base.Draw(canvas);
+                canvas.DrawRoundRect(new RectF(0, 0, canvas.Width, canvas.Height), 5, 5, paintFill);
             }
+
+            base.Draw(canvas);
         }
     }
 }
