@@ -64,7 +64,7 @@ namespace Magister.UI.Controls
 		private static void OnBijlagenPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			var changedControl = (HasBijlagenControl)bindable;
-			changedControl.BijlagenViewModel.Initialize(((newValue as IEnumerable<BaseBijlageExtension>).ToList(), 0, string.Empty));
+			changedControl.BijlagenViewModel.Initialize((((newValue as IEnumerable<BaseBijlageExtension>) ?? Enumerable.Empty<BaseBijlageExtension>()).ToList(), 0, string.Empty));
 		}
 
 		protected override void OnPropertyChanged(string propertyName = null)
@@ -73,7 +73,7 @@ namespace Magister.UI.Controls
 
 			if (propertyName == nameof(Bijlagen))
 			{
-				nrOfBijlagenLabel.Text = Bijlagen.Count(arg => arg.ModuleSoort != ModuleSoort.SWF).ToString();
+				nrOfBijlagenLabel.Text = (Bijlagen?.Count(arg => arg.ModuleSoort != ModuleSoort.SWF) ?? 0).ToString();
 			}
 		}
 	}
