@@ -199,6 +199,8 @@ namespace Magister.Tests
             }
             string data;
             using (var app = new AppOnPhone()) data = ParentOfDaan(app).Data;
+            using (var onbekend = new AppOnPhone(Magister.Host.Program.PushIntent("{\"Type\":\"Nieuws\",\"PersoonId\":\"1002\"}"), data))
+                onbekend.WaitFor("[menu]"); // a push of a type that the app doesn't know starts it as usual
             using var cold = new AppOnPhone(Push("1001"), data);
             cold.WaitFor("Gelezen").Tap("Gelezen").WaitFor("Laatste cijfers").WaitFor("Werkstuk Gouden Eeuw").Tap("menu").WaitFor("Gegevens Sanne");
             cold.Activity.PerformNewIntent(Push("1002"));

@@ -257,7 +257,7 @@ namespace Magister.UI
         {
             var notification = notificationData.ToCrossNotification();
             var type = notification.GetNotificationTypeHandlerInstance();
-            var userData = type.GetUserAccountToSwitchTo (notification);
+            var userData = type?.GetUserAccountToSwitchTo (notification);
 
             if ( userData != null )
                 Settings.UserAccountId = userData.Id;
