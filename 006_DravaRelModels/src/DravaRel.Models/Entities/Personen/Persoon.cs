@@ -73,7 +73,7 @@ namespace DravaRel.Models.Entities.Personen
         }
 
         [JsonIgnore]
-        public string Afkorting => (string.IsNullOrWhiteSpace(this.Roepnaam) ? this.Voorletters.First().ToString() : this.Roepnaam.First().ToString()) + (string.IsNullOrWhiteSpace(this.Achternaam) ? string.Empty : this.Achternaam.First().ToString());
+        public string Afkorting => (string.IsNullOrWhiteSpace(this.Roepnaam) ? (string.IsNullOrEmpty(this.Voorletters) ? string.Empty : this.Voorletters.First().ToString()) : this.Roepnaam.First().ToString()) + (string.IsNullOrWhiteSpace(this.Achternaam) ? string.Empty : this.Achternaam.First().ToString());
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private string _tussenvoegsel;
