@@ -88,13 +88,13 @@ namespace DravaRel.Models.Extensions
                 // If any errors happen then the list will have to be completely refetched.
                 return cache.GetObject<T>(endpoint.Uri)
                     .SelectMany(cacheItem => cache.InsertObject(endpoint, editFunc(cacheItem)))
-                    .Do(_ => EditItemSemaphore.Release(), _ => EditItemSemaphore.Release())
                     .Catch<Unit, KeyNotFoundException>(ex =>
                     {
                         // Means value wasn't in cache so don't have to re-update
                         return Observable.Empty<Unit>();
                     })
-                .SubscribeOn(RxApp.TaskpoolScheduler);
+                .SubscribeOn(RxApp.TaskpoolScheduler)
+                .Finally(() => EditItemSemaphore.Release());
             });
         }
         
