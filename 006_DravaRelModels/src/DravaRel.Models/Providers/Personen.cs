@@ -108,12 +108,14 @@ namespace DravaRel.Models.Providers
 			var adresGegevens = Observable
 				.If(() => account.HasNAWPrivilege(persoon),
 					Observable.Defer(() => personenRepo.GetAdresgegevens(persoon, forceRefresh)))
+				.ObserveOn(RxApp.MainThreadScheduler)
 				.Do(gegevens => Replace(persoon.AdresgegevensInternal, gegevens))
 				.ToUnit();
 			
 			var contactGegevens = Observable
 				.If(() => account.HasNAWPrivilege(persoon),
 					Observable.Defer(() => personenRepo.GetContactgegevens(persoon, forceRefresh)))
+				.ObserveOn(RxApp.MainThreadScheduler)
 				.Select(gegevens => gegevens.MergeWith(persoon.ContactgegevensInternal, false, false));
 
 			return Observable.Merge(adresGegevens, contactGegevens);
@@ -209,6 +211,7 @@ namespace DravaRel.Models.Providers
 		private IObservable<Unit> ExtendLeerlingWithOuders(Leerling leerling, bool forceRefresh = false) => 
 			personenRepo
 				.GetOuders(leerling, forceRefresh)
+				.ObserveOn(RxApp.MainThreadScheduler)
 				.Select(updatedOuders => updatedOuders.MergeWith(leerling.OudersInternal, false, true));
 
 		private IObservable<Unit> ExtendOudersWithAdresAndContactGegevens(Leerling leerling, UserAccount account, 
