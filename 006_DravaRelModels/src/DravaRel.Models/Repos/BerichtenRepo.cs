@@ -88,7 +88,7 @@ namespace DravaRel.Models.Repos
                                                         IObservable<Unit> pageLinksInvalidation = Observable
                                                                                                   .Merge(pagesAfterwards.Select(t => ObjectCache.Invalidate(t.list.Links.Self)))
                                                                                                   .LastOrDefaultAsync();
-                                                        IEnumerable<IGrouping<int, (int Index, BerichtBase Value)>> groupedBerichten = pagesAfterwards.OrderByDescending(p => p.skip)
+                                                        IEnumerable<IGrouping<int, (int Index, BerichtBase Value)>> groupedBerichten = pagesAfterwards.OrderBy(p => p.skip)
                                                                         .SelectMany(p => p.list.Items)
                                                                         .Where(b => b.Id != bericht.Id)
                                                                         .Select((BerichtBase x, int i) => (Index: i, Value: x))
