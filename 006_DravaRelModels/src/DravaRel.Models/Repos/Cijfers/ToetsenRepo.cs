@@ -206,7 +206,7 @@ namespace DravaRel.Models.Repos
 
 
 		internal Endpoint<ZenApiList<GerelateerdeToets>> HerkansingenEndpoint(Toets toets) =>
-			EndPoint(toets.Links.Herkansingen, toetsenProxy.GetHerkansingen);
+			EndPoint(toets.Links.Herkansingen ?? DefaultHerkansingen(toets), toetsenProxy.GetHerkansingen);
 
 		internal Endpoint<ZenApiList<Koppeling>> KoppelingenEndpoint(Toets toets)
 		{
