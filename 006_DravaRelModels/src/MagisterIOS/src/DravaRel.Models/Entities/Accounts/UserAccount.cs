@@ -405,7 +405,7 @@ namespace DravaRel.Models.Entities.Accounts
 
         internal void UpdateAccount(Account accountDTO)
         {
-            Id = accountDTO.Persoon.Id;
+            Id = accountDTO.Persoon?.Id ?? 0;
             Medewerker.Id = accountDTO.Persoon?.Id ?? 0;
             Medewerker.Roepnaam = accountDTO.Persoon?.Roepnaam;
             Medewerker.Tussenvoegsel = accountDTO.Persoon?.Tussenvoegsel;
