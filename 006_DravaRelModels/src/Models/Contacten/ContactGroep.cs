@@ -87,6 +87,6 @@ namespace DravaRel.Models.Entities.Contacten
         };
 
         /// <inheritdoc />
-        public override string ToString() => this.Code.Trim();
+        public override string ToString() => this.Code?.Trim() ?? string.Empty;
     }
 }
