@@ -34,6 +34,8 @@ namespace DravaRel.Models.Entities.Converters
         {
             var jsonObject = JObject.Load( reader );
             var target = Create( objectType, jsonObject );
+            if ( target == null )
+                return null;
             serializer.Populate( jsonObject.CreateReader( ), target );
             return target;
         }
