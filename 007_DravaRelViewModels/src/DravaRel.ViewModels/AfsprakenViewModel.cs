@@ -138,7 +138,7 @@ namespace DravaRel.ViewModels
       this.IsLoadingMoreFromTop = !atBottom;
       (DateTime start, DateTime end) = this.ShiftRetreiveSpan(atBottom, TimeSpan.FromDays(7.0));
       AfsprakenGroep prevTopmostGroep = atBottom ? (AfsprakenGroep) null : this.AfsprakenGroepen.FirstOrDefault<AfsprakenGroep>();
-      return Observable.Do<Unit>(Observable.Where<Unit>(Observable.Do<Unit>(this.afsprakenLoader.Execute((start, end, false, new bool?(atBottom))), (Action<Unit>) (_ =>
+      return Observable.Do<Unit>(Observable.Where<Unit>(this.afsprakenLoader.Execute((start, end, false, new bool?(atBottom))).FinallyOnMainThread<Unit>((Action) (() =>
       {
         this.IsLoadingMoreFromBottom = false;
         this.IsLoadingMoreFromTop = false;
