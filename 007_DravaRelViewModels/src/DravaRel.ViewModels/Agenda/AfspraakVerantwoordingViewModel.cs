@@ -51,8 +51,8 @@ namespace DravaRel.ViewModels
         public bool IsActive { get; set; }
         public bool IsEnabled => IsActive && !IsDisabledDueToPresentInParallelLesson;
 
-        internal static bool DisabledDueToPresentInParallelLesson(Reden reden, bool parallelAfspraakHasPresent) => parallelAfspraakHasPresent && (reden.Type == RedenType.ZelfAanwezig || reden.Type == RedenType.Aanwezig);
-        private static bool InitializeIsSelected(Reden reden, IEnumerable<Verantwoording> verantwoordingen, bool parallelAfspraakHasPresent) => parallelAfspraakHasPresent ? reden.Type == RedenType.ZelfAanwezig : verantwoordingen.Any(v => v.Reden == reden);
+        internal static bool DisabledDueToPresentInParallelLesson(Reden reden, bool parallelAfspraakHasPresent) => parallelAfspraakHasPresent && (reden?.Type == RedenType.ZelfAanwezig || reden?.Type == RedenType.Aanwezig);
+        private static bool InitializeIsSelected(Reden reden, IEnumerable<Verantwoording> verantwoordingen, bool parallelAfspraakHasPresent) => parallelAfspraakHasPresent ? reden?.Type == RedenType.ZelfAanwezig : verantwoordingen.Any(v => v.Reden == reden);
 
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
