@@ -3,6 +3,7 @@ namespace DravaRel.Utils
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection;
@@ -51,9 +52,11 @@ namespace DravaRel.Utils
         {
             foreach (var name in names)
             {
-                base.OnPropertyChanged(name);
+                OnPropertyChanged(new PropertyChangedEventArgs(name));
             }
         }
+
+        protected virtual void OnPropertyChanged(PropertyChangedEventArgs eventArgs) => base.OnPropertyChanged(eventArgs.PropertyName);
 
         public void RaisePropertyChanged<T>(Expression<Func<T>> property)
         {

@@ -121,7 +121,8 @@ namespace Magister.Tests
             Assert.Null(Db.S(Maandag()["Inhoud"]));
         }
 
-        // Job 8: the new appointment form refuses to save without a subject; with one it is stored for him and listed.
+        // Job 8: the new appointment form refuses to save without a subject, asks before typed content is dropped and keeps its end
+        // after its start; with a subject it is stored for him and listed.
         [Fact]
         public void A_new_appointment_needs_a_subject_and_is_then_stored_and_listed()
         {
@@ -129,6 +130,9 @@ namespace Magister.Tests
             app.SignedIn().Tap("Rooster").WaitFor("4v2 - ne").Settle().Tap("ActionButton").WaitFor("Afspraak aanmaken").Settle();
             Assert.Equal("\"Opslaan\" cannot be tapped", Xamarin.Forms.Internals.ScreenText.Tap(Xamarin.Forms.Application.Current, "Opslaan"));
             Assert.DoesNotContain("[dialog]", app.Settle().Screen);
+            app.Type("InhoudEditor", "Over het rapport").Tap("Annuleren").WaitFor("Wijzigingen ongedaan maken?"); // typed content isn't dropped unasked
+            Assert.True(Acr.UserDialogs.UserDialogs.Answer("Nee"));
+            app.Type("StartTimePicker", "23:30").WaitFor("Time: 23:59"); // a start after the end moves the end
             app.Type("Onderwerp", "Oudergesprek Lars").Type("Locatie", "Spreekkamer").Type("StartTimePicker", "14:00").Type("EndTimePicker", "15:00")
                 .Tap("Opslaan").WaitFor("Afspraak aangemaakt").WaitFor("Oudergesprek Lars");
             var nieuw = Phone.All("docentAfspraken").Single(a => Db.S(a["Onderwerp"]) == "Oudergesprek Lars");

@@ -280,7 +280,7 @@ namespace DravaRel.ViewModels
 
         [SuppressMessage("Maintainability", "CA1502:AvoidExcessiveComplexity",
             Justification = "Too many checks to split into seperate methods")]
-        protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
+        protected override void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
         {
             if (eventArgs.PropertyName == nameof(Title)
                 || eventArgs.PropertyName == nameof(Begin)
@@ -320,12 +320,12 @@ namespace DravaRel.ViewModels
                 StartTime = EndTime.Add(-DefaultDuration).Max(new TimeSpan(0, 0, 0));
             }
 
-            base.OnPropertyChanged(eventArgs.PropertyName);
+            base.OnPropertyChanged(eventArgs);
         }
 
         private async Task GoBack()
         {
-            var goBack = !UserChangedInhoud || Inhoud != this.originalParsedInhoud;
+            var goBack = !UserChangedInhoud || Inhoud == this.originalParsedInhoud;
 
             if (!goBack)
                 goBack = await UserAbortsChanges();
