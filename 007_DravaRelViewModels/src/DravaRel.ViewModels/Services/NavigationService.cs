@@ -99,7 +99,7 @@ namespace DravaRel.ViewModels.Services
                         vorige = Zichtbaar(navigatiePagina).ToList(); // b.v. een tab die niet zichtbaar is
                     }
 
-                    if (useModalNavigation ?? navigatiePagina == null)
+                    if (useModalNavigation == true || navigatiePagina == null)
                         await app.MainPage.Navigation.PushModalAsync(nieuw, animated);
                     else
                         await navigatiePagina.PushAsync(nieuw, animated);
