@@ -81,7 +81,7 @@ namespace DravaRel.ViewModels
             }
         }
 
-        public bool HasNoConnectivityAndIsEmpty => !IsConnected && Afspraak.Leerlingen.Count == 0;
+        public bool HasNoConnectivityAndIsEmpty => !IsConnected && Afspraak != null && Afspraak.Leerlingen.Count == 0;
 
         public bool IsConnected
         {
