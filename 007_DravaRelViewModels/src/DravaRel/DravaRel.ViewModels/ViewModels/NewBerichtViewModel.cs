@@ -56,7 +56,7 @@ namespace DravaRel.ViewModels
                         .Subscribe(searchSubject)
                         .DisposeWith(Subscriptions);
 
-            searchSubject.Where(search => !search.IsComplete && !IsBusy)
+            searchSubject.Where(search => !search.IsComplete && (search.IsNewSearch || !IsBusy))
                          .DoOnMainThread(_ => IsBusy = true)
                          .DoWhen(search => search.IsNewSearch, _ => contactenSource.Clear())
                          .Select(
@@ -315,7 +315,7 @@ namespace DravaRel.ViewModels
 
         public ICommand CancelClickCommand => Commands.GetLogCommand(async () => await GoBack(), () => !IsBusy);
 
-        public ICommand SendClickCommand => Commands.GetLogCommand(async () => await OnSendClicked(), () => CanSendBericht);
+        public ICommand SendClickCommand => Commands.GetLogCommand(async () => await OnSendClicked(), () => CanSendBericht && !IsBusy);
         
         public ICommand LoadMoreCommand => Commands.GetLogCommand<bool>(atBottom => OnLoadMore(atBottom), _ => !IsBusy);
 
@@ -336,6 +336,7 @@ namespace DravaRel.ViewModels
                     return;
                 isBusy = value;
                 OnPropertyChanged(nameof(CancelClickCommand));
+                OnPropertyChanged(nameof(SendClickCommand));
                 OnPropertyChanged(nameof(LoadMoreCommand));
                 OnPropertyChanged(nameof(NewBestandCommand));
                 OnPropertyChanged(nameof(NavigateToBestandenCommand));
