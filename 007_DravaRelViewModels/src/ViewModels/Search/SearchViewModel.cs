@@ -53,7 +53,7 @@ public class SearchViewModel : ViewModelBase
 
         searchSubject
             .ObserveOn(RxApp.MainThreadScheduler)
-            .Where(search => !search.IsComplete && !IsBusy)
+            .Where(search => !search.IsComplete && (search.IsNewSearch || !IsBusy))
             .DoWhen(search => search.IsNewSearch, _ => personenSource.Clear())
             .DoOnMainThread(_ => IsBusy = true)
             .Select(search => search.PerformSearch
