@@ -125,6 +125,14 @@ namespace DravaRel.Views.Controls {
 				}
 				this.EnableAanEntry();
 				this.InvalidateMeasure();
+			} else if(e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Reset) {
+				foreach(var tag in this.ContactsWrapLayout.Children.OfType<Tag>().ToList()) {
+					this.ContactsWrapLayout.Children.Remove(tag);
+				}
+				foreach(IContact item in this.ItemsSource) {
+					this.AddChild(item.ToString());
+				}
+				this.InvalidateMeasure();
 			}
 		}
 
