@@ -46,7 +46,8 @@ namespace DravaRel.Views.Controls
 
 
         public static readonly BindableProperty IsSwitchedProperty =
-            BindableProperty.Create(nameof(IsSwitched), typeof(bool), typeof(SwitchControl), false, BindingMode.TwoWay);
+            BindableProperty.Create(nameof(IsSwitched), typeof(bool), typeof(SwitchControl), false, BindingMode.TwoWay,
+                propertyChanged: (bindable, oldValue, newValue) => ((SwitchControl) bindable).SetupButtonColors());
 
         public bool IsSwitched
         {
