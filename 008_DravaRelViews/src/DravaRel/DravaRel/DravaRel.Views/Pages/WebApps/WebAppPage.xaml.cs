@@ -68,12 +68,14 @@ namespace DravaRel.Views.Pages
                 await webview.InjectJavascriptAsync($"setAccessToken('{accessToken}');");
             });
 
-            Application.Current.RequestedThemeChanged += (o, e) =>
-            {
-                var darkMode = e.RequestedTheme == OSAppTheme.Dark ? "true" : "false";
+            Application.Current.RequestedThemeChanged += OnRequestedThemeChanged;
+        }
 
-                Device.BeginInvokeOnMainThread(async () => await webview.InjectJavascriptAsync($"setDarkMode({darkMode});"));
-            };
+        private void OnRequestedThemeChanged(object o, AppThemeChangedEventArgs e)
+        {
+            var darkMode = e.RequestedTheme == OSAppTheme.Dark ? "true" : "false";
+
+            Device.BeginInvokeOnMainThread(async () => await webview.InjectJavascriptAsync($"setDarkMode({darkMode});"));
         }
 
         public WebAppViewModel ViewModel => BindingContext as WebAppViewModel;
@@ -99,6 +101,7 @@ namespace DravaRel.Views.Pages
             base.OnParentSet();
             if (Parent == null)
             {
+                Application.Current.RequestedThemeChanged -= OnRequestedThemeChanged;
                 webview.Source = "about:blank";
             }
         }
