@@ -20,7 +20,7 @@ namespace DravaRel.Views.Views.VerantwoordingWidgets
             if (control == null) return;
 
             var isVisible = (bool)newValue;
-            control.AbsentContextMenuItem.IsVisible &= isVisible;
+            control.AbsentContextMenuItem.IsVisible = isVisible;
             control.ToolateContextMenuItem.IsVisible = isVisible;
             control.PresentContextMenuItem.IsVisible = isVisible;
         }
