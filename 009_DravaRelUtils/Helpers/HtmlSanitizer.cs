@@ -6,8 +6,8 @@ namespace DravaRel.Utils.Helpers
     {
         private static readonly Regex ScriptOrStyle = new Regex(@"<\s*(script|style|iframe|object|embed)[^>]*>.*?<\s*/\s*\1\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex SelfClosingDanger = new Regex(@"<\s*(script|iframe|object|embed|link|meta)[^>]*/?>", RegexOptions.IgnoreCase);
-        private static readonly Regex EventAttribute = new Regex(@"\s+on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", RegexOptions.IgnoreCase);
-        private static readonly Regex JavascriptUrl = new Regex(@"(href|src)\s*=\s*([""'])\s*javascript:[^""']*\2", RegexOptions.IgnoreCase);
+        private static readonly Regex EventAttribute = new Regex(@"(?:\s+|(?<=[/""']))on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", RegexOptions.IgnoreCase);
+        private static readonly Regex JavascriptUrl = new Regex(@"(href|src)\s*=\s*(?:([""'])\s*javascript:[^""']*\2|javascript:[^\s>]*)", RegexOptions.IgnoreCase);
 
         public static string Sanitize(string html)
         {
