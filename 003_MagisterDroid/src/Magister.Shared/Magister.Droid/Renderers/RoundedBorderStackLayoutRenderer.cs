@@ -18,21 +18,18 @@ namespace Magister.Droid.Renderers
 
         public override void Draw(Canvas canvas)
         {
-            using (canvas)
+            using (Paint paintFill = new Paint())
             {
-                using (Paint paintFill = new Paint())
-                {
-                    paintFill.Color = Magister.UI.Extension.Colors.White.ToAndroid();
-                    paintFill.SetStyle(Paint.Style.Fill);
+                paintFill.Color = Magister.UI.Extension.Colors.White.ToAndroid();
+                paintFill.SetStyle(Paint.Style.Fill);
 
-                    paintFill.Color = Element.Stroke.ToAndroid();
-                    paintFill.SetStyle(Paint.Style.Stroke);
+                paintFill.Color = Element.Stroke.ToAndroid();
+                paintFill.SetStyle(Paint.Style.Stroke);
 
-                    canvas.DrawRoundRect(new RectF(0, 0, canvas.Width, canvas.Height), 5, 5, paintFill);
-                }
-
-                base.Draw(canvas);
+                canvas.DrawRoundRect(new RectF(0, 0, canvas.Width, canvas.Height), 5, 5, paintFill);
             }
+
+            base.Draw(canvas);
         }
     }
 }
