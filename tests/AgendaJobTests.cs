@@ -24,14 +24,14 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C2_agenda_shows_the_lessons_of_the_day_picked_in_the_week_navigator()
+        public void Agenda_shows_the_lessons_of_the_day_picked_in_the_week_navigator()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("ma").WaitFor("wi - JAN - 4v2 (B03)").WaitFor("bio - VIS - 4v2 (C01)");
         }
 
         [Fact]
-        public void C3_tapping_a_lesson_shows_its_details()
+        public void Tapping_a_lesson_shows_its_details()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("ma").WaitFor("bio - VIS - 4v2 (C01)").Tap("bio - VIS - 4v2 (C01)")
@@ -39,7 +39,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C4_new_personal_appointment_is_saved_on_the_server()
+        public void New_personal_appointment_is_saved_on_the_server()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").WaitFor("Bijgewerkt").Tap("Nieuw").WaitFor("Onderwerp")
@@ -52,7 +52,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C4_own_appointment_is_edited_and_deleted_from_its_toolbar_icons()
+        public void Own_appointment_is_edited_and_deleted_from_its_toolbar_icons()
         {
             Program.Gate.Wait();
             try
@@ -80,7 +80,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C5_homework_of_a_lesson_can_be_marked_done()
+        public void Homework_of_a_lesson_can_be_marked_done()
         {
             using var app = new AppOnPhone();
             var les = Les("Opgaven 12 t/m 20");
@@ -94,7 +94,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C6_pupil_enrols_for_the_second_choice_of_next_weeks_keuzewerktijd()
+        public void Pupil_enrols_for_the_second_choice_of_next_weeks_keuzewerktijd()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("VolgendeWeekButton").Tap("do").WaitFor("Keuzewerktijd  14:20").Tap("Keuzewerktijd  14:20")
@@ -106,7 +106,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C7_homework_overview_lists_this_weeks_homework()
+        public void Homework_overview_lists_this_weeks_homework()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Huiswerk").WaitFor("Huiswerkoverzicht")
@@ -114,7 +114,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C24_attachment_of_a_lesson_opens_on_the_phone()
+        public void Attachment_of_a_lesson_opens_on_the_phone()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("di").WaitFor("wi - JAN - 4v2 (B03)").Tap("wi - JAN - 4v2 (B03)")
@@ -129,7 +129,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A5_app_links_open_a_lesson_and_an_assignment()
+        public void App_links_open_a_lesson_and_an_assignment()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").WaitFor("Bijgewerkt");

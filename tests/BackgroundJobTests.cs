@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Magister.Tests
 {
-    // Background jobs (jobs.md 3.A): token refresh in the running app, start on the stored account (jobs.md 1 step 7c).
+    // Background jobs: token refresh in the running app, start on the stored account.
     [Collection("phone")]
     public class BackgroundJobTests
     {
@@ -15,7 +15,7 @@ namespace Magister.Tests
         private static JsonObject Account(JsonNode file) => file["UserAccounts"].AsArray().Single().AsObject();
 
         [Fact]
-        public void A7_restart_with_an_expired_access_token_starts_on_the_menu_and_refreshes_the_tokens()
+        public void Restart_with_an_expired_access_token_starts_on_the_menu_and_refreshes_the_tokens()
         {
             string data;
             using (var app = new AppOnPhone()) data = app.SignIn("leerling").Data;

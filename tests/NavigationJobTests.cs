@@ -8,7 +8,7 @@ namespace Magister.Tests
     public class NavigationJobTests
     {
         [Fact]
-        public void C3_C20_C24_lesson_study_guide_part_attachments_and_a_folder_of_attachments()
+        public void Lesson_study_guide_part_attachments_and_a_folder_of_attachments()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("di").WaitFor("wi - JAN - 4v2 (B03)").Tap("wi - JAN - 4v2 (B03)").WaitFor("Wiskunde B 4vwo")
@@ -18,7 +18,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C20_study_guides_of_the_menu_after_a_lessons_guides_are_all_fetched_by_a_pull()
+        public void Study_guides_of_the_menu_after_a_lessons_guides_are_all_fetched_by_a_pull()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("di").WaitFor("wi - JAN - 4v2 (B03)").Tap("wi - JAN - 4v2 (B03)").WaitFor("Wiskunde B 4vwo")

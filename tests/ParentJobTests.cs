@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Magister.Tests
 {
-    // The parent's jobs (jobs.md 3.A-C): Petra (ouder/ouder) with her children Sanne (1001, 18+) and Daan (1002).
+    // The parent's jobs: Petra (ouder/ouder) with her children Sanne (1001, 18+) and Daan (1002).
     [Collection("phone")]
     public class ParentJobTests
     {
@@ -55,14 +55,14 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void B1_parent_adds_her_account_and_sees_her_children()
+        public void Parent_adds_her_account_and_sees_her_children()
         {
             using var app = new AppOnPhone();
             ParentSignedIn(app).WaitFor("Petra de Vries").WaitFor("Sanne");
         }
 
         [Fact]
-        public void B3_parent_switches_child_only_when_visible_and_switches_to_a_second_account()
+        public void Parent_switches_child_only_when_visible_and_switches_to_a_second_account()
         {
             var sanne = Db.Persoon(1001);
             sanne["_oudersMogenGegevensZien"] = false;
@@ -88,7 +88,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A4_a_tapped_grade_push_for_the_pupil_starts_the_app_on_her_account_beside_her_mothers()
+        public void A_tapped_grade_push_for_the_pupil_starts_the_app_on_her_account_beside_her_mothers()
         {
             string data;
             using (var app = new AppOnPhone()) data = PupilAndParent(app).Data;
@@ -99,7 +99,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A5_a_second_lesson_link_after_one_that_switched_account_opens_the_second_lesson()
+        public void A_second_lesson_link_after_one_that_switched_account_opens_the_second_lesson()
         {
             using var app = PupilAndParent(new AppOnPhone());
             const string link = "m6loapp://app?location=Huiswerk&userid=a1d4c0de-1001-4a5b-8c7d-000000001001&idagendaitem=";
@@ -110,7 +110,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void B2_logged_out_account_signs_in_again()
+        public void Logged_out_account_signs_in_again()
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Open("Uitloggen").WaitFor("[dialog]");
@@ -120,7 +120,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void B4_deleting_the_account_removes_it_from_the_phone()
+        public void Deleting_the_account_removes_it_from_the_phone()
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Tap("menu").WaitFor("OpenAccountsButton").Tap("OpenAccountsButton").WaitFor("Verwijder").Tap("Verwijder");
@@ -129,7 +129,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A2_C13_consent_nagger_at_start_leads_through_the_wizard()
+        public void Consent_nagger_at_start_leads_through_the_wizard()
         {
             DaanHeeftGeantwoord(1);
             using var app = new AppOnPhone();
@@ -140,7 +140,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C14_C18_parent_sees_child_details_and_changes_one_consent()
+        public void Parent_sees_child_details_and_changes_one_consent()
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Open("Gegevens Daan").WaitFor("Daan de Vries").WaitFor("20241002");
@@ -152,7 +152,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C12_parent_reports_her_child_sick_for_today()
+        public void Parent_reports_her_child_sick_for_today()
         {
             if (DateTime.Today.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday) return; // reporting sick for today: school days only
             using var app = new AppOnPhone();
@@ -164,7 +164,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C17_parent_views_and_edits_her_own_details()
+        public void Parent_views_and_edits_her_own_details()
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Open("Mijn gegevens").WaitFor("06-87654321").Tap("Wijzig").WaitFor("Bewerken");
@@ -173,7 +173,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C23_A5_parent_evening_from_an_app_link_cancel_then_register()
+        public void Parent_evening_from_an_app_link_cancel_then_register()
         {
             using var app = new AppOnPhone();
             ParentOfDaan(app).Activity.PerformNewIntent(new Intent(Intent.ActionView)
@@ -188,7 +188,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A4_grade_push_opens_the_childs_latest_grades_on_a_cold_start_and_while_running()
+        public void Grade_push_opens_the_childs_latest_grades_on_a_cold_start_and_while_running()
         {
             Intent Push(string kind)
             {
@@ -208,7 +208,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void A3_A4_the_phone_is_registered_for_push_and_a_grade_message_in_front_opens_the_other_childs_grades()
+        public void The_phone_is_registered_for_push_and_a_grade_message_in_front_opens_the_other_childs_grades()
         {
             bool Installed(string handle) => Phone.All("installaties").Any(i => Db.I(i["_pid"]) == 2001 && Db.S(i["handle"]) == handle && Db.S(i["platform"]) == "fcm");
             void Until(AppOnPhone app, Func<bool> done)

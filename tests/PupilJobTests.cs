@@ -50,7 +50,7 @@ namespace Magister.Tests
             app.Tap("Aan").WaitFor("Contact zoeken").Type("Leerling", "Personeel").Type("Zoeken..", zoek).WaitFor(naam).Tap(naam).WaitFor("Stuur").WaitFor(naam);
 
         [Fact]
-        public void C8a_messages_open_from_the_menu_on_the_inbox_and_the_folders_show_their_unread_counts_and_lists()
+        public void Messages_open_from_the_menu_on_the_inbox_and_the_folders_show_their_unread_counts_and_lists()
         {
             Bericht("Inhaalmoment proefwerk")["IsGelezen"] = false;
             var ongelezen = Phone.All("berichten").Count(b => Db.I(b["_pid"]) == 1001 && Db.I(b["MapId"]) == 1 && !Db.B(b["IsGelezen"]));
@@ -62,7 +62,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8a_a_message_is_read_and_its_attachment_opens_on_the_phone()
+        public void A_message_is_read_and_its_attachment_opens_on_the_phone()
         {
             Bericht("Leeslijst")["IsGelezen"] = false;
             using var app = new AppOnPhone();
@@ -78,7 +78,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8a_a_message_is_deleted_from_its_page_and_then_for_good_from_the_deleted_items()
+        public void A_message_is_deleted_from_its_page_and_then_for_good_from_the_deleted_items()
         {
             using var app = new AppOnPhone();
             Idle(Postvak(app, "Gymkleding").Tap("Gymkleding").WaitFor("Neem morgen je gymkleding mee.")).Tap("Verwijder").WaitFor("== < Postvak IN ==");
@@ -92,7 +92,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8a_a_message_is_moved_to_another_folder_marked_unread_and_moved_back()
+        public void A_message_is_moved_to_another_folder_marked_unread_and_moved_back()
         {
             using var app = new AppOnPhone();
             Idle(Postvak(app, "Kluissleutel").Tap("Kluissleutel").WaitFor("ophalen bij de")).Tap("Opties").WaitFor("Verplaats");
@@ -112,7 +112,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8a_a_folder_is_made_renamed_and_deleted()
+        public void A_folder_is_made_renamed_and_deleted()
         {
             static System.Text.Json.Nodes.JsonObject Map(string naam) => Phone.All("mappen").FirstOrDefault(m => Db.I(m["_pid"]) == 1001 && Db.S(m["Naam"]) == naam);
             using var app = new AppOnPhone();
@@ -136,7 +136,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8b_message_push_opens_the_DravaRel_message_read_its_inbox_deletes_and_the_folders_show()
+        public void Message_push_opens_the_DravaRel_message_read_its_inbox_deletes_and_the_folders_show()
         {
             Bericht("Inhaalmoment proefwerk")["IsGelezen"] = false;
             using var app = new AppOnPhone();
@@ -154,7 +154,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8c_new_message_to_two_teachers_found_by_contact_search_and_refused_without_recipient_or_subject()
+        public void New_message_to_two_teachers_found_by_contact_search_and_refused_without_recipient_or_subject()
         {
             static int Verzonden() => Phone.All("berichten").Count(b => Db.I(b["_pid"]) == 1001 && Db.I(b["MapId"]) == 2);
             var voor = Verzonden();
@@ -172,7 +172,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8c_a_message_is_answered_and_forwarded()
+        public void A_message_is_answered_and_forwarded()
         {
             using var app = new AppOnPhone();
             Idle(Postvak(app, "Leeslijst").Tap("Leeslijst").WaitFor("Leeslijst 4vwo.pdf")).Tap("Beantwoord").WaitFor("RE: Leeslijst").WaitFor("J. Bakker")
@@ -188,7 +188,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C8c_new_message_is_sent_to_a_teacher_from_the_pushed_DravaRel_inbox()
+        public void New_message_is_sent_to_a_teacher_from_the_pushed_DravaRel_inbox()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Activity.PerformNewIntent(BerichtPush(4002));
@@ -202,14 +202,14 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C9_latest_grades_are_listed()
+        public void Latest_grades_are_listed()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Cijfers").WaitFor("Laatste cijfers").WaitFor("SO hoofdstuk 3").WaitFor("8,5");
         }
 
         [Fact]
-        public void C10_grade_overview_shows_the_averages_per_period()
+        public void Grade_overview_shows_the_averages_per_period()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Cijfers").WaitFor("Alle cijfers").Tap("Alle cijfers").WaitFor("Periode P1").WaitFor("7,3");
@@ -217,7 +217,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C11_grades_of_a_subject_and_a_grade_detail()
+        public void Grades_of_a_subject_and_a_grade_detail()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Cijfers").WaitFor("Alle cijfers").Tap("Alle cijfers").WaitFor("PW H1-2")
@@ -225,14 +225,14 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C12_absences_are_listed()
+        public void Absences_are_listed()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Afwezigheid").WaitFor("Huiswerk vergeten").WaitFor("Te laat").WaitFor("gs - SMI - 4v2 (B07)");
         }
 
         [Fact]
-        public void C15_C16_my_details_are_shown_and_the_mobile_number_changed()
+        public void My_details_are_shown_and_the_mobile_number_changed()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Mijn gegevens").WaitFor("Lindelaan 12 A").WaitFor("20231001")
@@ -242,7 +242,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C19_assignments_list_and_detail()
+        public void Assignments_list_and_detail()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Opdrachten").WaitFor("Boekverslag Het Gouden Ei").Tap("Boekverslag Het Gouden Ei")
@@ -250,7 +250,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C20_study_guide_part_is_shown()
+        public void Study_guide_part_is_shown()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Studiewijzers").WaitFor("Nederlands 4vwo").Tap("Nederlands 4vwo").WaitFor("Week 3-4: Betoog")
@@ -258,7 +258,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C21_learning_material_opens_at_the_publisher()
+        public void Learning_material_opens_at_the_publisher()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Leermiddelen").WaitFor("Getal & Ruimte vwo B deel 2").Tap("Getal & Ruimte vwo B deel 2")
@@ -266,14 +266,14 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C22_sources_folder_shows_its_files()
+        public void Sources_folder_shows_its_files()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Bronnen").WaitFor("Wiskunde").Tap("Nederlands").WaitFor("Leesdossier.pdf").WaitFor("Literatuurgeschiedenis");
         }
 
         [Fact]
-        public void C25_dark_theme_is_chosen()
+        public void Dark_theme_is_chosen()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Thema's").WaitFor("Donker").Tap("Donker");
@@ -281,14 +281,14 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void C26_about_this_app()
+        public void About_this_app()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Over deze app").WaitFor("Versie").WaitFor("Beveiliging en privacy");
         }
 
         [Fact]
-        public void C30_pupil_menu_has_the_pupil_items_only()
+        public void Pupil_menu_has_the_pupil_items_only()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Tap("menu").WaitFor("Het Voorbeeld College").WaitFor("Studiewijzers").WaitFor("Leermiddelen").WaitFor("Thema's");
@@ -296,7 +296,7 @@ namespace Magister.Tests
         }
 
         [Fact]
-        public void B5_log_out_from_the_menu()
+        public void Log_out_from_the_menu()
         {
             using var app = new AppOnPhone();
             app.SignIn("leerling").Open("Uitloggen").WaitFor("Wil je Sanne de Vries uitloggen?");

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Magister.Tests
 {
-    // endpoints.md 0.7: the school's status codes as the app's exceptions, through real calls of the repos (006).
+    // The school's status codes as the app's exceptions, through real calls of the repos (006).
     [Collection("phone")]
     public class StatusCodeTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Magister.Tests
 {
-    // The teacher's agenda in the teacher app (teacher-app.md section 4, jobs 4-9) as J. Bakker (docent/docent): the Rooster
+    // The teacher's agenda in the teacher app as J. Bakker (docent/docent): the Rooster
     // tab, a lesson or appointment, registering a lesson's pupils, homework, a new appointment and the schedule changes.
     [Collection("phone")]
     public class TeacherAgendaTests
@@ -30,7 +30,7 @@ namespace Magister.Tests
             }
         }
 
-        // Job 4: the Rooster tab lists his lessons (rooms, homework) and own appointments from last week to next week.
+        // The Rooster tab lists his lessons (rooms, homework) and own appointments from last week to next week.
         [Fact]
         public void Agenda_shows_last_this_and_next_weeks_lessons_with_homework_and_his_appointments()
         {
@@ -39,7 +39,7 @@ namespace Magister.Tests
                 .WaitFor("4v2 - ne").WaitFor("A12").WaitFor("Huiswerk").WaitFor("Sectievergadering Nederlands");
         }
 
-        // Job 5: his own appointment opens with its time, place and staff, and he deletes it: gone from the agenda and the server.
+        // His own appointment opens with its time, place and staff, and he deletes it: gone from the agenda and the server.
         [Fact]
         public void An_own_appointment_shows_its_details_and_is_deleted()
         {
@@ -66,7 +66,7 @@ namespace Magister.Tests
             Assert.DoesNotContain("Overleg mentoren", app.Settle().Screen);
         }
 
-        // Job 6: last week's tuesday 4th hour: Eva absent, Sanne late, Eva's absence undone (present), the lesson
+        // Last week's tuesday 4th hour: Eva absent, Sanne late, Eva's absence undone (present), the lesson
         // registered ("verantwoord") and its registrations taken over by the 5th hour of 4v2 that day.
         [Fact]
         public void Registering_a_lesson_marks_pupils_absent_and_late_undoes_one_verantwoordt_and_takes_over_to_the_next_hour()
@@ -98,7 +98,7 @@ namespace Magister.Tests
             Assert.Equal("108", Registraties(volgendeId, 1004));
         }
 
-        // Job 7: homework for next week's monday 1st hour: added, changed into a test, deleted; each time on the server.
+        // Homework for next week's monday 1st hour: added, changed into a test, deleted; each time on the server.
         [Fact]
         public void Homework_for_a_lesson_is_added_changed_and_deleted()
         {
@@ -121,7 +121,7 @@ namespace Magister.Tests
             Assert.Null(Db.S(Maandag()["Inhoud"]));
         }
 
-        // Job 8: the new appointment form refuses to save without a subject, asks before typed content is dropped and keeps its end
+        // The new appointment form refuses to save without a subject, asks before typed content is dropped and keeps its end
         // after its start; with a subject it is stored for him and listed.
         [Fact]
         public void A_new_appointment_needs_a_subject_and_is_then_stored_and_listed()
@@ -142,7 +142,7 @@ namespace Magister.Tests
             Assert.Equal(TimeSpan.FromHours(1), Db.D(nieuw["Einde"]) - Db.D(nieuw["Start"]));
         }
 
-        // Job 9: a schedule change of today or the next school day, opened from the Start tab's changes, is marked read: the
+        // A schedule change of today or the next school day, opened from the Start tab's changes, is marked read: the
         // server no longer lists it, so a fresh phone counts one change less.
         [Fact]
         public void A_schedule_change_opened_from_the_list_is_marked_read()

@@ -8,7 +8,7 @@ using Xunit;
 namespace Magister.Tests
 {
     // The teacher app (host option --app docent): searching pupils and staff, a person's dashboard, the birthdays and the
-    // announcements (teacher-app.md section 4, jobs 10-13).
+    // announcements.
     [Collection("phone")]
     public class TeacherPersonenTests
     {
@@ -28,7 +28,7 @@ namespace Magister.Tests
             }
         }
 
-        // Job 10: on the tab Zoeken a name finds his pupils (with their class) and the staff; a name nobody has leaves the
+        // On the tab Zoeken a name finds his pupils (with their class) and the staff; a name nobody has leaves the
         // list empty.
         [Fact]
         public void Teacher_searches_pupils_and_staff_by_name()
@@ -45,7 +45,7 @@ namespace Magister.Tests
             Assert.DoesNotContain("Minimaal twee karakters", app.Screen);
         }
 
-        // Job 11: a pupil found by name opens on her dashboard; "Vandaag" lists her classes' lessons of today, the contact
+        // A pupil found by name opens on her dashboard; "Vandaag" lists her classes' lessons of today, the contact
         // data show her phone, e-mail and address and those of her mother.
         [Fact]
         public void Teacher_opens_a_pupils_dashboard_with_her_lessons_of_today_and_her_and_her_parents_contact_data()

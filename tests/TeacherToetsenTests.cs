@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Magister.Tests
 {
-    // The teacher's tests (teacher-app.md section 4, jobs 14-18) as J. Bakker in the teacher app: the Toetsen tab, a test's
+    // The teacher's tests as J. Bakker in the teacher app: the Toetsen tab, a test's
     // detail and retake, a new test, linking a test to grade columns per study, entering and publishing its results.
     [Collection("phone")]
     public class TeacherToetsenTests
@@ -45,7 +45,7 @@ namespace Magister.Tests
             ["_klas"] = "2H1", ["_vak"] = 1, ["isGepubliceerd"] = gepubliceerd, ["isAfgerond"] = false, ["_koppelingen"] = new JsonArray()
         };
 
-        // Job 14: the open tests and, behind the switch, the finished ones; a published test is finished and an unpublished
+        // The open tests and, behind the switch, the finished ones; a published test is finished and an unpublished
         // one deleted from the list (swipe), on the server too.
         [Fact]
         public void Teacher_finishes_one_test_and_deletes_another_on_the_tests_tab()
@@ -65,7 +65,7 @@ namespace Magister.Tests
             app.Tap("Afgerond").WaitFor("SO werkwoorden").WaitFor("Dictee").Settle();
         }
 
-        // Job 15: a test's detail (its participant's fail, its description in the reader); a retake added to the published
+        // A test's detail (its participant's fail, its description in the reader); a retake added to the published
         // test, which becomes the first chance, the retake the second, under a result test on the server.
         [Fact]
         public void Teacher_reads_a_tests_description_and_adds_a_retake()
@@ -81,7 +81,7 @@ namespace Magister.Tests
             Assert.False(Db.B(herkansing["isGepubliceerd"]));
         }
 
-        // Job 16: a new test; the form refuses to save it without its class and subject, then saves type, date, class and
+        // A new test; the form refuses to save it without its class and subject, then saves type, date, class and
         // title: the teacher's test for the pupils of 2H1, linked to no column of their study yet.
         [Fact]
         public void Teacher_makes_a_new_test_the_form_refusing_it_without_its_class()
@@ -98,7 +98,7 @@ namespace Magister.Tests
             Assert.Equal(new[] { 0 }, Kolommen(toets));
         }
 
-        // Job 17: the test of two studies (4vwo, 4gym) is linked per study to a column of the period it falls in; then its
+        // The test of two studies (4vwo, 4gym) is linked per study to a column of the period it falls in; then its
         // results open with both pupils.
         [Fact]
         public void Teacher_links_a_test_to_a_grade_column_per_study()
@@ -112,7 +112,7 @@ namespace Magister.Tests
             app.Tap("Gereed").WaitFor("Begrepen").Tap("Begrepen").WaitFor("Sanne de Vries").WaitFor("Eva de Boer").Settle();
         }
 
-        // Job 18: the results of the test Sanne (4vwo) and Eva (4gym) took: the first-time hint, a grade for each (12 is outside
+        // The results of the test Sanne (4vwo) and Eva (4gym) took: the first-time hint, a grade for each (12 is outside
         // the column's 1-10 and refused), provisional on the server until published with the pincode; the detail then
         // counts the fail computed from the grades.
         [Fact]
