@@ -70,10 +70,10 @@ namespace Magister.Api.Model
             this.IsNieuw = false;
         }
 
-        public LaatsteCijfer ZetGelezen(bool isGelezen)
+        public LaatsteCijfer ZetGelezen(bool isOngelezen)
         {
-            IsNieuw = isGelezen;
-            IsGewijzigd = isGelezen;
+            IsNieuw = isOngelezen;
+            IsGewijzigd = isOngelezen;
             return this;
         }
 

@@ -12,14 +12,14 @@ namespace DravaRel.Views.Converters
         {
             Color wijzigingColor = Colors.Transparent;
 
-            bool isRoosterwijziging = false;
             bool isNow = false;
+            bool hideIsNow = false;
 
-            isRoosterwijziging = values != null && System.Convert.ToBoolean(values[0]);
+            isNow = values != null && System.Convert.ToBoolean(values[0]);
             WijzigingType wijzigingType = values?[1] == null ? WijzigingType.Ongewijzigd : (WijzigingType)values[1];
-            isNow = values != null && System.Convert.ToBoolean(values[2]);
+            hideIsNow = values != null && System.Convert.ToBoolean(values[2]);
 
-            if (isNow)
+            if (hideIsNow)
             {
                 return Colors.Grey600;
             }
@@ -35,7 +35,7 @@ namespace DravaRel.Views.Converters
                     wijzigingColor = Colors.DangerDefault;
                     break;
                 case WijzigingType.Ongewijzigd:
-                    wijzigingColor = isRoosterwijziging ? Colors.PrimaryDefault : wijzigingColor;
+                    wijzigingColor = isNow ? Colors.PrimaryDefault : wijzigingColor;
                     break;
             }
 

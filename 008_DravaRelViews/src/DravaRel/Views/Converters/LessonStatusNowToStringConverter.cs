@@ -12,15 +12,15 @@ namespace DravaRel.Views.Converters
         {
             string displayLabel = string.Empty;
 
-            bool isRoosterwijziging = false;
-            WijzigingType wijzigingType = WijzigingType.Ongewijzigd;
             bool isNow = false;
+            WijzigingType wijzigingType = WijzigingType.Ongewijzigd;
+            bool hideIsNow = false;
 
             try
             {
-                isNow = System.Convert.ToBoolean(values[2]);
+                hideIsNow = System.Convert.ToBoolean(values[2]);
 
-                isRoosterwijziging = System.Convert.ToBoolean(values[0]) && !isNow;
+                isNow = System.Convert.ToBoolean(values[0]) && !hideIsNow;
 
                 wijzigingType = values[1] == null ? WijzigingType.Ongewijzigd : (WijzigingType)values[1];
             }
@@ -32,19 +32,19 @@ namespace DravaRel.Views.Converters
             switch (wijzigingType)
             {
                 case WijzigingType.Nieuw:
-                    displayLabel = isRoosterwijziging ? AppResources.NowLabel : AppResources.NewLabel;
+                    displayLabel = isNow ? AppResources.NowLabel : AppResources.NewLabel;
                     break;
                 case WijzigingType.Gewijzigd:
-                    displayLabel = isRoosterwijziging ? AppResources.NowLabel : AppResources.ChangedLabel;
+                    displayLabel = isNow ? AppResources.NowLabel : AppResources.ChangedLabel;
                     break;
                 case WijzigingType.Verplaatst:
-                    displayLabel = isRoosterwijziging ? AppResources.NowLabel : AppResources.MovedLabel;
+                    displayLabel = isNow ? AppResources.NowLabel : AppResources.MovedLabel;
                     break;
                 case WijzigingType.Vervallen:
                     displayLabel = AppResources.CancelledLabel;
                     break;
                 case WijzigingType.Ongewijzigd:
-                    displayLabel = isRoosterwijziging ? AppResources.NowLabel : string.Empty;
+                    displayLabel = isNow ? AppResources.NowLabel : string.Empty;
                     break;
             }
 
