@@ -44,7 +44,7 @@ namespace DravaRel.ViewModels
 
     public AppointmentViewModel AppointmentViewModel => this.GetChildViewModel<AppointmentViewModel>();
 
-    public ICommand AfspraakDeleteCommand => Commands.GetLogCommand((Func<IObservable<Unit>>) (() => this.OnAfspraakDeleteClicked()), (Func<bool>) (() => this.CanDelete && !this.IsBusy));
+    public ICommand AfspraakDeleteCommand => Commands.GetLogCommand(() => this.OnAfspraakDeleteClicked(), () => this.CanDelete && !this.IsBusy);
 
     public bool HasOnderwijstijd { get => this.hasOnderwijstijd; private set { if (this.hasOnderwijstijd == value) return; this.hasOnderwijstijd = value; this.OnPropertyChanged(nameof (HasOnderwijstijd)); } }
 
@@ -61,7 +61,7 @@ namespace DravaRel.ViewModels
       {
         this.afspraak = selectedAfspraak;
         this.HasOnderwijstijd = this.afspraak.HasOnderwijstijd;
-        this.CanDelete = this.afspraak.Type == AfspraakType.NietOnderwijs && !this.HasOnderwijstijd && !this.afspraak.Deelnames.Any<Deelname>((Func<Deelname, bool>) (x => x.Type == DeelnameType.NietDoorgegaan)) && this.afspraak.IsPrive;
+        this.CanDelete = this.afspraak.Type == AfspraakType.NietOnderwijs && !this.HasOnderwijstijd && !this.afspraak.Deelnames.Any<Deelname>(x => x.Type == DeelnameType.NietDoorgegaan) && this.afspraak.IsPrive;
         this.Title = this.HasOnderwijstijd ? AppResources.LessonLabel : AppResources.AppointmentLabel;
         if (this.afspraak.Type != AfspraakType.Extern)
           return this.Model.Afspraken.ExtendAfspraakWithDetails(this.afspraak, refresh);
@@ -72,17 +72,17 @@ namespace DravaRel.ViewModels
     private IObservable<Unit> OnAfspraakDeleteClicked()
     {
       this.IsBusy = true;
-      return Observable.SelectMany<Unit, Prism.Navigation.INavigationResult>(Observable.SelectMany<bool, Unit>(Observable.Where<bool>(Observable.FromAsync<bool>((Func<Task<bool>>) (() => this.afspraak.HerhaalStatus == HerhaalStatus.GeenHerhaalafspraak ? this.DeleteAfspraakDialog() : this.DeleteHerhaalAfspraakDialog())), (Func<bool, bool>) (delete => delete)), (Func<bool, IObservable<Unit>>) (_ => this.Model.Afspraken.DeleteAfspraak(this.afspraak))), (Func<Unit, Task<Prism.Navigation.INavigationResult>>) (_ => this.Services.UI.NavigationService.GoBackAsync((Prism.Navigation.INavigationParameters) new Prism.Navigation.NavigationParameters()
+      return Observable.SelectMany<Unit, Prism.Navigation.INavigationResult>(Observable.SelectMany<bool, Unit>(Observable.Where<bool>(Observable.FromAsync<bool>(() => this.afspraak.HerhaalStatus == HerhaalStatus.GeenHerhaalafspraak ? this.DeleteAfspraakDialog() : this.DeleteHerhaalAfspraakDialog()), delete => delete), _ => this.Model.Afspraken.DeleteAfspraak(this.afspraak)), _ => this.Services.UI.NavigationService.GoBackAsync(new Prism.Navigation.NavigationParameters()
       {
         {
           "showSnackbar",
-          (object) new SnackbarData(AppResources.AppointmentDeleted, Icons.CheckCircle, new Color?(Colors.SuccessDefault), new TimeSpan?(), (Action<Action>) null)
+          new SnackbarData(AppResources.AppointmentDeleted, Icons.CheckCircle, Colors.SuccessDefault)
         }
-      }, new bool?(), true))).CatchDefaultOnError<Prism.Navigation.INavigationResult>(this.Services).FinallyOnMainThread<Unit>((Action) (() => this.IsBusy = false)).ToUnit<Unit>();
+      }, null, true)).CatchDefaultOnError<Prism.Navigation.INavigationResult>(this.Services).FinallyOnMainThread<Unit>(() => this.IsBusy = false).ToUnit<Unit>();
     }
 
-    private Task<bool> DeleteAfspraakDialog() => this.Services.UI.DialogService.DisplayAlertAsync((System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.DeleteAppointmentTitle), (System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.DeleteAppointmentText), (System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.DeleteLabel), (System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.CancelLabel));
+    private Task<bool> DeleteAfspraakDialog() => this.Services.UI.DialogService.DisplayAlertAsync(() => AppResources.DeleteAppointmentTitle, () => AppResources.DeleteAppointmentText, () => AppResources.DeleteLabel, () => AppResources.CancelLabel);
 
-    private Task<bool> DeleteHerhaalAfspraakDialog() => this.Services.UI.DialogService.DisplayAlertAsync((System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.DeleteRepeatedAppointmentTitle), (System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.DeleteRepeatedAppointmentText), (System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.DeleteLabel), (System.Linq.Expressions.Expression<Func<string>>) (() => AppResources.CancelLabel));
+    private Task<bool> DeleteHerhaalAfspraakDialog() => this.Services.UI.DialogService.DisplayAlertAsync(() => AppResources.DeleteRepeatedAppointmentTitle, () => AppResources.DeleteRepeatedAppointmentText, () => AppResources.DeleteLabel, () => AppResources.CancelLabel);
   }
 }

@@ -52,25 +52,25 @@ namespace DravaRel.ViewModels
       DateTime date = AppDateTime.Now.Date.StartOfWeek(DayOfWeek.Monday);
       this.begin = date.AddDays(-7.0);
       this.end = date.AddDays(13.0);
-      this.afsprakenLoader = ReactiveCommand.CreateFromObservable<(DateTime, DateTime, bool, bool?), Unit>((Func<(DateTime, DateTime, bool, bool?), IObservable<Unit>>) (range => Observable.Concat<Unit>(
+      this.afsprakenLoader = ReactiveCommand.CreateFromObservable<(DateTime, DateTime, bool, bool?), Unit>(range => Observable.Concat<Unit>(
         this.Model.Afspraken.UpdateAfsprakenAsync(range.Item1, range.Item2, range.Item3),
-        Observable.Defer<Unit>((Func<IObservable<Unit>>) (() =>
+        Observable.Defer<Unit>(() =>
         {
           this.begin = this.begin < range.Item1 ? this.begin : range.Item1;
           this.end = this.end < range.Item2 ? range.Item2 : this.end;
           return Observable.Return<Unit>(Unit.Default);
-        })))));
-      IDisposable disposable1 = ((IObservable<bool>) ((ReactiveCommandBase<(DateTime, DateTime, bool, bool?), Unit>) this.afsprakenLoader).IsExecuting).Subscribe<bool>((Action<bool>) (isBusy => this.IsBusy = isBusy)).DisposeWith<IDisposable>(this.Subscriptions);
-      IDisposable disposable2 = ((IObservable<Exception>) ((ReactiveCommandBase<(DateTime, DateTime, bool, bool?), Unit>) this.afsprakenLoader).ThrownExceptions).Subscribe<Exception>().DisposeWith<IDisposable>(this.Subscriptions);
+        })));
+      this.afsprakenLoader.IsExecuting.Subscribe<bool>(isBusy => this.IsBusy = isBusy).DisposeWith<IDisposable>(this.Subscriptions);
+      this.afsprakenLoader.ThrownExceptions.Subscribe<Exception>().DisposeWith<IDisposable>(this.Subscriptions);
     }
 
-    public ICommand VandaagClickedCommand => Commands.GetLogCommand((Func<Task>) (() => this.OnVandaagClicked()));
+    public ICommand VandaagClickedCommand => Commands.GetLogCommand(() => this.OnVandaagClicked());
 
-    public ICommand ProfileCommand => Commands.GetLogCommand((Func<Task>) (async () => await this.OnProfileTapped()));
+    public ICommand ProfileCommand => Commands.GetLogCommand(async () => await this.OnProfileTapped());
 
-    public ICommand AfspraakSelectedCommand => Commands.GetLogCommand<Afspraak>((Func<Afspraak, Task>) (async afspraak => await this.NavigateToDetail(afspraak)), (Func<Afspraak, bool>) (afspraak => !this.IsBusy && afspraak.WijzigingType != WijzigingType.Geannuleerd));
+    public ICommand AfspraakSelectedCommand => Commands.GetLogCommand<Afspraak>(async afspraak => await this.NavigateToDetail(afspraak), afspraak => !this.IsBusy && afspraak.WijzigingType != WijzigingType.Geannuleerd);
 
-    public ICommand ActionButtonCommand => Commands.GetLogCommand((Func<Task>) (async () => await this.NavigateNewAfspraak()), (Func<bool>) (() => !this.IsBusy));
+    public ICommand ActionButtonCommand => Commands.GetLogCommand(async () => await this.NavigateNewAfspraak(), () => !this.IsBusy);
 
     public bool IsBusy { get => this.isBusy; internal set { if (this.isBusy == value) return; this.isBusy = value; this.OnPropertyChanged("AfspraakSelectedCommand"); this.OnPropertyChanged("ActionButtonCommand"); this.OnPropertyChanged("LoadMoreCommand"); this.OnPropertyChanged(nameof (IsBusy)); } }
 
@@ -80,25 +80,25 @@ namespace DravaRel.ViewModels
 
     public bool IsLoadingMoreFromBottom { get => this.isLoadingMoreFromBottom; internal set { if (this.isLoadingMoreFromBottom == value) return; this.isLoadingMoreFromBottom = value; this.OnPropertyChanged(nameof (IsLoadingMoreFromBottom)); } }
 
-    public ICommand LoadMoreCommand => Commands.GetLogCommand<bool>((Func<bool, IObservable<Unit>>) (atBottom => this.OnLoadMore(atBottom)), (Func<bool, bool>) (atBottom => !this.IsBusy && !this.InitialLoad));
+    public ICommand LoadMoreCommand => Commands.GetLogCommand<bool>(atBottom => this.OnLoadMore(atBottom), atBottom => !this.IsBusy && !this.InitialLoad);
 
     public UserAccount User => this.Model.Accounts.ActiveUserAccount;
 
     public ReadOnlyObservableCollection<AfsprakenGroep> AfsprakenGroepen => this.Model.Afspraken.AfsprakenGroepen;
 
-    public Action<(AfsprakenGroep group, Afspraak afspraak, bool animated)> InvokeScrollAction { get => this.invokeScrollAction; set { if (object.Equals((object) this.InvokeScrollAction, (object) value)) return; this.invokeScrollAction = value; this.OnPropertyChanged("VandaagClickedCommand"); this.OnPropertyChanged(nameof (InvokeScrollAction)); } }
+    public Action<(AfsprakenGroep group, Afspraak afspraak, bool animated)> InvokeScrollAction { get => this.invokeScrollAction; set { if (object.Equals(this.InvokeScrollAction, value)) return; this.invokeScrollAction = value; this.OnPropertyChanged("VandaagClickedCommand"); this.OnPropertyChanged(nameof (InvokeScrollAction)); } }
 
-    public Func<DateTime?> GetCurrentVisibleDateTime { get => this.getCurrentVisibleDateTime; set { if (object.Equals((object) this.GetCurrentVisibleDateTime, (object) value)) return; this.getCurrentVisibleDateTime = value; this.OnPropertyChanged(nameof (GetCurrentVisibleDateTime)); } }
+    public Func<DateTime?> GetCurrentVisibleDateTime { get => this.getCurrentVisibleDateTime; set { if (object.Equals(this.GetCurrentVisibleDateTime, value)) return; this.getCurrentVisibleDateTime = value; this.OnPropertyChanged(nameof (GetCurrentVisibleDateTime)); } }
 
     public override IObservable<Unit> Initialize(Prism.Navigation.INavigationParameters parameters)
     {
       if (parameters.TryGetValue<bool>("refresh", out bool pulledToRefresh))
-        return this.afsprakenLoader.Execute((this.begin, this.end, pulledToRefresh, new bool?())).FinallyOnMainThread<Unit>((Action) (() =>
+        return this.afsprakenLoader.Execute((this.begin, this.end, pulledToRefresh, null)).FinallyOnMainThread<Unit>(() =>
         {
           if (this.InitialLoad || pulledToRefresh)
             this.ScrollToDate(AppDateTime.Now);
           this.InitialLoad = false;
-        }));
+        });
       return Observable.Return<Unit>(Unit.Default);
     }
 
@@ -126,8 +126,8 @@ namespace DravaRel.ViewModels
         INavigationService navigationService = this.Services.UI.NavigationService;
         string viewName = SimpleViewModelBase.GetViewName<AfspraakDetailViewModel>();
         Prism.Navigation.NavigationParameters parameters = new Prism.Navigation.NavigationParameters();
-        parameters.Add("afspraak", (object) afspraak);
-        await navigationService.NavigateAsync(viewName, (Prism.Navigation.INavigationParameters) parameters, new bool?(), true);
+        parameters.Add("afspraak", afspraak);
+        await navigationService.NavigateAsync(viewName, parameters, null, true);
       }
       this.IsBusy = false;
     }
@@ -137,12 +137,12 @@ namespace DravaRel.ViewModels
       this.IsLoadingMoreFromBottom = atBottom;
       this.IsLoadingMoreFromTop = !atBottom;
       (DateTime start, DateTime end) = this.ShiftRetreiveSpan(atBottom, TimeSpan.FromDays(7.0));
-      AfsprakenGroep prevTopmostGroep = atBottom ? (AfsprakenGroep) null : this.AfsprakenGroepen.FirstOrDefault<AfsprakenGroep>();
-      return Observable.Do<Unit>(Observable.Where<Unit>(this.afsprakenLoader.Execute((start, end, false, new bool?(atBottom))).FinallyOnMainThread<Unit>((Action) (() =>
+      AfsprakenGroep prevTopmostGroep = atBottom ? null : this.AfsprakenGroepen.FirstOrDefault<AfsprakenGroep>();
+      return Observable.Do<Unit>(Observable.Where<Unit>(this.afsprakenLoader.Execute((start, end, false, atBottom)).FinallyOnMainThread<Unit>(() =>
       {
         this.IsLoadingMoreFromBottom = false;
         this.IsLoadingMoreFromTop = false;
-      })), (Func<Unit, bool>) (_ => !atBottom)), (Action<Unit>) (_ => this.ScrollToGroup(prevTopmostGroep))).CatchDefaultOnError<Unit>(this.Services);
+      }), _ => !atBottom), _ => this.ScrollToGroup(prevTopmostGroep)).CatchDefaultOnError<Unit>(this.Services);
     }
 
     private (DateTime, DateTime) ShiftRetreiveSpan(bool atBottom, TimeSpan timeShift) => atBottom ? (this.end.AddDays(1.0), this.end.Add(timeShift)) : (this.begin.Add(-timeShift), this.begin.AddDays(-1.0));
@@ -151,29 +151,25 @@ namespace DravaRel.ViewModels
     {
       if (Device.RuntimePlatform == "Android")
         animated = false;
-      AfsprakenGroep group = this.AfsprakenGroepen?.FirstOrDefault<AfsprakenGroep>((Func<AfsprakenGroep, bool>) (g => g.Day.Date == date.Date));
+      AfsprakenGroep group = this.AfsprakenGroepen?.FirstOrDefault<AfsprakenGroep>(g => g.Day.Date == date.Date);
       this.ScrollToGroup(group, animated);
     }
 
     private void ScrollToGroup(AfsprakenGroep group, bool animated = false, bool scrollToFirst = true)
     {
       Afspraak afspraak = scrollToFirst ? group?.FirstOrDefault<Afspraak>() : group?.LastOrDefault<Afspraak>();
-      Action<(AfsprakenGroep, Afspraak, bool)> invokeScrollAction = this.InvokeScrollAction;
-      if (invokeScrollAction == null)
-        return;
-      invokeScrollAction((group, afspraak, animated));
+      this.InvokeScrollAction?.Invoke((group, afspraak, animated));
     }
 
-    private Task OnProfileTapped() => this.Services.UI.NavigationService.NavigateAsync(SimpleViewModelBase.GetViewName<ProfielViewModel>(), (Prism.Navigation.INavigationParameters) NavigationParams.Empty);
+    private Task OnProfileTapped() => this.Services.UI.NavigationService.NavigateAsync(SimpleViewModelBase.GetViewName<ProfielViewModel>(), NavigationParams.Empty);
 
     private async Task NavigateNewAfspraak()
     {
-      DateTime? dateTime = this.GetCurrentVisibleDateTime();
-      DateTime newAppointmentDate = dateTime ?? AppDateTime.Now;
+      DateTime newAppointmentDate = this.GetCurrentVisibleDateTime() ?? AppDateTime.Now;
       DateTime suggestedDateTime = AfsprakenViewModel.GetDateTimeSuggestionNewAppointment(newAppointmentDate, AppDateTime.Now);
       Prism.Navigation.NavigationParameters parameters = new Prism.Navigation.NavigationParameters();
-      parameters.Add("datumTijd", (object) suggestedDateTime);
-      await this.Services.UI.NavigationService.NavigateAsync(SimpleViewModelBase.GetViewName<NewAfspraakViewModel>(), (Prism.Navigation.INavigationParameters) parameters, new bool?(true));
+      parameters.Add("datumTijd", suggestedDateTime);
+      await this.Services.UI.NavigationService.NavigateAsync(SimpleViewModelBase.GetViewName<NewAfspraakViewModel>(), parameters, true);
     }
   }
 }
