@@ -75,18 +75,18 @@ namespace DravaRel.ViewModels
 			if (parameters.TryGetValue("afspraak", out Afspraak afspraak)) {
 				if (afspraak.HasOnderwijstijd) {
 					Afspraak = afspraak;
-					var subscription1 = Afspraak.Leerlingen.ToObservableChangeSet()
+					var leerlingenChanged = Afspraak.Leerlingen.ToObservableChangeSet()
 					                                 .ToUnit();
-					var subscription2 = Afspraak.Leerlingen.ToObservableChangeSet()
+					var verantwoordingenChanged = Afspraak.Leerlingen.ToObservableChangeSet()
 					                                       .TransformMany(v => v.Verantwoordingen)
 					                                       .ToUnit();
-					var subscription3 = Afspraak.Leerlingen.ToObservableChangeSet()
+					var andereVerantwoordingenChanged = Afspraak.Leerlingen.ToObservableChangeSet()
 					                                       .TransformMany(v => v.AndereAfspraakVerantwoordingen)
 					                                       .ToUnit();
 					new List<IObservable<Unit>> {
-							subscription1,
-							subscription2,
-							subscription3
+							leerlingenChanged,
+							verantwoordingenChanged,
+							andereVerantwoordingenChanged
 						}.Merge()
 						 .Throttle(TimeSpan.FromMilliseconds(100))
 						 .ObserveOn(RxApp.MainThreadScheduler)

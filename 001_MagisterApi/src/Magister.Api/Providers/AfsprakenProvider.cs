@@ -49,9 +49,9 @@ namespace Magister.Api.Providers
         {
             var internalPeriodUTC = new PeriodUTC(period.Begin, period.End);
             var result = await requestProvider.GetAsync<AfsprakenResponse>(EndPoints.GetAfspraken(personId, period.Begin, period.End));
-            var result1 = Service.Mapper.AfspraakMapper.ToModel(result.Items) .Where(afspraak => afspraak.AfspraakId > 0).ToList();
-            MergeAfsprakenInCache(result1, internalPeriodUTC);
-            return result1;
+            var opgehaaldeAfspraken = Service.Mapper.AfspraakMapper.ToModel(result.Items) .Where(afspraak => afspraak.AfspraakId > 0).ToList();
+            MergeAfsprakenInCache(opgehaaldeAfspraken, internalPeriodUTC);
+            return opgehaaldeAfspraken;
         }
 
         public async Task<Afspraak> GetAfspraakAsync(int id, Source source, int personId)
@@ -278,13 +278,13 @@ namespace Magister.Api.Providers
                 MergeMaatregelenInCache(Service.Mapper.AfspraakMapper.ToModel(result), internalPeriodUTC);
             }
             // dan pas 'gewone' planning synchen, deze zijn namelijk afhankelijk van maatregelen
-            var result1 =await requestProvider.GetAsync<AfsprakenResponse>(EndPoints.GetAfspraken(personId, period.Begin, period.End)).Select(dto => Service.Mapper.AfspraakMapper.ToModel(dto.Items));
-            var result2 = result1.Where(afspraak => afspraak.AfspraakId > 0).ToList();
-            this.MergeAfsprakenInCache(result2, internalPeriodUTC);
+            var opgehaaldeAfspraken =await requestProvider.GetAsync<AfsprakenResponse>(EndPoints.GetAfspraken(personId, period.Begin, period.End)).Select(dto => Service.Mapper.AfspraakMapper.ToModel(dto.Items));
+            var geldigeAfspraken = opgehaaldeAfspraken.Where(afspraak => afspraak.AfspraakId > 0).ToList();
+            this.MergeAfsprakenInCache(geldigeAfspraken, internalPeriodUTC);
 
             //en toetsen/examens
-            var result3 = result1.Where(a => a.IsExamenRoosterBinnenPeriode(internalPeriodUTC)).ToList();
-            this.MergeExamensInCache(result3, internalPeriodUTC);
+            var examens = opgehaaldeAfspraken.Where(a => a.IsExamenRoosterBinnenPeriode(internalPeriodUTC)).ToList();
+            this.MergeExamensInCache(examens, internalPeriodUTC);
 
             // send message dat items voor bepaalde datums bijgewerkt zijn
             for(DateTime dateTime = period.Begin.Date; dateTime <= period.End.Date; dateTime = dateTime.AddDays(1))

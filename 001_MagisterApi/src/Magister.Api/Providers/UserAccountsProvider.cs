@@ -233,8 +233,8 @@ namespace Magister.Api.Providers
             var account = await userAccountsCache.EnsureValidToken(userAccount)
                 .SelectMany(a => requestProvider.GetAsync<AccountDto>(userAccount.SchoolHost, EndPoints.GetAccount, userAccount.IAMAccessTokenF, RefreshTokensForAccount(userAccount)));
 
-            var account2 = userAccountsCache.ActiveUserAccount;
-            if (account2 != null && account != null && account.Persoon?.Id != account2.PersonId)
+            var activeUserAccount = userAccountsCache.ActiveUserAccount;
+            if (activeUserAccount != null && account != null && account.Persoon?.Id != activeUserAccount.PersonId)
             {
                 throw new ProviderException(ProviderResources.ERROR_USERACCOUNT_UDPATEN);
             }

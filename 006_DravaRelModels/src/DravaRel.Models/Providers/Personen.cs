@@ -93,12 +93,12 @@ namespace DravaRel.Models.Providers
 		{
 			return Observable.Defer(() =>
 			{
-				var mergeObservable  = ExtendLeerlingWithOuders(leerling, forceRefresh)
+				var oudersObservable  = ExtendLeerlingWithOuders(leerling, forceRefresh)
 					.ObserveOn(RxApp.MainThreadScheduler);
 				
-				var mergeObservable1 = ExtendOudersWithAdresAndContactGegevens(leerling, account, forceRefresh);
+				var oudersGegevensObservable = ExtendOudersWithAdresAndContactGegevens(leerling, account, forceRefresh);
 
-				return mergeObservable.Concat(mergeObservable1);
+				return oudersObservable.Concat(oudersGegevensObservable);
 			});
 		}
 
