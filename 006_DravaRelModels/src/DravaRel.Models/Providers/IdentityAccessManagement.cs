@@ -58,7 +58,7 @@ namespace DravaRel.Models.Providers {
                         Scope = this.config.Scopes,
                         RedirectUri = this.config.RedirectUri.AbsoluteUri,
                         Browser = this.browser,
-                        BackchannelHandler = (HttpMessageHandler)(object)this.httpMessageHandler
+                        BackchannelHandler = (HttpMessageHandler)this.httpMessageHandler
                     });
                     loginResult = await oidcClient.LoginAsync(new LoginRequest
                     {
