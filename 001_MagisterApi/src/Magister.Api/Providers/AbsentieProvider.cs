@@ -206,7 +206,6 @@ namespace Magister.Api.Providers
                 var serviced = serviceAbsenties.First(abs => abs.Id == currentAbsentie.Id);
 
                 currentAbsentie = serviced.ZetGelezenMet(cached);
-                currentAbsentie.IsGewijzigd = !AbsentieComparerStatic.Equals(cached, serviced);
             }
 
             currentAbsentie.IsNieuw = false;

@@ -105,20 +105,7 @@ namespace Magister.Core.ViewModels
         public override async void OnShow()
         {
             base.OnShow();
-            try
-            {
-                await GetDataInternalAsync();
-                if (ShouldRefresh())
-                    await GetDataExternalAsync();
-            }
-            catch (ProviderException e)
-            {
-                await dialogService.ShowAlertAsync(e.Message);
-            }
-            catch (Exception)
-            {
-                await dialogService.ShowAlertAsync();
-            }
+            await RefreshDataAsync();
         }
 
         public override async System.Threading.Tasks.Task RefreshDataAsync()
