@@ -303,5 +303,17 @@ namespace Magister.Tests
             Acr.UserDialogs.UserDialogs.Answer("Uitloggen");
             app.WaitFor("Accounts").WaitFor("uitgelogd");
         }
+
+        [Fact]
+        public void A_refused_session_asks_to_sign_in_again_and_then_the_pages_load()
+        {
+            using var app = new AppOnPhone();
+            Idle(app.SignIn("leerling").Open("Bronnen").WaitFor("Wiskunde"));
+            var account = Magister.Api.DependencyContainer.Instance.Resolve<Magister.Api.Providers.Interfaces.IUserAccountsProvider>().GetActiveUserAccount();
+            account.IAMRefreshToken = "onbekend"; // the server refuses it
+            account.IAMAccessTokenExpiryDate = System.DateTime.UtcNow.AddMinutes(-1);
+            app.Refresh().WaitFor("Wachtwoord").Type("Wachtwoord", "leerling").Tap("Inloggen").WaitFor("Bijgewerkt").Settle();
+            app.Open("Opdrachten").WaitFor("Boekverslag Het Gouden Ei");
+        }
     }
 }

@@ -371,6 +371,10 @@ namespace Magister.Core.ViewModels.Base
                 {
                     return new ApiErrorResult(ogsx.InnerException?.Message ?? Resource.ViewModelResourceStrings.ERROR_ACCOUNT_PROBLEEM, false);
                 }
+                finally
+                {
+                    skipDataLoading = false;
+                }
 
             }
             catch (OnvoldoendePrivilegeException)
