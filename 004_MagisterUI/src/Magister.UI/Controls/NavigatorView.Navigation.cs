@@ -18,9 +18,9 @@ namespace Magister.UI.Controls
             base.OnPropertyChanged(propertyName);
         }
 
-        public Color CurrentTheme
+        public string CurrentTheme
         {
-            get => (Color) GetValue(CurrentThemeProperty);
+            get => (string) GetValue(CurrentThemeProperty);
             set => SetValue(CurrentThemeProperty, value);
         }
 
