@@ -12,7 +12,7 @@ namespace Magister.Droid.Helpers
         {
             get
             {
-                return 2131230868;
+                return Resource.Drawable.icon;
             }
         }
     }
